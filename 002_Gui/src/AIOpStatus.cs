@@ -1,0 +1,8 @@
+public enum AIOpStatus
+{
+	NotActive,
+	AwaitingStart,
+	InWork,
+	Succeded,
+	Failed
+}

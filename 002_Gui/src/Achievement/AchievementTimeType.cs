@@ -1,0 +1,8 @@
+namespace Achievement
+{
+	public enum AchievementTimeType 
+	{
+		ONCE = 0,
+		DAILY = 1
+	}
+}

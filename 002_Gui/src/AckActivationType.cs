@@ -1,0 +1,10 @@
+public enum AckActivationType
+{
+	ByLevelStart,
+	ByWaveEnd,
+	BySpawn,
+	ByKill,
+	ByWayPointEnter,
+	ByAckFinish,
+	ByTrigger
+}

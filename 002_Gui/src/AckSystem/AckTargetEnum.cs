@@ -1,0 +1,11 @@
+namespace AckSystem
+{
+	public enum AckTargetEnum
+	{
+		Player,
+		ContextEnemy,
+		CustomTarget,
+		Object,
+		Mercenary
+	}
+}

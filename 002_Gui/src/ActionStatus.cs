@@ -1,0 +1,8 @@
+public enum ActionStatus
+{
+	NotActive,
+	AwaitingStart,
+	InWork,
+	AwaitingFinish,
+	Finished
+}

@@ -1,0 +1,1 @@
+public delegate IAIStrategyTemplate SpawnCallback(UnityEngine.GameObject Holder);

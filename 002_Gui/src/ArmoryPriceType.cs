@@ -1,0 +1,19 @@
+public enum ArmoryPriceType
+{
+	FREE,
+	GOLD,
+	DIAMONDS,
+	REAL,
+	VALOR,
+	ENERGY_PVE,
+	ENERGY_PVP,
+	EXPERIENCE,
+	ARM_P1,
+	ARM_P2,
+	ARM_P3,
+	ARM_P4,
+	ARM_M1,
+	ARM_M2,
+	ARM_M3,
+	ARM_M4,
+}

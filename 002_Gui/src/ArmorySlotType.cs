@@ -1,0 +1,11 @@
+public enum ArmorySlotType
+{
+	WEAPON,
+	ITEM,
+	MERCENARY,
+	CURRENCY,
+	PACK,
+	WEAPON_PACK,
+	ARMOR, 
+	SKILL, 
+}

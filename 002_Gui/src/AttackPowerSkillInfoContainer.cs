@@ -1,0 +1,7 @@
+public class AttackPowerSkillInfoContainer : SkillInfoContainer
+{
+	public override CharacterSkill Construct(BaseCharacterController Host)
+	{
+		return new CharacterSkillAttackPower(Host, this);
+	}
+}

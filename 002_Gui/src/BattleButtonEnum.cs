@@ -1,0 +1,6 @@
+public enum BattleButtonEnum
+{
+	FIRE,
+	COVER,
+	RELOAD
+}

@@ -1,0 +1,7 @@
+public enum BodyPart
+{
+	BODY,
+	HEAD,
+	ARM,
+	LEG,
+}

@@ -1,0 +1,6 @@
+public enum ChangePlayerCoverInputSignal
+{
+	Void, 
+	Left,
+	Right
+}

@@ -1,0 +1,8 @@
+public enum CharacterGroup
+{
+	None,
+	Player,
+	Enemy,
+	Civil,
+	Ally
+}

@@ -1,0 +1,9 @@
+// дополнять по необходимости
+public enum CharacterMovementSystemEnum
+{
+	Ground,
+	Hover,
+	Vehicle,
+	JetPack,
+	JetVehicle
+}

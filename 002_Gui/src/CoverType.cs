@@ -1,0 +1,7 @@
+public enum CoverType
+{
+	NoCover,
+	CoverLeft,
+	CoverCenter,
+	CoverRight,
+}

@@ -1,0 +1,10 @@
+public enum CustomAnimation
+{
+	None,
+	TauntGoGo,
+	TauntNagibator,
+	HealCast,
+	ShieldCast,
+	OverpowerCast,
+	SpecialAppear
+}

@@ -1,0 +1,6 @@
+public enum DestructibleObjHealthMode
+{
+	DEFAULT,
+	TICK,
+	ADAPTIVE_TICK,
+}

@@ -1,0 +1,5 @@
+public enum EAdvisorType 
+{
+	DefaultGirl,
+	PoliceMan
+}

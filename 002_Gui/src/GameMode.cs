@@ -1,0 +1,7 @@
+public enum GameMode
+{
+	Lobby,
+	RegularBattle,
+	Challenge,
+	DeathMatch,
+};

@@ -1,0 +1,5 @@
+public enum GameSchedulerType
+{
+	Scaled = 0,
+	Unscaled = 1,
+}

@@ -1,0 +1,7 @@
+public enum HazardType
+{
+	NONE,
+	ROCKET_LAUNCHER,
+	GRENADE,
+	BOSS
+}

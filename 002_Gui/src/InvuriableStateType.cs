@@ -1,0 +1,6 @@
+public enum InvuriableStateType
+{
+	REGULAR,
+	INVARIABLE,
+	DEATH_PROTECTED
+}

@@ -1,0 +1,7 @@
+public enum LevelLockStateEnum
+{ 
+	UNLOCK,
+	LOCK_BY_OBJECTIVE,
+	LOCK_BY_PREVIOUS_LEVEL,
+	LOCK_BY_PLAYER_LEVEL
+}

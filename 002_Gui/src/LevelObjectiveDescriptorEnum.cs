@@ -1,0 +1,22 @@
+public enum LevelObjectiveDescriptorEnum
+{
+	KillAll,
+	KillTransport,
+	FinishMissionInTime,
+	KillBoss,
+	PreventEscape,
+	ChangeCoverMaxTimes,
+	PercentHPHigherThan,
+	AccuracyHigherThan,
+	WeaponReloadedTimes,
+	HeadshotTimes,
+	ComboTimes,
+	UseSpecifiedItemTimes,
+	KillBySpecifiedWeapon,
+	KillXEnemies,
+	KillXTypes,
+	ScriptableTask,
+	ClearLeftPath,
+	ClearRightPath,
+	DestroyAlienShips,
+}

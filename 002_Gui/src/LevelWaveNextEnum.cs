@@ -1,0 +1,5 @@
+public enum LevelWaveNextEnum
+{
+	AUTO,
+	CUSTOM
+}

@@ -1,0 +1,5 @@
+public enum LoudSoundType
+{
+	Regular,
+	RocketLaunch
+}

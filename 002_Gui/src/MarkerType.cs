@@ -1,0 +1,8 @@
+public enum MarkerType
+{
+	GENERAL_ENEMY,
+	VIP,
+	TARGET,
+	PVP,
+	AIR_TARGET
+}

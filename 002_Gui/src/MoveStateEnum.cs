@@ -1,0 +1,7 @@
+public enum MoveStateEnum
+{
+	Idle,
+	Moving,
+	Stucked,
+	Finished
+}

@@ -1,0 +1,23 @@
+using NetClient.Core;
+using NetClient.Kernel;
+using NetClient.Packets;
+using NetClient.Packets.GameServer;
+using NetClient.Services.Game.Entity;
+
+namespace NetClient.Handlers
+{
+    /// <summary>
+    /// Passes health updates to the game service. The cast throws on the wrong packet type.
+    /// </summary>
+    public class BattleHealthStatusHandler : BaseNetPacketHandler
+    {
+        public override int OpCode { get { return NetworkOpCode.NS_HealthStatus; } }
+        
+        public override void Handle(NetworkClient network, BasePacketType data)
+        {
+            NSHealthStatus health = (NSHealthStatus)data;
+            
+            network.Game.RecvHealthStatus(health);
+        }
+    }
+}

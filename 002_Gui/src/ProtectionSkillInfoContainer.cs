@@ -1,0 +1,7 @@
+public class ProtectionSkillInfoContainer : SkillInfoContainer
+{
+	public override CharacterSkill Construct(BaseCharacterController Host)
+	{
+		return new CharacterSkillProtection(Host, this);
+	}
+}

@@ -1,0 +1,7 @@
+public enum ShopWeaponRarityType
+{
+   COMMON = 1,
+   UNCOMMON,
+   RARE,
+   EPIC,
+}

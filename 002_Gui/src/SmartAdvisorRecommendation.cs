@@ -1,0 +1,13 @@
+public enum SmartAdvisorRecommendation
+{
+	NONE = 0,
+	POWERUP_ARMOR = 1,
+	POWERUP_ARMOR_ALLY = 2,
+	POWERUP_WEAPON = 3,
+	POWERUP_WEAPON_ALLY = 4,
+	BUY_GRENADE = 5,
+	BUY_ROCKET = 6,
+	UNDEFINED_UNUSED = 7,
+	BUY_DRONE = 8,
+	BUY_PACK = 9
+}

@@ -1,0 +1,21 @@
+public enum SoundSample
+{
+	DefaultTap,
+	DefaultError,
+	DefaultSelect,
+	BuySound,
+	EquipSound,
+	UpgradeSound,
+	MissionDefeat,
+	MissionWin,
+	BossAlarm,
+	LetsGo,
+	Advisor,
+	BuyMercenaryVoice,
+	CrystalCollect,
+	LevelUp,
+	BonusCollect,
+	ChallengeWaveComplete,
+	ItemBonusCollect,
+	GunOverheat,
+};

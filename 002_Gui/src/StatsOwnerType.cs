@@ -1,0 +1,8 @@
+public enum StatsOwnerType
+{
+	UNKNOWN,
+	PLAYER,
+	MERC1,
+	MERC2,
+	MERC3,
+};

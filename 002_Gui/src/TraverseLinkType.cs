@@ -1,0 +1,10 @@
+public enum TraverseLinkType
+{
+	Link,
+	ChangeCover,
+	Fallback,
+	Attack,
+	BackLink,
+	PossibleUndock,
+	SlideMove
+}

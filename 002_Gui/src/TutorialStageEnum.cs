@@ -1,0 +1,17 @@
+public enum TutorialStageEnum
+{
+    BASE_BATTLE_TUTORIAL, //обязательное
+    START_MISSION,
+    BUY_SECONADY_WEAPON,
+    EQUIP_WEAPON,
+    BATTLE_SWAP_WEAPON, //обязательное
+    UPGRADE_WEAPON,
+    BATTLE_HAZARD_TUTORIAL, //обязательное
+    BUY_MERCENARY,
+    BATTLE_MERCENARY_TRY,
+    UPGRADE_ARMOR,
+    BUY_ITEM,
+    BATTLE_USE_ITEM, //обязательное
+    FB_CONNECT,
+    FINISHED_TUTORIAL
+};

@@ -1,0 +1,4 @@
+public enum WeaponPriceType {
+   GENERAL,
+   SPECIAL,
+}

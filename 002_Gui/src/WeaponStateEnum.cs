@@ -1,0 +1,7 @@
+public enum WeaponStateEnum
+{
+	IDLE,
+	FIRE,
+	RELOAD,
+	SWITCH
+}
