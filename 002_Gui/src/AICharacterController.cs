@@ -114,9 +114,6 @@ public class AICharacterController : BaseCharacterController
     [NonSerialized]
     public AIStrategy ActiveAIStrategy;
 
-    [NonSerialized]
-    public BaseCharacterController Target;
-
     bool m_GoingToDeath;
 
     bool m_SitDownCommandReceived;
@@ -270,7 +267,7 @@ public class AICharacterController : BaseCharacterController
             {
                 var soundController = MainController.Instance.SoundController;
                 if (CharacteristicsController.LastHitInfo != null &&
-                    CharacteristicsController.LastHitInfo.DamageType == DamageType.BULLETS)
+                    CharacteristicsController.LastHitInfo.DamageType == DamageType.BULLET)
                 {
                     SoundController.Play3DRandomSound(soundController.HumanHitDie, transform.position, .25f);
                 }

@@ -128,9 +128,9 @@ public class AIOpHorseBossPhases : IAIOperation
                 }
                 break;
             case ActionState.Attack:
-                // Movement being OFF in Attack picks a random ChangeCover link and reserves it.
+                // Movement being idle in Attack picks a random ChangeCover link and reserves it.
                 // The old point is released first, so the boss never holds two points.
-                if (MovementSystem.MoveState == MovementStateEnum.OFF)
+                if (MovementSystem.MoveState == MoveStateEnum.Idle)
                 {
                     var wayPoint = Context.Subject.StayPoint;
                     if (wayPoint != null)

@@ -1,3 +1,4 @@
+using ArrayExtension;
 using UnityEngine;
 
 /// <summary>

@@ -1,3 +1,8 @@
+// The AI core types live in namespace AI; every other file reaches them unqualified.
+global using AI;
+
+namespace AI;
+
 public enum AIOpStatus
 {
 	NotActive,

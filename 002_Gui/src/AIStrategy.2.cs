@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 
+namespace AI;
+
 /// <summary>
 /// Runs one operation per Update in order of Context.IP and collects battle actions that pass the
 /// filter.

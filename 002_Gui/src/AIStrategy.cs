@@ -2,6 +2,8 @@ using System;
 using UnityEngine;
 #pragma warning disable 659
 
+namespace AI;
+
 [Serializable]
 public class AIStrategyContext
 {

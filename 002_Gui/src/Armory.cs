@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Achievement;
 using ArrayExtension;
-using DataResource;
 using NetClient;
 using NetClient.Core;
 using NetClient.Packets.MasterServer;
@@ -195,7 +194,7 @@ public class Armory
 		SetDailyReward();
 		MainController.Instance.Network.MasterServer.OnStateChanged += delegate(NetworkMasterListener.StateType state)
 		{
-			if (state == NetworkMasterListener.StateType.NotConnected)
+			if (state == NetworkMasterListener.StateType.Disconnected)
 			{
 				IsSynchronized = false;
 			}
@@ -214,14 +213,14 @@ public class Armory
 			m_Instance = new Armory();
 			GameEvents.OnPreChangeGameMode.Subscribe(GameEventFlag.Global, delegate(GameEvents.ChangeGameModeInfo info)
 			{
-				if (info.To == GameMode.Nothing)
+				if (info.To == GameMode.Lobby)
 				{
 					m_Instance.ClearItemsOverride(ItemsOverrideStage.CLEAR_ALL);
 					m_Instance.ClearMercDeathStates();
 				}
 				else
 				{
-					if (info.From == GameMode.Nothing)
+					if (info.From == GameMode.Lobby)
 					{
 						m_Instance.GrabItemsToBattle(info.To);
 					}
@@ -363,7 +362,7 @@ public class Armory
 			ArmorySlotPack dailyRewardTodayAsPack = GetDailyRewardTodayAsPack();
 			if (dailyRewardTodayAsPack != null)
 			{
-				dailyRewardTodayAsPack.Buy(BonusSource.DAILY_REWARD);
+				dailyRewardTodayAsPack.Buy(BonusSource.DailyReward);
 				foreach (ArmorySlotWeapon item in from slot in dailyRewardTodayAsPack.GetPackSlots()
 					where slot.SlotType == ArmorySlotType.WEAPON
 					select slot)
@@ -761,7 +760,7 @@ public class Armory
 
 	public int GetArmor(StatsOwnerType owner)
 	{
-		if (owner == StatsOwnerType.ENEMY)
+		if (owner == StatsOwnerType.UNKNOWN)
 		{
 			return 0;
 		}
@@ -793,7 +792,7 @@ public class Armory
 
 	public int GetHealth(StatsOwnerType owner)
 	{
-		if (owner == StatsOwnerType.ENEMY)
+		if (owner == StatsOwnerType.UNKNOWN)
 		{
 			return 0;
 		}
@@ -841,7 +840,7 @@ public class Armory
 	{
 		foreach (ArmorySlotMercenary mercenarySlot in m_MercenarySlots)
 		{
-			mercenarySlot.SetChallengeDeathState(state: false);
+			mercenarySlot.SetChallengeDeathState(value: false);
 		}
 	}
 
@@ -1160,7 +1159,8 @@ public class Armory
 
 	public ArmorySlotPack GetDailyRewardTodayAsPack()
 	{
-		DailyRewardContainer.DailyRewardItem dailyRewardItem = StaticData.Instance.DailyRewardData.Container.Days[m_GameStates.Player.DailyRewardDay];
+		List<DailyRewardContainer.DailyRewardItem> days = StaticData.Instance.DailyRewardData.Container.Days;
+		DailyRewardContainer.DailyRewardItem dailyRewardItem = days[Mathf.Min(m_GameStates.Player.DailyRewardDay, days.Count - 1)];
 		if (dailyRewardItem.Pack == null)
 		{
 			return null;
@@ -1185,7 +1185,7 @@ public class Armory
 			{
 				if (!slotByShopTemplate.IsBuyed())
 				{
-					slotByShopTemplate.Buy(BonusSource.PROMO_CODE);
+					slotByShopTemplate.Buy(BonusSource.PromoCode);
 					m_GameStates.SaveStates();
 					return ArmoryOpResult.OK_SUCCESS;
 				}
@@ -1200,7 +1200,7 @@ public class Armory
 		ArmorySlot slotByShopTemplate = GetSlotByShopTemplate(pack);
 		if (slotByShopTemplate != null)
 		{
-			slotByShopTemplate.Buy(BonusSource.ROULETTE_REWARD);
+			slotByShopTemplate.Buy(BonusSource.Roulette);
 			m_GameStates.SaveStates();
 			return ArmoryOpResult.OK_SUCCESS;
 		}
@@ -1273,7 +1273,7 @@ public class Armory
 		shopWeaponTemplate.EnhanceSettings = armorySlotWeapon.WeaponTemplate.EnhanceSettings;
 		shopWeaponTemplate.EnhanceLevelsCount = armorySlotWeapon.WeaponTemplate.EnhanceLevelsCount;
 		shopWeaponTemplate.NetSlotId = armorySlotWeapon.WeaponTemplate.NetSlotId;
-		return new ArmorySlotWeapon(shopWeaponTemplate, makeEquippable: true);
+		return new ArmorySlotWeapon(shopWeaponTemplate, isNetworkInstance: true);
 	}
 
 	public ArmorySlot GetSlotByNetId(byte id)

@@ -11,10 +11,10 @@ public static class ArmoryOpResultExtensio
     private static ArmoryOpResult[] m_dontShowMes = new ArmoryOpResult[0];
     /// <summary>
     /// Errors are the contiguous enum range from ERR_NOT_ENOUGH_CURRENCY up to, but not including,
-    /// ERR_TOO_HIGH_LVL, plus ERR_UNKNOWN. Reordering the enum changes which results count as
+    /// ERROR_SECTION_END, plus ERR_UNKNOWN. Reordering the enum changes which results count as
     /// errors.
     /// </summary>
-    public static bool IsError(this ArmoryOpResult res) { return (res >= ArmoryOpResult.ERR_NOT_ENOUGH_CURRENCY && res < ArmoryOpResult.ERR_TOO_HIGH_LVL) || res == ArmoryOpResult.ERR_UNKNOWN; }
+    public static bool IsError(this ArmoryOpResult res) { return (res >= ArmoryOpResult.ERR_NOT_ENOUGH_CURRENCY && res < ArmoryOpResult.ERROR_SECTION_END) || res == ArmoryOpResult.ERR_UNKNOWN; }
 
     /// <summary>
     /// Shows a message and plays badSound for errors, or plays goodSound otherwise. It returns the

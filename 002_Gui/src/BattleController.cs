@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using ArrayExtension;
 using Gui;
 using Gui.Panels;
 using Object = UnityEngine.Object;
@@ -143,8 +144,9 @@ public class BattleController : BaseController {
 			BulletTrailManager.Initialize();
 			m_SpawnController.Initialize( m_EnemyPool );
 			m_WaveController.Initialize( m_LevelSettings.Waves, m_SpawnController );
-			m_SpawnController.LaunchAutoSequences();
-			m_SpawnController.LaunchAutoAllySequences();
+			// Wave index -1 launches the sequences whose AutoLaunch is 0: those of the level start.
+			m_SpawnController.LaunchAutoSequences( -1 );
+			m_SpawnController.LaunchAutoAllySequences( -1 );
 
 			FindObjectsOfType< UndockVehicleSystem >().ForEach( uvs => uvs.Initialize() );
 			FindObjectsOfType< LevelItemGiver >().ForEach( lig => lig.SelectRandomNode() );
@@ -336,9 +338,9 @@ public class BattleController : BaseController {
 		MainController.GameStates.SaveStates("cache.dat");
 
 		if (mainTaskSucceded) {
-			NetStat.Bonus("Diamonds", DeltaReward[ArmoryPriceType.DIAMONDS], 0, BonusSource.VICTORY);
-			NetStat.Bonus("Gold", DeltaReward[ArmoryPriceType.GOLD], 0, BonusSource.VICTORY);
-			NetStat.Bonus("Energy", DeltaReward[ArmoryPriceType.ENERGY_PVE], 0, BonusSource.VICTORY);
+			NetStat.Bonus("Diamonds", DeltaReward[ArmoryPriceType.DIAMONDS], 0, BonusSource.BattleReward);
+			NetStat.Bonus("Gold", DeltaReward[ArmoryPriceType.GOLD], 0, BonusSource.BattleReward);
+			NetStat.Bonus("Energy", DeltaReward[ArmoryPriceType.ENERGY_PVE], 0, BonusSource.BattleReward);
 		}
 		NetStat.LevelEnd ( mainTaskSucceded );
 
@@ -396,7 +398,7 @@ public class BattleController : BaseController {
 			// unless exactly one slot template matches the item type.
 			int freeSlots = Armory.Instance.GetItemSlotsMaxCount() - Armory.Instance.GetEquipedItems().GetLength();
 			foreach( var item in gotItems ) {
-				NetStat.Bonus( item.Item.ItemType.ToString(), item.Count, 0, BonusSource.VICTORY );
+				NetStat.Bonus( item.Item.ItemType.ToString(), item.Count, 0, BonusSource.BattleReward );
 				Armory armory = Armory.Instance;
 				ArmorySlotItem itemSlot = armory.GetItemSlots().Single( s => s.ItemTemplate.ItemType == item.Item.ItemType );
 				ItemStateInfo itemState = MainController.GameStates.Shop.ItemSlotInfo( itemSlot.SlotKey );	
@@ -558,8 +560,8 @@ public class BattleController : BaseController {
 				mainPlayer.SetModelVisible( true );
 			}
 			
-			// Random.Range with int bounds excludes the upper bound, so Taunt13 is never picked.
-			int taunt = UnityEngine.Random.Range( (int)TraverseAnimation.Taunt11, (int)TraverseAnimation.Taunt13 );
+			// Random.Range with int bounds excludes the upper bound, so the bound is one past WinTauntEnd.
+			int taunt = UnityEngine.Random.Range( (int)TraverseAnimation.WinTauntStart, (int)TraverseAnimation.WinTauntEnd + 1 );
 
 			CamTrackPlayer camTrackPlayer = MainController.Instance.CameraManager.CamTrackPlayer;
 			MainController.Instance.CameraManager.MainCamera.SetNewFov(30f, 0);
@@ -593,7 +595,7 @@ public class BattleController : BaseController {
 				AICharacterController ally = person.Ally;
 				if( ally && ally.CharacteristicsController.IsDamaged() ) {
 					ally.CharacteristicsController.RestoreHealthy();
-					ally.OnHealthChanged( GameEvents.ZeroInfo );
+					ally.OnHealthChanged.Invoke( GameEvents.ZeroInfo );
 					if( HealParticles != null && ally.EffectsManager.IsDamageTypeApplicable(DamageType.HEAL) ) {
 						// The zero-power single tick only shows heal particles; RestoreHealthy has
 						// already healed the ally.

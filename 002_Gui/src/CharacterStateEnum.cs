@@ -1,5 +1,6 @@
 public enum CharacterStateEnum
 {
+	DEF,
 	AIM,
 	COVER,
 	MOVE,

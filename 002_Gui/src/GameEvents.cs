@@ -559,7 +559,7 @@ public static class GameEvents
 	{
 		if (e.DamagerGroup == CharacterGroup.Player)
 		{
-			if (e.DamageType == DamageType.Bullet)
+			if (e.DamageType == DamageType.BULLET)
 				BattleController.LevelStats.ShootsInTarget++;
 		}
 

@@ -28,7 +28,7 @@ public class GuiPrefabHolder
     public PackBuyButton PackBuyButton;
     public PlayerWeaponSlot PlayerWeaponSlot;
     public WeaponCharacteristicInfo WeaponCharacteristicInfo;
-    public WeaponInfoContainer WeaponInfoContainer;
+    public Gui.Mono.WeaponInfoContainer WeaponInfoContainer;
     public WeaponTypeToggle WeaponTypeToggle;
     public InventoryWeaponObject InventoryWeaponObject;
     public StatWidget StatWidget;
@@ -39,7 +39,7 @@ public class GuiPrefabHolder
     public BuyDiamondObject BuyDiamondObject;
     public LeagueInfoWidget LeagueInfoWidget;
     public LeagueInfoStatWidget LeagueInfoStatWidget;
-    public ItemObject ItemObject;
+    public Gui.Mono.ItemObject ItemObject;
     public PvpTableItem TableItemObject;
     public TeamResultContainer TeamResultContainer;
     public PlayerResultInfo PlayerResultInfo;

@@ -27,8 +27,8 @@ public class HelperMessage
     
     #endregion
 
-    public HelperMessage(MonoBehaviour mono, string text = null, System.Action callback = null, TriggerType actionType = TriggerType.CLICK,
-        ShadowType shadowType = ShadowType.DEFAULT, float delay = default(float), System.Action onReleaseAction = null, System.Func<bool> conditionFunc = null)
+    public HelperMessage(MonoBehaviour mono, string text = null, System.Action callback = null, TriggerType actionType = TriggerType.OnClick,
+        ShadowType shadowType = ShadowType.SHOW_AND_BLOCK, float delay = default(float), System.Action onReleaseAction = null, System.Func<bool> conditionFunc = null)
 	{
 		var widget = mono.GetComponent<UIWidget>();
 		if (widget == null)
@@ -50,8 +50,8 @@ public class HelperMessage
     /// <summary>
     /// Same as the first constructor, but with an explicit text offset instead of zero.
     /// </summary>
-    public HelperMessage(MonoBehaviour mono, Vector3 textOffset, string text = null, System.Action callback = null, TriggerType actionType = TriggerType.CLICK,
-        ShadowType shadowType = ShadowType.DEFAULT, float delay = default(float), System.Action onReleaseAction = null, System.Func<bool> conditionFunc = null)
+    public HelperMessage(MonoBehaviour mono, Vector3 textOffset, string text = null, System.Action callback = null, TriggerType actionType = TriggerType.OnClick,
+        ShadowType shadowType = ShadowType.SHOW_AND_BLOCK, float delay = default(float), System.Action onReleaseAction = null, System.Func<bool> conditionFunc = null)
 	{
 		var widget = mono.GetComponent<UIWidget>();
 		if (widget == null)

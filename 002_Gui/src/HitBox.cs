@@ -51,7 +51,7 @@ public class HitBox : MonoBehaviour {
 	}
 
 	public void LateUpdate() {
-		if (this.HitFeedback && this.OwnerCharacterController.CharacteristicsController.InvuriableState == CharacterInvulnerability.None) {
+		if (this.HitFeedback && this.OwnerCharacterController.CharacteristicsController.InvuriableState == InvuriableStateType.REGULAR) {
 			if (!EqualUtils.QuaternionEquals.EqualDot(this.HitRotation, transform.rotation, 0.0001f) && this.HitWeight > 0.01f) {
 				this.transform.rotation = Quaternion.Lerp(this.transform.rotation, this.HitRotation, this.HitWeight);
 			}

@@ -1,5 +1,7 @@
 using UnityEngine;
 
+namespace AI;
+
 public abstract class IAIOperation
 {
 	public AIStrategyContext Context;

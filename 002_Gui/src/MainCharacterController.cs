@@ -308,7 +308,7 @@ public class MainCharacterController : BaseCharacterController
                 break;
 
             case BonusType.Diamonds:
-                MainController.GameStates.Player.Funds[ArmoryPriceType.Donation] +=
+                MainController.GameStates.Player.Funds[ArmoryPriceType.DIAMONDS] +=
                     Mathf.RoundToInt(info.Power);
                 break;
 
@@ -412,7 +412,7 @@ public class MainCharacterController : BaseCharacterController
 
         if (AIMover != null)
         {
-            var res = AIMover();
+            var res = AIMover.Invoke();
             if (res != AIOpStatus.InWork)
             {
                 AIMover = null;

@@ -135,9 +135,10 @@ public class MainController : MonoBehaviour
             NetStat.SetPlayerLevel((int)GameStates.Player.Funds.Level);
 
             WaypointsController.Initialize();            
+            // Before the armory, whose start hands out the daily reward that an achievement counts.
+            Achievement.AchievementManager.Initialize();
             Armory.Initialize();            
             Translator.UpdateLanguage();
-            Achievement.AchievementManager.Initialize();
             StaticData.Instance.WeaponInfoData.LoadUpgradeWeaponInfo();
             EffectsController.Initialize();
             // The GUI has to exist before BattleInitialize, because that method looks up panels

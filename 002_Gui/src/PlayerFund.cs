@@ -48,8 +48,8 @@ public class PlayerFund
 		for (int i = 0; i < PriceTypeEnumExposer.Count; i++)
 			Pocket[i].Val += rewardFunds[i];
 		// Both energy kinds are clamped to 0..100 after adding; other currencies are not clamped.
-		Pocket[(int)ArmoryPriceType.ENERGY_TUTORIAL_BATTLE].Val = Mathf.Clamp(Pocket[(int)ArmoryPriceType.ENERGY_TUTORIAL_BATTLE].Val, 0, ENERGY_MAX);
-		Pocket[(int) ArmoryPriceType.ENERGY_CHALLENGES].Val = Mathf.Clamp(Pocket[(int)ArmoryPriceType.ENERGY_CHALLENGES].Val, 0, ENERGY_MAX);
+		Pocket[(int)ArmoryPriceType.ENERGY_PVE].Val = Mathf.Clamp(Pocket[(int)ArmoryPriceType.ENERGY_PVE].Val, 0, ENERGY_MAX);
+		Pocket[(int) ArmoryPriceType.ENERGY_PVP].Val = Mathf.Clamp(Pocket[(int)ArmoryPriceType.ENERGY_PVP].Val, 0, ENERGY_MAX);
 	}
 
 	public void EnsureGold(int count)
@@ -116,10 +116,10 @@ public class PlayerFund
 			// remaining 20 s for the next check.
 			LastEnergyTick += deltaCount*SEC_PER_ENERGY;
 			// Energy above the cap, for example from a reward, is not lowered here.
-			if (Pocket[(int)ArmoryPriceType.ENERGY_TUTORIAL_BATTLE].Val < ENERGY_MAX)
-				Pocket[(int) ArmoryPriceType.ENERGY_TUTORIAL_BATTLE].Val = Mathf.Clamp(Pocket[(int) ArmoryPriceType.ENERGY_TUTORIAL_BATTLE].Val + deltaCount, 0, ENERGY_MAX);
-			if (Pocket[(int)ArmoryPriceType.ENERGY_CHALLENGES].Val < ENERGY_MAX)
-				Pocket[(int)ArmoryPriceType.ENERGY_CHALLENGES].Val = Mathf.Clamp(Pocket[(int)ArmoryPriceType.ENERGY_CHALLENGES].Val + deltaCount, 0, ENERGY_MAX);
+			if (Pocket[(int)ArmoryPriceType.ENERGY_PVE].Val < ENERGY_MAX)
+				Pocket[(int) ArmoryPriceType.ENERGY_PVE].Val = Mathf.Clamp(Pocket[(int) ArmoryPriceType.ENERGY_PVE].Val + deltaCount, 0, ENERGY_MAX);
+			if (Pocket[(int)ArmoryPriceType.ENERGY_PVP].Val < ENERGY_MAX)
+				Pocket[(int)ArmoryPriceType.ENERGY_PVP].Val = Mathf.Clamp(Pocket[(int)ArmoryPriceType.ENERGY_PVP].Val + deltaCount, 0, ENERGY_MAX);
 			GameEvents.PlayerFundsChanged();
 		}
 	}

@@ -1,4 +1,5 @@
 using System;
+using ArrayExtension;
 using UnityEngine;
 
 using NetClient.Packets.GameServer;

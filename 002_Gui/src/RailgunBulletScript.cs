@@ -72,7 +72,7 @@ public class RailgunBulletScript : SimpleBulletScript
 			m_CurrentLifeTime = delta.magnitude / Speed;
 			transform.forward = delta.normalized;
 
-			if (DamageType == DamageType.IMPULS)
+			if (DamageType == DamageType.BULLET)
 			{
 				var hitBox = hit.collider.GetComponent<HitBox>();
 				if(hitBox) 

@@ -30,7 +30,7 @@ public class SAC_AllyFastDeath : ISmartAdvice
         {
             Context.Ally = rs.AllyDeathIn30Sec;
             Context.Recommendation = CheckArmor();
-            if (Context.Recommendation == SmartAdvisorRecommendation.Failed)
+            if (Context.Recommendation == SmartAdvisorRecommendation.NONE)
             {
                 Context.Recommendation = CheckWeapon();
             }
@@ -52,13 +52,13 @@ public class SAC_PlayerLongDeath : ISmartAdvice
         if (rs.PlayerDeathAfter120Sec)
         {
             Context.Recommendation = CheckPlayerAttackConsumes();
-            if (Context.Recommendation != SmartAdvisorRecommendation.Failed)
+            if (Context.Recommendation != SmartAdvisorRecommendation.NONE)
             {
                 return Context.Recommendation;
             }
 
             Context.Recommendation = CheckWeapon("weapon");
-            if (Context.Recommendation != SmartAdvisorRecommendation.Failed)
+            if (Context.Recommendation != SmartAdvisorRecommendation.NONE)
             {
                 return Context.Recommendation;
             }
@@ -70,7 +70,7 @@ public class SAC_PlayerLongDeath : ISmartAdvice
                 Context.Ally = ms;
                 Context.Recommendation = CheckWeapon();
 
-                if (Context.Recommendation != SmartAdvisorRecommendation.Failed)
+                if (Context.Recommendation != SmartAdvisorRecommendation.NONE)
                 {
                     return Context.Recommendation;
                 }

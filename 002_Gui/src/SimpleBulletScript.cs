@@ -84,7 +84,7 @@ public class SimpleBulletScript : BaseBulletScript
 			m_CurrentLifeTime = delta.magnitude / Speed;				
 			transform.forward = delta.normalized;
 			
-			if (DamageType == DamageType.IMPULS)
+			if (DamageType == DamageType.BULLET)
 			{
                 var hitBox = hit.collider.GetComponent<HitBox>();
 				if(hitBox) 

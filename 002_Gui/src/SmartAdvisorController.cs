@@ -59,7 +59,7 @@ public class SmartAdvisorController
         {
             var recommendation = m_Advices[i].GetRecommendation(rs);
 
-            if (recommendation == SmartAdvisorRecommendation.Failed)
+            if (recommendation == SmartAdvisorRecommendation.NONE)
             {
                 continue;
             }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Collections.Generic;
 using UnityEngine;
 
+using ArrayExtension;
 using StreamUtils;
 
 /// <summary>
@@ -284,7 +285,7 @@ public sealed class StateLevels: IGameState
         //получаем имя последнего уровня, т.к. кол-во уровней может меняться
         var lastlevelName = StaticData.Instance.LevelObjectData.GetLastLevel().LevelName;
         LevelStateInfo info;
-		if (m_Levels[(int)LevelActiveDatabase].TryGetValue(lastlevelName, out info))
+		if (m_Levels[(int)levelDB].TryGetValue(lastlevelName, out info))
 			return info.Completed;
 		else
 			return false;

@@ -1,4 +1,5 @@
 using System.IO;
+using StreamUtils;
 
 public class StateSettings : IGameState
 {

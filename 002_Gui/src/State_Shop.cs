@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
+using StreamUtils;
 
 
 public class WeaponStateInfo

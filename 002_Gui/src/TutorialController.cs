@@ -488,7 +488,7 @@ public class TutorialController
 		{
 			if (TutorialStage == TutorialStageEnum.BUY_ITEM)
 			{
-				ItemObject aidkitItem = missionPanel.GetItemObject(ItemEnum.AID_KIT);
+				Gui.Mono.ItemObject aidkitItem = missionPanel.GetItemObject(ItemEnum.AID_KIT);
 				HelperMessage[] messages = new HelperMessage[2]
 				{
 					new HelperMessage(aidkitItem, Translator.Get("gt/BUY_ITEM/buy_item"), delegate
@@ -537,9 +537,8 @@ public class TutorialController
 			// example, BATTLE_MERCENARY_TRY opens on mission 3.
 			if (TutorialStage != TutorialStageEnum.FINISHED_TUTORIAL)
 			{
-				int missionIndex = -1;
-				_missionIndexDictionary.TryGetValue(TutorialStage, out missionIndex);
-				if (missionIndex >= 0)
+				int missionIndex;
+				if (_missionIndexDictionary.TryGetValue(TutorialStage, out missionIndex))
 				{
 					missionPanel.SetTutorialMission(missionIndex);
 				}
@@ -570,7 +569,7 @@ public class TutorialController
 		string text = null;
 		ShadowType shadow = ShadowType.SHOW_AND_BLOCK;
 		Action onRelease = null;
-		if (ackShowHelper.HelperWidget == HelperWidgetEnum.TEXT_ONLY)
+		if (ackShowHelper.HelperWidget == HelperWidgetEnum.AIM_TUTORIAL)
 		{
 			if (BattleController.IsBaseCurrentLevelCompleted())
 			{
@@ -646,7 +645,7 @@ public class TutorialController
 			// HazardType is None are ignored and the subscription stays in place.
 			SID = GameEvents.OnHazardWarning.Subscribe(GameEventFlag.Battle, delegate(GameEvents.HazardActionInfo hazardWarning)
 			{
-				if (hazardWarning.HazardType != Settings.HazardAction.None)
+				if (hazardWarning.HazardType != HazardType.NONE)
 				{
 					GameEvents.OnHazardWarning.Unsubscribe(SID);
 					// ToggleUserPause flips the pause, so every path below must call it once more

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
+using System.Linq;
+using ArrayExtension;
 
 using UnityEngine;
 
@@ -242,7 +244,7 @@ public class UndockVehicleSystem : MonoBehaviour
                         m_Host.OperatorsCount++;
                         controller.ActiveAIStrategy = AIFactory.DefaultPassenger.Construct(new AIStrategyContext(controller));
 
-                        if (seq.IdleAnimation != CustomAnimationName.None)
+                        if (seq.IdleAnimation != CustomIdleAnimation.None)
                         {
                             controller.AnimationController.PlayCustomAnimation(seq.IdleAnimation);
                         }

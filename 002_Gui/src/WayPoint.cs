@@ -286,7 +286,7 @@ public class WayPoint : MonoBehaviour
 				continue;
 			}
 
-			waypoint.TraverseLinks = waypoint.TraverseLinks.RemoveAll(this);
+			waypoint.TraverseLinks = waypoint.TraverseLinks.RemoveAllS(this);
 		}
 	}
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using ArrayExtension;
 using Gui;
 using Gui.Panels;
-using Hellgate;
 using PathologicalGames;
 using UnityEngine;
 
@@ -776,7 +775,7 @@ public class WeaponController : BaseController
     /// </summary>
     private int GetDamage()
     {
-        var additionalDamage = CurrentWeapon.WeaponInfoContainer.Damage;
+        float additionalDamage = CurrentWeapon.WeaponInfoContainer.Damage;
         if (CurrentWeaponIndex < WeaponSlots.Length)
         {
             var armorySlot = WeaponSlots[CurrentWeaponIndex].WeaponShopSlot;

@@ -1,5 +1,6 @@
 using System.Linq;
 
+using ArrayExtension;
 using UnityEngine;
 
 using Object = UnityEngine.Object;

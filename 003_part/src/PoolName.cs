@@ -5,13 +5,17 @@ public static class PoolName
 {
 
     /// <summary>
-    /// Only these three types have names; the indexer throws KeyNotFoundException for any other
-    /// key.
+    /// One pool name per pool type; BattleController creates a pool for each name.
     /// </summary>
     public static readonly Dictionary<PoolTypes, string> POOLS = new Dictionary<PoolTypes, string>()
     {
-        { PoolTypes.P_BULLET, "Bullets" },
-        { PoolTypes.P_ENEMY, "Enemies" },
-        { PoolTypes.P_OTHER, "Other" },
+        { PoolTypes.ObjectsPool, "Bullets" },
+        { PoolTypes.Enemies, "Enemies" },
+        { PoolTypes.DecorativePool, "Other" },
+        { PoolTypes.HAZARDS, "Hazards" },
+        { PoolTypes.MainPlayer, "MainPlayer" },
+        { PoolTypes.CHARACTER_POOL, "Characters" },
+        { PoolTypes.Capsule, "Capsules" },
+        { PoolTypes.Vfx, "Vfx" },
     };
 }

@@ -48,7 +48,7 @@ public class TouchControlSlide : MonoBehaviour, ITouchController
     public bool FingerDown(int fingerId, float x, float y)
     {
         if (LockedFinger != -1) return false;
-        if (x < WorkZone.x || y < WorkZone.y || x > WorkZone.width || y > WorkZone.height)
+        if (x < WorkZone.x || y < WorkZone.y || x > WorkZone.x + WorkZone.width || y > WorkZone.y + WorkZone.height)
         {
             // out of workzone
             return false;

@@ -19,9 +19,14 @@ public enum MoneySource
 #region Object Pool
 public enum PoolTypes
 {
-    P_BULLET,
-    P_ENEMY,
-    P_OTHER
+    ObjectsPool,
+    Enemies,
+    DecorativePool,
+    HAZARDS,
+    MainPlayer,
+    CHARACTER_POOL,
+    Capsule,
+    Vfx
 }
 #endregion
 /// <summary>
@@ -56,5 +61,6 @@ public enum BonusSource
 	DailyReward,		//每日奖励
 	CrystalCollect,
     BattleReward,
-    ChallengeCards
+    ChallengeCards,
+    MINE				// bought by the player in the shop
 };

@@ -1,4 +1,4 @@
-using StateLevels;
+using static StateLevels;
 using System;
 using System.Xml.Serialization;
 using UnityEngine;
@@ -15,9 +15,9 @@ namespace Achievement
         {
             get
             {
-                // Any positive DayCountForReset makes the achievement LIMITED; zero or negative
-                // keeps it LIFETIME.
-                return DayCountForReset > 0 ? AchievementTimeType.LIMITED : AchievementTimeType.LIFETIME;
+                // Any positive DayCountForReset makes the achievement DAILY; zero or negative
+                // keeps it ONCE.
+                return DayCountForReset > 0 ? AchievementTimeType.DAILY : AchievementTimeType.ONCE;
 
             }
         }

@@ -90,7 +90,7 @@ namespace AckSystem
                 }
                 else
                 {
-                    wController.WeaponSlots.RemoveAll(slotWeapon);
+                    wController.WeaponSlots = wController.WeaponSlots.RemoveAllS(slotWeapon);
                     wController.ResetWeaponSlots();
                 }
                 CharacterManager.Player.GetNewWeaponEvent();

@@ -58,7 +58,7 @@ namespace Gui
 				})	{	oneShot = true	};
 			}
 
-			preEvent(GameEvents.ZeroInfo);
+			preEvent.Invoke(GameEvents.ZeroInfo);
             enableAction();
 			// Only the longest-running group gets the finish callbacks, so post events fire once,
 			// after every group of this direction has ended.
@@ -69,14 +69,14 @@ namespace Gui
 				// SetOnFinished replaces earlier callbacks on that group, so a delegate left over
 				// from an interrupted call cannot fire later.
 				finishGroup.SetOnFinished(finishDelegate);
-				finishGroup.AddOnFinished(new EventDelegate(() => { postEvent(GameEvents.ZeroInfo); }) { oneShot = true });
+				finishGroup.AddOnFinished(new EventDelegate(() => { postEvent.Invoke(GameEvents.ZeroInfo); }) { oneShot = true });
 			}
 			else
 			{
 				// With no groups at all, the finish action and post event run right away, so
 				// hiding a panel without hide groups deactivates it at once.
 				EventDelegate.Execute(new List<EventDelegate> { finishDelegate });
-				postEvent(GameEvents.ZeroInfo);
+				postEvent.Invoke(GameEvents.ZeroInfo);
 			}
 			PlayAnimationGroups(groups);
 		}

@@ -43,6 +43,7 @@ namespace Gui
 
         public bool MarkedVisible { get; private set; }
         public bool Overlay { get; private set; }
+        public UIPanelAnimationType AnimationType { get; private set; }
 
         /// <summary>
         /// Holds the objects currently blocking this panel from being shown; ChangeBlockRef keeps
@@ -94,12 +95,13 @@ namespace Gui
             _visibilityController.SetVisible(isVisible, overlay);
         }
 
-        public void MarkVisible(bool isVisible, bool overlay = false)
+        public void MarkVisible(bool isVisible, bool overlay = false, UIPanelAnimationType animationType = UIPanelAnimationType.DEFAULT)
         {
             // Only records the wanted state and passes it on to sub-panels; the visible state is
             // left unchanged here.
             MarkedVisible = isVisible;
             Overlay = overlay;
+            AnimationType = animationType;
 
             // The overlay flag is not handed down, so sub-panels are always marked without
             // overlay.

@@ -26,11 +26,11 @@ namespace Gui
 				return;
 
 			// PreShow fires even for a hide request, which otherwise only changes depth below.
-			PreShowEvent(GameEvents.ZeroInfo);
+			PreShowEvent.Invoke(GameEvents.ZeroInfo);
 			if (isVisible)
 			{
 				SetActive(true);
-				PostShowEvent(GameEvents.ZeroInfo);
+				PostShowEvent.Invoke(GameEvents.ZeroInfo);
 				_tweenAlpha.onFinished.Clear();
 				_tweenAlpha.AddOnFinished(new EventDelegate(() =>
 				{
@@ -38,10 +38,10 @@ namespace Gui
 					// still count it as shown after the fade.
 					BasePanel.MarkVisible(false, false);
 					SetActive(false);
-					PostHideEvent(GameEvents.ZeroInfo);
+					PostHideEvent.Invoke(GameEvents.ZeroInfo);
 				}));
 				// PreHide fires now because the fade that will end in hiding starts immediately.
-				PreHideEvent(GameEvents.ZeroInfo);
+				PreHideEvent.Invoke(GameEvents.ZeroInfo);
 				_tweenAlpha.ResetToBeginning();
 				_tweenAlpha.enabled = true;
 			}

@@ -30,13 +30,13 @@ namespace Gui
 				postEvent = PostHideEvent;
 			}
 
-			preEvent(GameEvents.ZeroInfo);
+			preEvent.Invoke(GameEvents.ZeroInfo);
 			SetActive(isVisible);
 			// Overlay moves the panel above every existing panel by taking the next free NGUI
 			// depth.
 			if (overlay)
 				BasePanel.Panel.depth = UIPanel.nextUnusedDepth;
-			postEvent(GameEvents.ZeroInfo);
+			postEvent.Invoke(GameEvents.ZeroInfo);
 		}
 
 		public override bool IsVisible

@@ -8,6 +8,7 @@ namespace Gui
 	public class InstantEnableTweenDisableVisibilityController : BasePanelVisibilityController
 	{
 		private TweenAlpha _tweenAlpha;
+		private float _tweenDuration;
 
 		public InstantEnableTweenDisableVisibilityController(BasePanel basePanel) : base(basePanel)
 		{
@@ -19,6 +20,7 @@ namespace Gui
 				_tweenAlpha.to = 0f;
 				_tweenAlpha.duration = basePanel.TweenTime;
 			}
+			_tweenDuration = _tweenAlpha.duration;
 		}
 
 		public override void SetVisible(bool isVisible, bool overlay = false)
@@ -27,7 +29,7 @@ namespace Gui
 				return;
 
 			GameEvent<GameEvents.EventInfo> preEvent = isVisible ? PreShowEvent : PreHideEvent;
-			preEvent(GameEvents.ZeroInfo);
+			preEvent.Invoke(GameEvents.ZeroInfo);
 
 			if (isVisible)
 			{
@@ -36,7 +38,7 @@ namespace Gui
 				// shown after a faded hide is not left transparent.
 				_tweenAlpha.ResetToBeginning();
 				_tweenAlpha.enabled = false;
-				PostShowEvent(GameEvents.ZeroInfo);
+				PostShowEvent.Invoke(GameEvents.ZeroInfo);
 			}
 			else
 			{
@@ -46,8 +48,10 @@ namespace Gui
 				_tweenAlpha.AddOnFinished(new EventDelegate(() =>
 				{
 					SetActive(false);
-					PostHideEvent(GameEvents.ZeroInfo);
+					PostHideEvent.Invoke(GameEvents.ZeroInfo);
 				}));
+				// A zero-length fade ends on the next tween update.
+				_tweenAlpha.duration = BasePanel.AnimationType == UIPanelAnimationType.INSTANT ? 0f : _tweenDuration;
 				// Plays in reverse, from 'to' back toward 'from'.
 				_tweenAlpha.Play(true);
 			}

@@ -6,6 +6,7 @@ namespace Gui
 	public class TweenDisableVisibilityController : BasePanelVisibilityController
 	{
 		private TweenAlpha _tweenAlpha;
+		private float _tweenDuration;
 
 		public TweenDisableVisibilityController(BasePanel basePanel) : base(basePanel)
 		{
@@ -17,6 +18,7 @@ namespace Gui
 				_tweenAlpha.to = 1f;
 				_tweenAlpha.duration = basePanel.TweenTime;
 			}
+			_tweenDuration = _tweenAlpha.duration;
 		}
 
 		public override void SetVisible(bool isVisible, bool overlay = false)
@@ -39,10 +41,12 @@ namespace Gui
 				postEvent = PostHideEvent;
 			}
 
-			preEvent(GameEvents.ZeroInfo);
+			// A zero-length fade ends on the next tween update.
+			_tweenAlpha.duration = BasePanel.AnimationType == UIPanelAnimationType.INSTANT ? 0f : _tweenDuration;
+			preEvent.Invoke(GameEvents.ZeroInfo);
 			_tweenAlpha.SetOnFinished(new EventDelegate(() =>
 			{
-				postEvent(GameEvents.ZeroInfo);
+				postEvent.Invoke(GameEvents.ZeroInfo);
 				// isVisible is captured per call; SetOnFinished drops the previous call's closure,
 				// so only the latest request's outcome applies.
 				if (!isVisible)

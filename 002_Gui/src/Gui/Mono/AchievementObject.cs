@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Achievement;
-using Gui.Components;
 using NetClient.Packets.MasterServer;
 using UnityEngine;
 

@@ -52,8 +52,8 @@ namespace Gui.Mono
             // Throws if the bundle's currency is neither GOLD nor DIAMONDS, since the map only
             // holds those two.
             IconSprite.atlas = _atlasDictionary[shopCurrencyTemplate.Currency];
-            SetSprite(IconSprite, shopCurrencyTemplate.SpriteName, 1.1f);
-            SetMoneyType(MoneyTypeSprite, shopCurrencyTemplate.Currency, true);
+            BaseGuiController.SetSprite(IconSprite, shopCurrencyTemplate.SpriteName, 1.1f);
+            BaseGuiController.SetMoneyType(MoneyTypeSprite, shopCurrencyTemplate.Currency, true);
             CountLabel.text = shopCurrencyTemplate.Count.ToString();
 
             Grid.Reposition();
@@ -80,7 +80,7 @@ namespace Gui.Mono
                 Armory.Instance.BuySlot(initializeParams.ArmorySlotCurrency,
                     (result, pricePair, slot) =>
                     {
-                        if (result == ArmoryOpResult.SUCCESS)
+                        if (result == ArmoryOpResult.OK_SUCCESS)
                         {
                             Panels.ReceiveRewardClaimPanel panel = GuiController.Instance.GetPanel<Panels.ReceiveRewardClaimPanel>();
                             panel.Show(new[]

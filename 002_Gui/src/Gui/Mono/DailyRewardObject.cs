@@ -122,8 +122,8 @@ namespace Gui.Mono
 
         private void ChangeColor(DailyRewardColorScheme colorScheme)
         {
-            FrameWidgets.ForEach(w => ChangeColorWithoutAlpha(w, colorScheme.FrameColor));
-            BackWidgets.ForEach(w => ChangeColorWithoutAlpha(w, colorScheme.BackColor));
+            FrameWidgets.ForEach(w => BaseGuiController.ChangeColorWithoutAlpha(w, colorScheme.FrameColor));
+            BackWidgets.ForEach(w => BaseGuiController.ChangeColorWithoutAlpha(w, colorScheme.BackColor));
         }
 
         private void Select(bool isSelected)

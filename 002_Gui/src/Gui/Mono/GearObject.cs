@@ -30,7 +30,7 @@ namespace Gui.Mono {
         return;
       }
 
-      SetSpriteByHeight(IconSprite, armorySlotArmor.ArmorTemplate.Armor.SpriteName, true);
+      BaseGuiController.SetSpriteByHeight(IconSprite, armorySlotArmor.ArmorTemplate.Armor.SpriteName, true);
       int enhanceLevel = armorySlotArmor.GetEnhanceLevel();
       // Enhance level is zero based, so level 0 is shown as 1.
       LevelLabel.text = string.Format("{0} {1}", Translator.Get("menu\\lv"), enhanceLevel + 1);
@@ -40,8 +40,8 @@ namespace Gui.Mono {
       // Ratio of funds to cost picks the colour; 50 of 200 gives 0.25. A price of zero gives
       // infinity or NaN.
       float lerpValue = (float) playerValue/currentSlotInfo.Price;
-      Color playerColor = ColorMasLerp(GearProgressiveColors, lerpValue);
-      CountLabel.text = string.Format("[{2}]{0}[-][{3}]/{1}[-]", playerValue, currentSlotInfo.Price, NGUIText.EncodeColor(playerColor), NGUIText.EncodeColor(GearTextDefaultColor));
+      Color playerColor = BaseGuiController.ColorMasLerp(BaseGuiController.GearProgressiveColors, lerpValue);
+      CountLabel.text = string.Format("[{2}]{0}[-][{3}]/{1}[-]", playerValue, currentSlotInfo.Price, NGUIText.EncodeColor(playerColor), NGUIText.EncodeColor(BaseGuiController.GearTextDefaultColor));
     }
 
     public class GearObjectInitializeParams : BasePanelObjectInitializeParams {

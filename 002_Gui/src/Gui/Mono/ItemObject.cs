@@ -30,18 +30,18 @@ namespace Gui.Mono
             global::ItemObject itemObject = StaticData.Instance.ItemObjectData.GetItemObject(InitParams.SlotItem.ItemTemplate.ItemType);
             NameLabel.text = itemObject.ItemName;
             DescriptionLabel.text = itemObject.Description;
-            SetSprite(ItemIconSprite, itemObject.SpriteName, 1f);
+            BaseGuiController.SetSprite(ItemIconSprite, itemObject.SpriteName, 1f);
 
             // Only the first sell price is shown and used for the not-enough-money check.
             ShopSlotPricePair price = InitParams.SlotItem.GetSellPrices()[0];
-            SetMoneyType(MoneyTypeSprite, price.PriceType, true);
+            BaseGuiController.SetMoneyType(MoneyTypeSprite, price.PriceType, true);
             PriceLabel.text = price.Price.ToString();
 
             BuyButton.onClick.Add(new EventDelegate(() =>
             {
                 Armory.Instance.BuySlot(InitParams.SlotItem, ((opRes, pricePair, slot) =>
                 {
-                    if (opRes == ArmoryOpResult.SUCCESS)
+                    if (opRes == ArmoryOpResult.OK_SUCCESS)
                     {
                         UpdateInfo();
                     }

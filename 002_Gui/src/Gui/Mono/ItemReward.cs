@@ -25,7 +25,7 @@ namespace Gui.Mono
         public void SetRewardItem(ItemEnum item, int count)
         {
             // The icon comes from the static item data for this item; only the count is passed in.
-            ItemObject itemObject = StaticData.Instance.ItemObjectData.GetItemObject(item);
+            global::ItemObject itemObject = StaticData.Instance.ItemObjectData.GetItemObject(item);
             BaseGuiController.SetSprite(this.IconSprite, itemObject.SpriteName, 1f);
             this.CountLabel.text = count.ToString();
         }

@@ -64,9 +64,9 @@ namespace Gui.Mono
             this.ScoreLabel.text = battlePlayerStatsById.Frags.ToString();
             this.ColorizedWidgets.Foreach<UIWidget>(new Action<UIWidget>(widget => widget.color = white));
             // The race is captured once per round: NewRound arms the flag, and the first update
-            // with a non-None race stores it and disarms it. Later updates keep showing the stored
+            // with a known race stores it and disarms it. Later updates keep showing the stored
             // race.
-            if (this._ovverideRace && (NetPlayerRace.None != player.Race))
+            if (this._ovverideRace && (NetPlayerRace.Unknown != player.Race))
             {
                 this._race = player.Race;
                 this._ovverideRace = false;

@@ -66,8 +66,8 @@ namespace Gui.Mono
             {
                 // Level is zero based and shown plus one, with no space after the level prefix.
                 WeaponNameLabel.text = string.Format("{0}{1} {2}", Translator.Get("menu\\lv"), weaponSlot.GetEnhanceLevel() + 1, weaponSlot.WeaponTemplate.Weapon.WeaponName);
-                SetSprite(WeaponIcon, weaponSlot.WeaponTemplate.Weapon.SpriteName, WeaponIconScale);
-                SetWeaponType(WeaponTypeIcon, weaponSlot.WeaponTemplate.Weapon.WeaponType, true);
+                BaseGuiController.SetSprite(WeaponIcon, weaponSlot.WeaponTemplate.Weapon.SpriteName, WeaponIconScale);
+                BaseGuiController.SetWeaponType(WeaponTypeIcon, weaponSlot.WeaponTemplate.Weapon.WeaponType, true);
                 WeaponIcon.gameObject.SetActive(true);
                 WeaponTypeIcon.gameObject.SetActive(true);
 

@@ -1,4 +1,3 @@
-using Gui.Components;
 using UnityEngine;
 
 namespace Gui.Mono

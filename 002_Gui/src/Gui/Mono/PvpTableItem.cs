@@ -1,5 +1,4 @@
 using ArrayExtension;
-using Gui.Mono.Panels;
 using Gui.Panels;
 using UnityEngine;
 

@@ -89,12 +89,12 @@ namespace Gui.Mono
         {
             SetGroup(RewardType.ICON);
             SetCount(count);
-            // A type in neither list asks the armory for StatsOwnerType.None slots.
+            // A type in neither list asks the armory for StatsOwnerType.UNKNOWN slots.
             var statsOwnerType = _playerGearTypes.Contains(armorPriceType) 
-                ? StatsOwnerType.Player 
+                ? StatsOwnerType.PLAYER 
                 : _mercenaryGearTypes.Contains(armorPriceType) 
-                ? StatsOwnerType.Mercenary 
-                : StatsOwnerType.None;
+                ? StatsOwnerType.MERC1 
+                : StatsOwnerType.UNKNOWN;
             var armorSlots = Armory.Instance.GetArmorSlots(statsOwnerType);
             // Single throws unless exactly one slot's first price entry has this type, so each
             // gear price type must map to exactly one slot for that owner.

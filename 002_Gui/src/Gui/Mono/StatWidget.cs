@@ -1,4 +1,3 @@
-using Gui.Components;
 using System;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using ArrayExtension;
-using Gui.Mono.Panels;
 using System.Collections.Generic;
 using Gui.Panels;
 using UnityEngine;

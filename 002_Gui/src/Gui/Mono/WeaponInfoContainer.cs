@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Gui.Components;
 using UnityEngine;
 
 namespace Gui.Mono

@@ -1,6 +1,4 @@
 using Achievement;
-using GameplayEntities;
-using GameServices;
 using UnityEngine;
 using Common.CustomExtensions.Unity;
 using System.Collections.Generic;

@@ -18,14 +18,14 @@ namespace Gui.Panels
 		{
 			base.Initialize();
 
-			GameEvents.OnHazardWarning.Subscribe(GameEventFlag.Battle, info =>
+			GameEvents.OnHazardWarning.Subscribe(GameEventFlag.Global, info =>
 			{
 				if (info.HazardType == HazardType.BOSS)
 					MarkVisible(true);
 			});
 
 			HudPanel hudPanel = BaseGuiController.GetPanel<HudPanel>();
-			PreShowEvent.Subscribe(GameEventFlag.Battle, info =>
+			PreShowEvent.Subscribe(GameEventFlag.Global, info =>
 			{
 				hudPanel.HudController.SetVisibleHud(this, false);
 				// Unscaled time so the warning hides on schedule even when time scale is changed
@@ -33,7 +33,7 @@ namespace Gui.Panels
 				_hideTime = Time.unscaledTime + ShowTime;
 			});
 			// HUD returns only after the warning hides, paired with hiding it before show.
-			PostHideEvent.Subscribe(GameEventFlag.Battle, info => hudPanel.HudController.SetVisibleHud(this, true));
+			PostHideEvent.Subscribe(GameEventFlag.Global, info => hudPanel.HudController.SetVisibleHud(this, true));
 		}
 
 		#endregion

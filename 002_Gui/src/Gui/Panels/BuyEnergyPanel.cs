@@ -55,7 +55,7 @@ namespace Gui.Panels
 
                         Armory.Instance.BuySlot(_slot, (opRes, pricePair, slot) =>
                         {
-                            if (opRes == ArmoryOpResult.SUCCESS)
+                            if (opRes == ArmoryOpResult.OK_SUCCESS)
                             {
                                 MarkVisible(false);
                             }

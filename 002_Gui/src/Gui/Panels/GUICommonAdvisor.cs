@@ -1,5 +1,4 @@
 using ArrayExtension;
-using MelvoRia.AnchorGUI;
 using UnityEngine;
 using Common.CustomExtensions.Unity;
 

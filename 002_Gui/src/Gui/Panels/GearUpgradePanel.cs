@@ -65,7 +65,7 @@ namespace Gui.Panels
                 // sound feedback plays for every result.
                 Armory.Instance.BuySlot(_slot, (result, pricePair, slot) =>
                 {
-                    if (result == ArmoryOpResult.SUCCESS)
+                    if (result == ArmoryOpResult.OK_SUCCESS)
                     {
                         UpdateInfo();
                         var mercenaryPanel = BaseGuiController.GetPanel<MercenaryPanel>();
@@ -94,9 +94,7 @@ namespace Gui.Panels
         public void Show(ArmorySlotArmor slotArmor)
         {
             _slot = slotArmor;
-            // The string is already translated and then passed through Translator.Get a second
-            // time.
-            HeadLabel.text = Translator.Get(string.Format("{0} {1}", Translator.Get("menu\\upgrade"), slotArmor.ArmorTemplate.Armor.ArmorName));
+            HeadLabel.text = string.Format("{0} {1}", Translator.Get("menu\\upgrade"), slotArmor.ArmorTemplate.Armor.ArmorName);
             GuiController.SetSpriteByHeight(GearIconSprite, slotArmor.ArmorTemplate.Armor.SpriteName);
             UpdateInfo();
             MarkVisible(true);

@@ -191,7 +191,7 @@ namespace Gui.Panels
                     var result = operation(selectedInventoryWeaponObject.SlotWeapon)
                         .Feedback(SoundSample.EquipSound, SoundSample.DefaultError, ArmoryPriceType.FREE);
 
-                    if (result == ArmoryOpResult.SUCCESS)
+                    if (result == ArmoryOpResult.OK_SUCCESS)
                     {
                         // Both slots are refreshed because equipping into one slot can also affect
                         // what the other shows.
@@ -207,7 +207,7 @@ namespace Gui.Panels
                 topPanel.AddPanelToStack(this);
 
                 var playerRenderPanel = BaseGuiController.GetPanel<PlayerRenderPanel>();
-                playerRenderPanel.SetAnimationParametrs(playerRenderPanel.MarketAnimationParametrs, dropPassedTime: false);
+                playerRenderPanel.SetAnimationParametrs(playerRenderPanel.MarketAnimationParametrs, instantAnimation: false);
 
                 // Re-running every filter toggle's onChange reapplies the active filter, since
                 // each callback acts only when its value is true; this rebuilds the list from

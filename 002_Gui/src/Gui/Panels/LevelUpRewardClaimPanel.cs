@@ -16,7 +16,7 @@ namespace Gui.Panels
             GameEvents.OnLevelUp.Subscribe(GameEventFlag.Global, (GameEvents.LevelUpInfo info) =>
             {
                 var reward = info.Reward;
-                if (MainController.GameMode == GameMode.MENU && MainController.Instance.IsLevelLoading == false)
+                if (MainController.GameMode == GameMode.Lobby && MainController.Instance.IsLevelLoading == false)
                 {
                     Show(reward);
                 }
@@ -47,7 +47,7 @@ namespace Gui.Panels
                     MainController.GameStates.Player.Funds.AddReward(playerLevelReward);
                     GameEvents.PlayerFundsChanged();
                     playerLevelReward[ArmoryPriceType.ENERGY_PVE] = 0;
-                    if (MainController.GameMode == GameMode.MENU && MainController.Instance.IsLevelLoading == false)
+                    if (MainController.GameMode == GameMode.Lobby && MainController.Instance.IsLevelLoading == false)
                     {
                         Show(playerLevelReward);
                     }

@@ -68,7 +68,7 @@ namespace Gui.Panels
 
         public GameObject SurviveGroup;
 
-        private List<ObjectiveInfo> _objectiveInfoList = new List<ObjectiveInfo>();
+        private List<Mono.ObjectiveInfo> _objectiveInfoList = new List<Mono.ObjectiveInfo>();
 
         public override void Initialize()
         {
@@ -79,7 +79,7 @@ namespace Gui.Panels
 
             for (int i = 0; i < count; i++)
             {
-                ObjectiveInfo info = ObjectiveInfoParent.AddChild<ObjectiveInfo>(GuiController.Instance.GuiPrefabHolder.ObjectiveInfo.gameObject);
+                Mono.ObjectiveInfo info = ObjectiveInfoParent.AddChild<Mono.ObjectiveInfo>(GuiController.Instance.GuiPrefabHolder.ObjectiveInfo.gameObject);
                 info.SetSize(60, 34);
                 info.SetWidth(420);
                 info.Widget.pivot = UIWidget.Pivot.Center;

@@ -63,7 +63,7 @@ namespace Gui.Panels
                 topPanel.AddPanelToStack(this);
 
                 var playerRenderPanel = BaseGuiController.GetPanel<PlayerRenderPanel>();
-                playerRenderPanel.SetAnimationParametrs(playerRenderPanel.MarketAnimationParametrs, dropPassedTime: false);
+                playerRenderPanel.SetAnimationParametrs(playerRenderPanel.MarketAnimationParametrs, instantAnimation: false);
             });
         }
 

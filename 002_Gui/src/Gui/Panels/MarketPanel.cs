@@ -41,7 +41,7 @@ namespace Gui.Panels
                 topPanel.AddPanelToStack(this);
 
                 var playerRenderPanel = BaseGuiController.GetPanel<PlayerRenderPanel>();
-                playerRenderPanel.SetAnimationParametrs(playerRenderPanel.MarketAnimationParametrs, dropPassedTime: false);
+                playerRenderPanel.SetAnimationParametrs(playerRenderPanel.MarketAnimationParametrs, instantAnimation: false);
             });
 
             // Subscribed after the first handler; re-running each toggle's onChange shows or hides

@@ -192,14 +192,8 @@ namespace Gui.Panels
 			RenameButton.onClick.Add(new EventDelegate(() =>
 			                                           {
 				RenamePanel renamePanel = BaseGuiController.GetPanel<RenamePanel>();
-				// Each click on the rename button adds another handler to its onClick list and
-				// another PreHideEvent subscription, so the rename panel is only shown from the
-				// second click onward.
-				RenameButton.onClick.Add(new EventDelegate(() =>
-				                                           {
-					renamePanel.Show("rename\\mercenary", x => _selectedMercenary.Name = x, _selectedMercenary.Name);
-				}));
-				renamePanel.PreHideEvent.Subscribe(GameEventFlag.Global, info =>
+				renamePanel.Show("rename\\mercenary", x => _selectedMercenary.Name = x, _selectedMercenary.Name);
+				renamePanel.PreHideEvent.Subscribe(GameEventFlag.OneCall, info =>
 				                                   {
 					if(this.IsVisible)
 					{

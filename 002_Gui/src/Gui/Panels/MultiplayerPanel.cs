@@ -74,7 +74,7 @@ namespace Gui.Panels
             ItemEnum.PVP_GRENADE,
             ItemEnum.PVP_ROCKET_LAUNCHER
         };
-        private List<ItemObject> _itemObjectList = new List<ItemObject>();
+        private List<Mono.ItemObject> _itemObjectList = new List<Mono.ItemObject>();
 
         public override void Initialize()
         {
@@ -327,8 +327,8 @@ namespace Gui.Panels
 
         private void CreateItemWidget(ArmorySlotItem slotItem, UIWidget parentWidget)
         {
-            var item = NGUITools.AddChild<ItemObject>(ItemParent, GuiController.Instance.GuiPrefabHolder.ItemObject.gameObject);
-            item.Initialize(new ItemObject.ItemObjectInitializeParams(slotItem));
+            var item = NGUITools.AddChild<Mono.ItemObject>(ItemParent, GuiController.Instance.GuiPrefabHolder.ItemObject.gameObject);
+            item.Initialize(new Mono.ItemObject.ItemObjectInitializeParams(slotItem));
             _itemObjectList.Add(item);
 
             var widget = item.GetComponent<UIWidget>();

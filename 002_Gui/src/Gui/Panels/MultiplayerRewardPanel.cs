@@ -103,8 +103,8 @@ namespace Gui.Panels
 
             // Reward music is silenced first so that the win or lose sample is heard alone.
             var sampleIndex = BattleRewardInfo.Win
-                                  ? (int) SoundSample.End_Battle_Win
-                                  : (int) SoundSample.End_Battle_Lose;
+                                  ? (int) SoundSample.MissionWin
+                                  : (int) SoundSample.MissionDefeat;
 
             SoundController.PlayMusic(JukeBox.MusicSignal.Silence);
             SoundController.Play2DSound((SoundSample)sampleIndex, 1, 1);

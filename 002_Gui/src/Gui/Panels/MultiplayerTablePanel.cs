@@ -3,6 +3,7 @@ using Gui.Mono;
 using NetClient.Core;
 using NetClient.SharedTypes;
 using UnityEngine;
+using Vexe.Runtime.Extensions;
 
 namespace Gui.Panels
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using ArrayExtension;
-using Engine.BattleEngine;
 using Gui.Mono;
 using UnityEngine;
 
@@ -129,7 +128,7 @@ namespace Gui.Panels
                                                                                                 {
                                                                                                     // On failure the panel closes; success is handled by
                                                                                                     // the OnWeaponPackBuyed event in BuyCase.
-                                                                                                    if (result != ArmoryOpResult.OK)
+                                                                                                    if (result != ArmoryOpResult.OK_SUCCESS)
                                                                                                     {
                                                                                                         NotEnoughMoneyPanel.Error(result, priceType, price.Price);
                                                                                                         ArmoryOpResultExtensio.Feedback(result, SoundSample.BuySound, SoundSample.DefaultError, priceType);

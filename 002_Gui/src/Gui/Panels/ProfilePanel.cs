@@ -2,7 +2,6 @@ using NetClient;
 using NetClient.Core;
 using NetClient.Packets.MasterServer;
 using NetClient.SharedTypes;
-using Quests;
 using UnityEngine;
 using System;
 using System.Collections.Generic;
@@ -92,7 +91,7 @@ namespace Gui.Panels
 
             var renamePanel = BaseGuiController.GetPanel<RenamePanel>();
             RenameButton.onClick.Add(new EventDelegate(() => 
-                renamePanel.Show(Translator.Get("rename\\player"), n =>
+                renamePanel.Show("rename\\player", n =>
                 {
                     // The nick is changed on the server first; the local nick is set and saved
                     // only when the reply code is 0.

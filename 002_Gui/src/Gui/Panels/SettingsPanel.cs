@@ -29,7 +29,7 @@ namespace Gui.Panels
 
         private bool _isBattle;
 
-        private readonly List<ObjectiveInfo> _objectiveInfoList = new List<ObjectiveInfo>();
+        private readonly List<Mono.ObjectiveInfo> _objectiveInfoList = new List<Mono.ObjectiveInfo>();
 
         public override void Initialize()
         {
@@ -166,7 +166,7 @@ namespace Gui.Panels
 
         private void CreateObjectiveInfo()
         {
-            ObjectiveInfo objectiveInfo = NGUITools.AddChild<ObjectiveInfo>(ObjectiveInfoParent, GuiController.Instance.GuiPrefabHolder.ObjectiveInfo.gameObject);
+            Mono.ObjectiveInfo objectiveInfo = NGUITools.AddChild<Mono.ObjectiveInfo>(ObjectiveInfoParent, GuiController.Instance.GuiPrefabHolder.ObjectiveInfo.gameObject);
             objectiveInfo.SetSize(50, 30);
             objectiveInfo.SetWidth(400);
             objectiveInfo.Widget.pivot = UIWidget.Pivot.Center;

@@ -75,7 +75,7 @@ namespace Gui.Panels
             
             // The first tutorial stage goes directly into the tutorial battle; the subscription
             // resets the daily reward once, after that level's reward.
-            if (MainController.BuildOptions.EnableTutorial && MainController.Instance.TutorialController.TutorialStage == TutorialController.TutorialType.First)
+            if (MainController.BuildOptions.EnableTutorial && MainController.Instance.TutorialController.TutorialStage == TutorialStageEnum.BASE_BATTLE_TUTORIAL)
             {
                 GameEvents.OnLevelReward.Subscribe(GameEventFlag.BattleOneCall, info => Armory.Instance.ForceResetDailyReward());
                 var tutorialLevel = StaticData.Instance.LevelObjectData.GetTutorialLevel();

@@ -100,7 +100,7 @@ namespace Gui.Panels
         {
             var yourColor = MainController.Instance.Network.Game.MyPlayer.Race;
             var enemyColor = yourColor == NetPlayerRace.Alien
-                                 ? NetPlayerRace.Cat
+                                 ? NetPlayerRace.Human
                                  : NetPlayerRace.Alien;
 
             YourScoreLabel.color = BaseGuiController.GetMultiplayerRaceColor(yourColor);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Gui.Mono;
-using Quests;
 using UnityEngine;
 using Vexe.Runtime.Extensions;
 

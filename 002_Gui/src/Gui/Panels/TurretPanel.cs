@@ -1,7 +1,6 @@
 using System;
 using ArrayExtension;
 using Common.CustomExtensions.Unity;
-using DateTimeExtensions;
 using UnityEngine;
 using Vexe.Runtime.Extensions;
 

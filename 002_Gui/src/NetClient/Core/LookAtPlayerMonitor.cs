@@ -1,6 +1,5 @@
 using NetClient.Packets;
 using NetClient.Packets.GameServer;
-using NetClient.Services.Game.Histories;
 using UnityEngine;
 
 namespace NetClient.Core
@@ -30,7 +29,7 @@ public class LookAtPlayerMonitor : NetworkPlayerMonitor
         player.AddMonitor(this);
 
         if (m_Type == NetworkPlayerMonitorType.Exposer) {
-            player.AddMonitorHandler(GameNetMessage.SC_PlayerLookAt, RecvSyncLookAt);
+            player.AddMonitorHandler(NetworkOpCode.NS_PlayerLookAt, RecvSyncLookAt);
         }
     }
 

@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Game.Logic.CharacterSystem;
-using Game.Core.GameEventSystem;
-using Game.Rendering.CharacterSystem;
 using NetClient.Packets;
 using Object = UnityEngine.Object;
 

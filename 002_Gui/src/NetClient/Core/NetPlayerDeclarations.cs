@@ -1,5 +1,3 @@
-using Core;
-using NetClient.Core.Network;
 using UnityEngine;
 
 namespace NetClient.Core

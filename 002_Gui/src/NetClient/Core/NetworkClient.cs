@@ -120,15 +120,15 @@ namespace NetClient.Core
                 GameServer.OnDebugOutputEvent += (level, message) => { Debug.Log("NetworkGame: " + "(" + level + ") " + message); };
             }
 
-            // On every transition to Found this connects to the game server and adds another
-            // OnGameServerStateChanged subscription, so after several matches one Connected state
-            // sends several battle requests.
+            // On every transition to Found this connects to the game server; the state handler is
+            // subscribed once, so one Connected state sends one battle request.
             MasterServer.FindGameService.OnStateChanged += (findGameStatus) =>
             {
                 Debug.Log("NetworkGame: " + "FindGame status set to: " + findGameStatus);
                 if (findGameStatus == FindGameService.StateType.Found)
                 {
                     GameServer.Connect(MasterServer.FindGameService.GameServerAddress, MasterServer.FindGameService.Token);
+                    GameServer.OnStateChanged -= OnGameServerStateChanged;
                     GameServer.OnStateChanged += OnGameServerStateChanged;
                 }
             };

@@ -6,7 +6,6 @@ using UnityEngine;
 using ExitGames.Client.Photon;
 using NetClient.Packets.MasterServer;
 using NetClient.Packets;
-using Assets.Scripts.NetClient.Services;
 using NetClient.Services;
 using NetClient.Packets.GameServer;
 using NetClient.Core;
@@ -141,7 +140,7 @@ namespace NetClient.Core {
 
                 // Any failed result, or a result that arrives when the state is not Connected,
                 // drops the connection.
-                if (result == Error.OK && State == StateType.Connected)
+                if (result == Error.Ok && State == StateType.Connected)
                 {
                     // The saved-state check runs once per listener, not once per login. Later
                     // re-authorisations skip it.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using NetClient.Packets;
 using NetClient.Packets.GameServer;
-using NetClient.Services.Game.Histories;
 using UnityEngine;
 
 namespace NetClient.Core
@@ -75,7 +74,7 @@ public class WeaponPlayerMonitor : NetworkPlayerMonitor
         player.AddMonitor(this);
 
         if (m_Type == NetworkPlayerMonitorType.Exposer) {
-            player.AddMonitorHandler(GameNetMessage.SC_PlayerWeapon, RecvSyncWeapon);
+            player.AddMonitorHandler(NetworkOpCode.NS_PlayerWeapon, RecvSyncWeapon);
 			
 			m_CurrentStates = new Dictionary<byte, WeaponState>();
         }
@@ -150,9 +149,9 @@ public class WeaponPlayerMonitor : NetworkPlayerMonitor
         var inventory = m_Host.LinkedCharacter.WeaponController;
         var current = inventory.CurrentWeapon;
 		
-		// Does nothing while the weapon controller is busy (not in the None state), so actions do
+		// Does nothing while the weapon controller is busy (not IDLE), so actions do
 		// not overlap.
-		if (!m_Host.LinkedCharacter.WeaponController.WeaponState.Equals(global::WeaponState.None))
+		if (!m_Host.LinkedCharacter.WeaponController.WeaponState.Equals(WeaponStateEnum.IDLE))
 		{
 			return;
 		}

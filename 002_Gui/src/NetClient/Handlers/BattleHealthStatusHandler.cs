@@ -1,8 +1,6 @@
 using NetClient.Core;
-using NetClient.Kernel;
 using NetClient.Packets;
 using NetClient.Packets.GameServer;
-using NetClient.Services.Game.Entity;
 
 namespace NetClient.Handlers
 {

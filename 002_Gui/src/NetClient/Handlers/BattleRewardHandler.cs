@@ -35,7 +35,7 @@ namespace NetClient.Handlers
 				
 				// The panel is shown only in the menu state with no level loading; otherwise it
 				// waits for the next menu load, once.
-				if (MainController.GameMode == MainController.SystemMode.Gui && !MainController.Instance.IsLevelLoading)
+				if (MainController.GameMode == GameMode.Lobby && !MainController.Instance.IsLevelLoading)
 					rewardPanel.Show();
 				else
 				{

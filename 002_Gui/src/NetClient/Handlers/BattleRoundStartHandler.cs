@@ -39,7 +39,7 @@ namespace NetClient.Handlers
 			var spawnInfo =	packet.SpawnInfo.Single(info => info.PlayerId == player.ClientId);
 
 			var countdownPanel = GuiController.Instance.GetPanel<CountdownPanel>();
-			countdownPanel.Show(timeToStart, packet.RoundNumber, spawnInfo.IsHuman ? NetPlayerRace.Human : NetPlayerRace.Beast);
+			countdownPanel.Show(timeToStart, packet.RoundNumber, spawnInfo.IsHuman ? NetPlayerRace.Human : NetPlayerRace.Alien);
             var tablePanel = GuiController.Instance.GetPanel<MultiplayerTablePanel>();
             tablePanel.NewRound();
             var endBattleTablePanel = GuiController.Instance.GetPanel<MultiplayerEndBattleTablePanel>();

@@ -43,6 +43,11 @@ namespace NetClient.Packets.GameServer
                 return ms.ToArray();
             }
         }
+        
+        public static object Deserialize(byte[] buffer)
+        {
+            return new NCBattleLoaded();
+        }
     }
     
     [Serializable]
@@ -97,6 +102,12 @@ namespace NetClient.Packets.GameServer
                 Serialize(ms, ((NetClient.Packets.GameServer.NCJoinGame)(instance)));
                 return ms.ToArray();
             }
+        }
+        
+        public static object Deserialize(byte[] buffer)
+        {
+            MemoryStream ms = new MemoryStream(buffer);
+            return new NCJoinGame() { ClientId = ProtocolParser.ReadUInt64(ms), Token = Encoding.UTF8.GetString(ProtocolParser.ReadBytes(ms)) };
         }
     }
 }

@@ -43,5 +43,11 @@ namespace NetClient.Packets.GameServer
         return memoryStream.ToArray();
       }
     }
+
+    public static object Deserialize(byte[] buffer)
+    {
+      System.IO.MemoryStream memoryStream = new System.IO.MemoryStream(buffer);
+      return new NCDamageEvent() { TargetBattlePlayerId = SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt8(memoryStream), Damage = (int) SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt32(memoryStream), BodyPart = SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt8(memoryStream), NetSlotId = SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt8(memoryStream) };
+    }
   }
 }

@@ -32,5 +32,10 @@ namespace NetClient.Packets.GameServer
         return memoryStream.ToArray();
       }
     }
+
+    public static object Deserialize(byte[] buffer)
+    {
+      return new NCItemUse() { SlotId = SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt8(new System.IO.MemoryStream(buffer)) };
+    }
   }
 }

@@ -51,6 +51,11 @@ namespace NetClient.Packets.MasterServer
                 return ms.ToArray();
             }
         }
+        
+        public static object Deserialize(byte[] buffer)
+        {
+            return new NCProtoVersion() { Version = new BinaryReader(new MemoryStream(buffer)).ReadUInt64() };
+        }
     }
     
     [Serializable]
@@ -98,6 +103,12 @@ namespace NetClient.Packets.MasterServer
                 Serialize(ms, ((NetClient.Packets.MasterServer.NCFindGame)(instance)));
                 return ms.ToArray();
             }
+        }
+        
+        public static object Deserialize(byte[] buffer)
+        {
+            MemoryStream ms = new MemoryStream(buffer);
+            return new NCFindGame() { QueueMe = ProtocolParser.ReadBool(ms), GameMode = (int)ProtocolParser.ReadUInt32(ms) };
         }
     }
     
@@ -166,6 +177,12 @@ namespace NetClient.Packets.MasterServer
                 return ms.ToArray();
             }
         }
+        
+        public static object Deserialize(byte[] buffer)
+        {
+            MemoryStream ms = new MemoryStream(buffer);
+            return new NCConnectToMaster() { Login = Encoding.UTF8.GetString(ProtocolParser.ReadBytes(ms)), Hash = Encoding.UTF8.GetString(ProtocolParser.ReadBytes(ms)), Nick = Encoding.UTF8.GetString(ProtocolParser.ReadBytes(ms)) };
+        }
     }
     
     [Serializable]
@@ -208,6 +225,11 @@ namespace NetClient.Packets.MasterServer
                 Serialize(ms, ((NetClient.Packets.MasterServer.NCChangeNick)(instance)));
                 return ms.ToArray();
             }
+        }
+        
+        public static object Deserialize(byte[] buffer)
+        {
+            return new NCChangeNick() { NewNick = Encoding.UTF8.GetString(ProtocolParser.ReadBytes(new MemoryStream(buffer))) };
         }
     }
     
@@ -255,6 +277,12 @@ namespace NetClient.Packets.MasterServer
                 return ms.ToArray();
             }
         }
+        
+        public static object Deserialize(byte[] buffer)
+        {
+            MemoryStream ms = new MemoryStream(buffer);
+            return new NCEquipWeapons() { PrimaryWeaponSlotId = ProtocolParser.ReadUInt8(ms), SecondaryWeaponSlotId = ProtocolParser.ReadUInt8(ms) };
+        }
     }
     
     [Serializable]
@@ -300,6 +328,12 @@ namespace NetClient.Packets.MasterServer
                 Serialize(ms, ((NetClient.Packets.MasterServer.NCBuySlot)(instance)));
                 return ms.ToArray();
             }
+        }
+        
+        public static object Deserialize(byte[] buffer)
+        {
+            MemoryStream ms = new MemoryStream(buffer);
+            return new NCBuySlot() { NetSlotId = ProtocolParser.ReadUInt8(ms), PriceType = ProtocolParser.ReadUInt8(ms) };
         }
     }
     
@@ -358,6 +392,12 @@ namespace NetClient.Packets.MasterServer
                 return ms.ToArray();
             }
         }
+        
+        public static object Deserialize(byte[] buffer)
+        {
+            MemoryStream ms = new MemoryStream(buffer);
+            return new NCBuyTransaction() { StoreProductName = Encoding.UTF8.GetString(ProtocolParser.ReadBytes(ms)), Reciept = Encoding.UTF8.GetString(ProtocolParser.ReadBytes(ms)) };
+        }
     }
     
     /// <summary>
@@ -396,6 +436,11 @@ namespace NetClient.Packets.MasterServer
                 Serialize(ms, ((NetClient.Packets.MasterServer.NCRequestFunds)(instance)));
                 return ms.ToArray();
             }
+        }
+        
+        public static object Deserialize(byte[] buffer)
+        {
+            return new NCRequestFunds();
         }
     }
 }

@@ -37,5 +37,10 @@ namespace NetClient.Packets.MasterServer
 				return ms.ToArray();
 			}
 		}
+
+		public static object Deserialize(byte[] buffer)
+		{
+			return new NCBattlePvEBegin() { MissionId = SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt32(new global::System.IO.MemoryStream(buffer)) };
+		}
 	}
 }

@@ -57,5 +57,11 @@ namespace NetClient.Packets.MasterServer
 				return ms.ToArray();
 			}
 		}
+
+		public static object Deserialize(byte[] buffer)
+		{
+			var ms = new global::System.IO.MemoryStream(buffer);
+			return new NCBattlePvEEnd() { MissionId = SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt32(ms), Descriptor = global::NetClient.SharedTypes.BattlePvEResultDescriptor.Deserialize(ms), Stats = global::NetClient.SharedTypes.BattlePvEStats.Deserialize(ms) };
+		}
 	}
 }

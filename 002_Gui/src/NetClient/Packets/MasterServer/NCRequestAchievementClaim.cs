@@ -34,5 +34,10 @@ namespace NetClient.Packets.MasterServer
 				return ms.ToArray();
 			}
 		}
+
+		public static object Deserialize(byte[] buffer)
+		{
+			return new NCRequestAchievementClaim() { AchievementId = (int)SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt32(new global::System.IO.MemoryStream(buffer)) };
+		}
 	}
 }

@@ -43,5 +43,11 @@ namespace NetClient.Packets.MasterServer
 				return ms.ToArray();
 			}
 		}
+
+		public static object Deserialize(byte[] buffer)
+		{
+			var ms = new global::System.IO.MemoryStream(buffer);
+			return new NCRequestAchievementUpdate() { AchievementId = (int)SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt32(ms), CounterDelta = (int)SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt32(ms) };
+		}
 	}
 }

@@ -36,5 +36,10 @@ namespace NetClient.Packets.MasterServer
 				return ms.ToArray();
 			}
 		}
+
+		public static object Deserialize(byte[] buffer)
+		{
+			return new NCRequestClaimWeeklyReward() { ModeId = SilentOrbit.ProtocolBuffers.ProtocolParser.ReadInt8(new global::System.IO.MemoryStream(buffer)) };
+		}
 	}
 }

@@ -35,5 +35,10 @@ namespace NetClient.Packets.MasterServer
 				return ms.ToArray();
 			}
 		}
+
+		public static object Deserialize(byte[] buffer)
+		{
+			return new NCRequestLeaderbord() { ModeId = SilentOrbit.ProtocolBuffers.ProtocolParser.ReadInt8(new global::System.IO.MemoryStream(buffer)) };
+		}
 	}
 }

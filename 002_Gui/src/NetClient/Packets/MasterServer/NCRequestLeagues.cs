@@ -31,5 +31,10 @@ namespace NetClient.Packets.MasterServer
 				return ms.ToArray();
 			}
 		}
+
+		public static object Deserialize(byte[] buffer)
+		{
+			return new NCRequestLeagues();
+		}
 	}
 }

@@ -39,5 +39,10 @@ namespace NetClient.Packets.MasterServer
 				return ms.ToArray();
 			}
 		}
+
+		public static object Deserialize(byte[] buffer)
+		{
+			return new NCSendAdminCommandLine() { CommandLine = global::System.Text.Encoding.UTF8.GetString(SilentOrbit.ProtocolBuffers.ProtocolParser.ReadBytes(new global::System.IO.MemoryStream(buffer))) };
+		}
 	}
 }

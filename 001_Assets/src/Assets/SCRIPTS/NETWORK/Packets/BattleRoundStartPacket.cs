@@ -8,6 +8,7 @@ namespace Assets.SCRIPTS.NETWORK.Packets
     /// <summary>
     /// Receivers rely on the ProtoMember field numbers below staying stable.
     /// </summary>
+    [ProtoContract]
     public class BattleRoundStartPacket : ICustomPacket
     {
         public PacketTypes PacketType { get { return PacketTypes.Reserved11; } }

@@ -8,6 +8,7 @@ namespace Assets.SCRIPTS.NETWORK.Packets
     /// <summary>
     /// Field numbers 1 to 3 must stay in step between client and server builds.
     /// </summary>
+    [ProtoContract]
     public class BattleStatsUpdatePacket : ICustomPacket
     {
         public PacketTypes PacketType { get { return PacketTypes.Reserved14; } }
