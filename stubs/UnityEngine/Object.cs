@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -132,10 +131,10 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (m_IsAsset || m_Destroyed) return false;
-				for (Transform t = m_Transform; t != null; t = t.m_Parent)
+				if (m_Destroyed) return false;
+				for (Transform t = m_Transform; !(t is null); t = t.m_Parent)
 				{
-					if (!t.m_GameObject.m_ActiveSelf) return false;
+					if (!t.m_GameObject.m_ActiveSelf || t.m_GameObject.m_IsAsset) return false;
 				}
 				return true;
 			}

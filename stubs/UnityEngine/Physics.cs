@@ -16,21 +16,14 @@ namespace UnityEngine
 	public struct LayerMask
 	{
 		// Unity's built-in layers, then the game's own (003_part/src/Layers.cs); EngineHost.SetLayerName changes them.
-		internal static readonly string[] s_Names = new string[32];
+		internal static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
+			"Player", "Character", "Environment", "HitBox", "PlayerHitBox", "Transport", "AimHelper", "Ragdoll",
+			null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null };
 
-		static LayerMask() { ResetNames(); }
-
-		internal static void ResetNames()
-		{
-			Array.Clear(s_Names, 0, 32);
-			string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
-				"Player", "Character", "Environment", "HitBox", "PlayerHitBox", "Transport", "AimHelper", "Ragdoll" };
-			names.CopyTo(s_Names, 0);
-		}
-
-		int m_Mask;
+		[SerializeField] int m_Mask;
 
 		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
+		public static implicit operator LayerMask(int mask) { return new LayerMask { m_Mask = mask }; }
 
 		public static int NameToLayer(string layerName) { return Array.IndexOf(s_Names, layerName); }
 		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? s_Names[layer] ?? "" : ""; }
@@ -54,9 +47,9 @@ namespace UnityEngine
 		internal float m_Distance;
 		internal Collider m_Collider;
 
-		public Vector3 point { get { return m_Point; } set { m_Point = value; } }
-		public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-		public float distance { get { return m_Distance; } set { m_Distance = value; } }
+		public Vector3 point { get { return m_Point; } }
+		public Vector3 normal { get { return m_Normal; } }
+		public float distance { get { return m_Distance; } }
 		public Collider collider { get { return m_Collider; } }
 		public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
 	}
@@ -64,10 +57,8 @@ namespace UnityEngine
 	public struct ContactPoint
 	{
 		internal Vector3 m_Point;
-		internal Vector3 m_Normal;
 
 		public Vector3 point { get { return m_Point; } }
-		public Vector3 normal { get { return m_Normal; } }
 	}
 
 	public class Collision
@@ -77,9 +68,6 @@ namespace UnityEngine
 		internal ContactPoint[] m_Contacts;
 
 		public Collider collider { get { return m_Collider; } }
-		public GameObject gameObject { get { return m_Collider.gameObject; } }
-		public Transform transform { get { return m_Collider.transform; } }
-		public Rigidbody rigidbody { get { return m_Collider.attachedRigidbody; } }
 		public Vector3 relativeVelocity { get { return m_RelativeVelocity; } }
 		public ContactPoint[] contacts { get { return m_Contacts; } }
 	}
@@ -90,7 +78,6 @@ namespace UnityEngine
 		[SerializeField] Vector3 m_AngularVelocity;
 		[SerializeField] bool m_IsKinematic;
 		[SerializeField] bool m_DetectCollisions = true;
-		[SerializeField] float m_Mass = 1f;
 
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
@@ -106,22 +93,14 @@ namespace UnityEngine
 		public void MovePosition(Vector3 p) { position = p; }
 		public void MoveRotation(Quaternion r) { rotation = r; }
 
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-
+		// The velocity changes as the force says (a mass of 1); nothing moves the body by it.
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
 			if (m_IsKinematic) return;
-			switch (mode)
-			{
-				case ForceMode.Force: m_Velocity += force * (Time.fixedDeltaTime / m_Mass); break;
-				case ForceMode.Acceleration: m_Velocity += force * Time.fixedDeltaTime; break;
-				case ForceMode.Impulse: m_Velocity += force / m_Mass; break;
-				default: m_Velocity += force; break;
-			}
+			m_Velocity += mode == ForceMode.Force || mode == ForceMode.Acceleration ? force * Time.fixedDeltaTime : force;
 		}
 
-		public void AddForceAtPosition(Vector3 force, Vector3 position) { AddForceAtPosition(force, position, ForceMode.Force); }
-		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) { AddForce(force, mode); }
+		public void AddForceAtPosition(Vector3 force, Vector3 position) { AddForce(force, ForceMode.Force); }
 	}
 
 	public class Collider : Component
@@ -222,12 +201,6 @@ namespace UnityEngine
 
 		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
 		public Vector3 size { get { return m_Size; } set { m_Size = value; } }
-
-		internal override void Capsule(out Vector3 a, out Vector3 b, out float r)
-		{
-			a = b = transform.TransformPoint(m_Center);
-			r = 0f;
-		}
 
 		internal override bool Ray(Vector3 o, Vector3 d, float inflate, out float t, out Vector3 n)
 		{
@@ -483,7 +456,7 @@ namespace UnityEngine
 			Collision c = new Collision();
 			c.m_Collider = other;
 			c.m_RelativeVelocity = (rb != null ? rb.velocity : Vector3.zero) - (ra != null ? ra.velocity : Vector3.zero);
-			c.m_Contacts = new[] { new ContactPoint { m_Point = p, m_Normal = (self.transform.position - p).normalized } };
+			c.m_Contacts = new[] { new ContactPoint { m_Point = p } };
 			return c;
 		}
 

@@ -1,7 +1,6 @@
 // Part of the stand-in for the Unity engine: the billing stand-in for Unity IAP (UnityEngine.Purchasing). The store
 // knows the products the game adds and answers every purchase as not paid (PaymentDeclined); only a test may make
 // it pay (EngineHost.StorePays), and then a purchase comes back with a receipt the next frame.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing

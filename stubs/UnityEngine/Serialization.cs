@@ -14,7 +14,7 @@ namespace UnityEngine
 {
 	internal static class Cloner
 	{
-		const int MaxDepth = 7;
+		const int MaxDepth = 10; // nested classes, as the engine counts them (array and list elements add none)
 		static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
 
 		// ---- the field rules ----
@@ -153,14 +153,14 @@ namespace UnityEngine
 			{
 				Type e = t.GetElementType();
 				Array copy = Array.CreateInstance(e, a.Length);
-				for (int i = 0; i < a.Length; i++) copy.SetValue(Copy(a.GetValue(i), e, map, depth + 1), i);
+				for (int i = 0; i < a.Length; i++) copy.SetValue(Copy(a.GetValue(i), e, map, depth), i);
 				return copy;
 			}
 			if (IsList(t))
 			{
 				Type e = t.GetGenericArguments()[0];
 				IList copy = (IList)Activator.CreateInstance(t);
-				foreach (object item in (IList)value) copy.Add(Copy(item, e, map, depth + 1));
+				foreach (object item in (IList)value) copy.Add(Copy(item, e, map, depth));
 				return copy;
 			}
 			object clone = New(t);
@@ -197,7 +197,7 @@ namespace UnityEngine
 				{
 					Type e = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
 					List<object> items = new List<object>();
-					foreach (JsonElement item in json.EnumerateArray()) items.Add(Read(item, e, depth + 1));
+					foreach (JsonElement item in json.EnumerateArray()) items.Add(Read(item, e, depth));
 					if (IsList(type))
 					{
 						IList list = (IList)Activator.CreateInstance(type);
