@@ -77,6 +77,7 @@ public class MainController : MonoBehaviour
             AIFactory.InitiateDefaults(gameObject);
 
             m_Initiated = true;
+            DontDestroyOnLoad(gameObject);
             BuildOptions = BuildOptionsInfo;
             Instance = this;
             PushNotifier.Clear();

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// A phase that runs from 0 to 1 over Length seconds of the chosen clock once Play is called, and
-/// from 1 to 0 while IsReversed. Reset rewinds and stops it. At the end the work mode stops it
+/// from 1 to 0 while IsReversed. Reset stops it at phase 0 until Play rewinds it. At the end the work mode stops it
 /// (Once), runs it back and stops it (OnceBack), repeats it (Looped) or swings it (LoopedBack).
 /// </summary>
 public class PhaseTimeController
@@ -34,9 +34,12 @@ public class PhaseTimeController
         set { m_Finished = value; m_Playing = false; }
     }
 
+    /// <summary>
+    /// Still true on the call that finds the run over, so that its end phase is applied once.
+    /// </summary>
     public bool IsActive
     {
-        get { Advance(); return m_Playing; }
+        get { bool playing = m_Playing; Advance(); return playing; }
     }
 
     public void Reset()
@@ -55,7 +58,8 @@ public class PhaseTimeController
     public float GetPhase()
     {
         Advance();
-        float phase = Shape(m_Playing ? Elapsed() : (m_Finished ? EndTime() : 0f));
+        if (!m_Playing && !m_Finished) return 0f;
+        float phase = Shape(m_Playing ? Elapsed() : EndTime());
         return IsReversed ? 1f - phase : phase;
     }
 

@@ -221,9 +221,13 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		[SerializeField] float m_FieldOfView = 60f;
+		[SerializeField] bool m_Orthographic;
+		[SerializeField] float m_OrthographicSize = 5f;
 		internal const float FarClip = 1000f;
 
 		public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
+		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
+		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
 
 		public static Camera main
 		{
@@ -244,12 +248,12 @@ namespace UnityEngine
 			}
 		}
 
-		// Half the view's width and height at one unit of distance.
+		// Half the view's width and height at one unit of distance (an orthographic view: at any distance).
 		Vector2 HalfExtent
 		{
 			get
 			{
-				float h = Mathf.Tan(m_FieldOfView * 0.5f * Mathf.Deg2Rad);
+				float h = m_Orthographic ? m_OrthographicSize : Mathf.Tan(m_FieldOfView * 0.5f * Mathf.Deg2Rad);
 				return new Vector2(h * Screen.width / Screen.height, h);
 			}
 		}
@@ -258,15 +262,15 @@ namespace UnityEngine
 		{
 			Vector3 l = Quaternion.Inverse(transform.rotation) * (position - transform.position);
 			Vector2 e = HalfExtent;
-			float d = l.z != 0f ? l.z : 1e-6f;
+			float d = m_Orthographic ? 1f : l.z != 0f ? l.z : 1e-6f;
 			return new Vector3(0.5f + 0.5f * l.x / (d * e.x), 0.5f + 0.5f * l.y / (d * e.y), l.z);
 		}
 
 		public Vector3 ViewportToWorldPoint(Vector3 position)
 		{
 			Vector2 e = HalfExtent;
-			float d = position.z;
-			Vector3 l = new Vector3((position.x - 0.5f) * 2f * d * e.x, (position.y - 0.5f) * 2f * d * e.y, d);
+			float d = m_Orthographic ? 1f : position.z;
+			Vector3 l = new Vector3((position.x - 0.5f) * 2f * d * e.x, (position.y - 0.5f) * 2f * d * e.y, position.z);
 			return transform.position + transform.rotation * l;
 		}
 

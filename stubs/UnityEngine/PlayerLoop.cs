@@ -601,6 +601,7 @@ namespace UnityEngine
 			ResumeCoroutines(Phase.EndOfFrame);
 			ProcessDestroys();
 			foreach (AsyncOperation op in s_Operations.ToArray()) SceneManagement.SceneManager.Advance(op);
+			ProcessDestroys(); // what a loaded scene destroyed in its Awake is gone before the next frame
 
 			s_Objects.RemoveAll(go => go.m_Destroyed);
 			s_Behaviours.RemoveAll(mb => mb.m_Destroyed);

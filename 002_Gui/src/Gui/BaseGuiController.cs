@@ -123,6 +123,7 @@ namespace Gui
                 Destroy(gameObject);
                 return;
             }
+            DontDestroyOnLoad(gameObject);
 
             // Inactive children are included so hidden panels get their anchors resolved before
             // they are first shown.

@@ -74,6 +74,7 @@ namespace Gui
             else
             {
 				var obj = Instantiate(RootAddPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+				DontDestroyOnLoad(obj);
 				_rootAdd = obj.GetComponent<UIRoot>();
 			}
 

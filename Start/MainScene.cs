@@ -1,0 +1,219 @@
+// The start's logo and main scenes and the GUI prefab: what the editor saved for them. Art is blank.
+using System;
+using System.Linq;
+using Gui;
+using Gui.Mono;
+using Gui.Panels;
+using UnityEngine;
+using static SceneKit;
+
+public static class MainScene
+{
+	static GameObject s_Gui;
+
+	// The GUI prefab and the menu assets that the data files name (town models, weapon cases).
+	public static void Register()
+	{
+		EngineHost.Build(() =>
+		{
+			s_Gui = GuiPrefab();
+			ModelObserverScript observer = Add<ModelObserverScript>("Hawk", null);
+			observer.CameraObserver = Add<Camera>("CameraObserver", observer.transform);
+			observer.TownCharacterController = Town(observer.transform);
+			Prefab(observer.gameObject, "Prefabs/Town/Hawk");
+			Prefab(Case("Green"), "Prefabs/Cases/Green");
+			Prefab(Case("Purple"), "Prefabs/Cases/Purple");
+		});
+	}
+
+	// A character model of the menus, holding the weapon models under WeaponParent.
+	static TownCharacterController Town(Transform parent)
+	{
+		return Wire(Go("Model", parent, typeof(Animator)).AddComponent<TownCharacterController>());
+	}
+
+	// A weapon case: it flies in and opens, telling CaseEventCatcher at the end of each.
+	static GameObject Case(string name)
+	{
+		RuntimeAnimatorController controller = new RuntimeAnimatorController();
+		EngineHost.Layer(controller, "Base", 1f);
+		EngineHost.State(controller, 0, "Idle", null);
+		EngineHost.State(controller, 0, "CaseMove", EngineHost.Clip("CaseMove", 1f, false, new AnimationEvent { time = 1f, functionName = "CaseMoveEnd" }));
+		EngineHost.State(controller, 0, "CaseOpen", EngineHost.Clip("CaseOpen", 1f, false, new AnimationEvent { time = 1f, functionName = "CaseOpen" }));
+		GameObject go = Go(name, null, typeof(Animator));
+		go.GetComponent<Animator>().runtimeAnimatorController = controller;
+		return go;
+	}
+
+	public static void BuildLogo()
+	{
+		LogoScript logo = Add<LogoScript>("Logo", null);
+		logo.ShowTime = 1.5f;
+		logo.Height = 256f;
+		logo.Curve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
+		logo.LogoTexture = new Texture2D(512, 256);
+	}
+
+	// MainController with its settings, network client and status assistant, and an instance of the GUI prefab.
+	public static void Build()
+	{
+		MainController main = Add<MainController>("MainController", null);
+		main.gameObject.AddComponent<GlobalStatusAssistant>();
+		main.BuildOptionsInfo = ScriptableObject.CreateInstance<BuildOptionsInfoContainer>();
+		main.BuildOptionsInfo.Server = BuildOptionsInfoContainer.ServerType.LOCAL;
+		main.BuildOptionsInfo.EnableTutorial = true;
+		main.LevelLoadingProgressFactor = 1f;
+		main.PlayerPrefab = Resources.Load<GameObject>("Prefabs/Player");
+		main.CamTrackPlayerPrefab = Resources.Load<GameObject>("Prefabs/CamTrackPlayer");
+		main.GuiPrefab = s_Gui;
+		main.EffectsController = new EffectsController();
+		main.SoundController = new SoundController();
+		main.BattleController = new BattleController();
+		main.HazardWarningController = new HazardWarningSystem();
+		main.TutorialController = new TutorialController();
+		Wire(main);
+		Wire(Add<NetClient.Core.NetworkClient>("NetworkClient", main.transform));
+		BattleAssets.Fill(main);
+		UnityEngine.Object.Instantiate(s_Gui).name = s_Gui.name;
+	}
+
+	// GuiController on a UIRoot with its camera (orthographic, a unit to a pixel), the second root, the item prefabs
+	// and every panel the code registers.
+	static GameObject GuiPrefab()
+	{
+		GameObject root = Go("Gui", null, typeof(UIRoot), typeof(Camera), typeof(UICamera));
+		GameObject add = Go("RootAdd", null, typeof(UIRoot));
+		Camera camera = root.GetComponent<Camera>();
+		camera.orthographic = true;
+		camera.orthographicSize = UnityEngine.Screen.height / 2;
+		GuiController gui = root.AddComponent<GuiController>();
+		gui.InputManager = new InputManager { TouchXSpeed = 0.2f, TouchYSpeed = 0.2f };
+		gui.RootAddPrefab = Prefab(add);
+		gui.GuiPrefabHolder = new GuiPrefabHolder();
+		foreach (var f in typeof(GuiPrefabHolder).GetFields())
+		{
+			f.SetValue(gui.GuiPrefabHolder, f.FieldType == typeof(GameObject) ? Item(f.Name, null) : Item(f.Name, f.FieldType).GetComponent(f.FieldType));
+		}
+		GuiPrefabHolder items = gui.GuiPrefabHolder;
+		Label("Label", items.DebugButton.transform);
+		items.InventoryWeaponObject.TierStarObject.transform.parent = Widget(Go("TierStars", items.InventoryWeaponObject.transform), typeof(UIGrid)).transform;
+		items.MapObject.gameObject.AddComponent<CustomUICenterOnClick>();
+		items.MapObjectObjective.AddComponent<UISprite>();
+		items.PvpRewardInfo.gameObject.AddComponent<CenteredGrid>();
+		Wire(items.DailyRewardObject.gameObject.AddComponent<TweenAnimationGroup>()).IsShowGroup = true;
+		Wire(items.DailyRewardObject.gameObject.AddComponent<TweenAnimationGroup>());
+
+		Type[] types = typeof(BasePanel).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(BasePanel)) && !t.IsAbstract).ToArray();
+		Type[] battle = { typeof(HudPanel), typeof(PlayerInfoPanel), typeof(BattleActionPanel), typeof(BattleWeaponPanel), typeof(CrosshairPanel), typeof(TimerPanel), typeof(EnemyMarkersPanel) };
+		foreach (Type t in types.Where(t => !types.Any(s => s.BaseType == t)))
+		{
+			// Saved hidden, but for the settings, whose initialization looks up its debug buttons' labels.
+			GameObject go = Go(t.Name, (battle.Contains(t) ? add : root).transform, typeof(UIPanel));
+			BasePanel panel = (BasePanel)go.AddComponent(t);
+			panel.Panel = go.GetComponent<UIPanel>();
+			Wire(panel);
+			go.SetActive(t == typeof(SettingsPanel));
+		}
+		T P<T>() where T : BasePanel { return root.GetComponentInChildren<T>(true) ?? add.GetComponentInChildren<T>(true); }
+
+		BasePanel top = P<TopPanel>(), bottom = P<BottomNavigationPanel>(), render = P<PlayerRenderPanel>();
+		P<LobbyPanel>().SubPanelObjects = new[] { top, bottom, render };
+		P<MarketPanel>().SubPanelObjects = new[] { top, bottom, render };
+		P<InventoryPanel>().SubPanelObjects = new[] { top, bottom, render };
+		P<MercenaryPanel>().SubPanelObjects = new[] { top, bottom };
+		P<AchievementsPanel>().SubPanelObjects = new[] { top, bottom };
+		P<MissionPanel>().SubPanelObjects = new[] { top, bottom };
+		P<MultiplayerPanel>().SubPanelObjects = new[] { top, bottom };
+		P<BuyCreditsPanel>().SubPanelObjects = new[] { top, bottom };
+		P<BuyDiamondsPanel>().SubPanelObjects = new[] { top, bottom };
+		P<HudPanel>().AssignPanels = add.GetComponentsInChildren<BasePanel>(true).Where(p => !(p is HudPanel)).ToArray();
+		foreach (Transform t in root.GetComponentsInChildren<Transform>(true).Concat(add.GetComponentsInChildren<Transform>(true)))
+		{
+			if (new[] { "NavigationButtonsParent", "WeaponTypeToggleParent", "MarketTypeButtonParent", "MeracenaryToggleParent", "GameModeToggleParent" }.Contains(t.name)) t.gameObject.AddComponent<CenteredGrid>();
+			if (t.name.EndsWith("TeamPlayerInfoParent")) t.gameObject.AddComponent<StairsGrid>();
+		}
+		P<DailyRewardPanel>().RewardParent.AddComponent<CenteredGrid>();
+		// Panels that others subscribe to while initializing come first.
+		P<PvPLoadingScreenPanel>().InitializeOrder = 3;
+		P<MultiplayerPanel>().InitializeOrder = P<ClaimPanel>().InitializeOrder = P<RenamePanel>().InitializeOrder = 2;
+		P<ProfilePanel>().InitializeOrder = P<SettingsPanel>().InitializeOrder = 1;
+		P<TutorialLoadScreenPanel>().PanelType = BasePanel.PanelTypeEnum.InstantDisable;
+
+		LobbyPanel lobby = P<LobbyPanel>();
+		lobby.CampaingButtonInfo.GameMode = GameMode.RegularBattle;
+		lobby.CampaingButtonInfo.MainLabelKey = "mode\\campaign";
+		lobby.MultiplayerButtonInfo.GameMode = GameMode.DeathMatch;
+		lobby.MultiplayerButtonInfo.MainLabelKey = "mode\\multiplayer";
+		lobby.ChallangeButtonInfo.GameMode = GameMode.Challenge;
+		lobby.ChallangeButtonInfo.MainLabelKey = "mode\\challenge";
+		InventoryPanel inventory = P<InventoryPanel>();
+		inventory.GearParents = new[] { Widget(Go("GearParent1", inventory.transform), typeof(UIGrid)).gameObject, Widget(Go("GearParent2", inventory.transform), typeof(UIGrid)).gameObject };
+		inventory.GearChildCount = 2;
+		HudPanel hud = P<HudPanel>();
+		hud.HudController.InventoryItemPrefab = Item("InventoryItem", typeof(InventoryItemScript));
+		hud.DamageDirectionController.DamageDirectionPrefab = Item("DamageDirection", typeof(DamageDirectionScript));
+		hud.DamageMessageController.DamageMessagePrefab = Item("DamageMessage", typeof(DamageMessageScript));
+		hud.BattlePersonInfoController.PersonInfoPrefab = Item("PersonInfo", typeof(UISprite));
+		Widget(Go("Health", hud.BattlePersonInfoController.PersonInfoPrefab.transform), typeof(UIProgressBar));
+		Widget(hud.RageInfoController.TrailLabel.gameObject, typeof(TweenPosition));
+		hud.BonusInfoController.BonusInfoPrefab = Item("BonusInfo", typeof(UISprite));
+		Label("Time", hud.BonusInfoController.BonusInfoPrefab.transform);
+		hud.BonusInfoController.BonusSpriteNames = Enum.GetNames(typeof(BonusType)).Select(n => "bonus_" + n.ToLowerInvariant()).ToArray();
+		hud.UpdateFrequente = 0.2f;
+		hud.DamageMessageController.DamageMessageCount = hud.DamageDirectionController.DamageDirectionCount = 5;
+		hud.DamageMessageController.LifeTime = 1f;
+		hud.DamageDirectionController.CircleRadius = 100f;
+		hud.RageInfoController.TrailLabel.TrailLength = hud.HudController.ItemGetTrailLabel.TrailLength = 3;
+		hud.RageInfoController.TrailLabel.TrailTime = hud.HudController.ItemGetTrailLabel.TrailTime = 0.2f;
+		EnemyMarkersPanel markers = P<EnemyMarkersPanel>();
+		markers.MarkersPrefab = Item("Marker", typeof(MarkerScript));
+		markers.PreloadCount = 5;
+		markers.TimeShowHealthBar = 2f;
+		markers.TimeToEnableArrow = 1f;
+		markers.ScreenEdgeIndent = 20;
+		BattleComboPanel combo = P<BattleComboPanel>();
+		combo.BaseScale = 1f;
+		combo.ScaleDeltaFactor = 0.1f;
+		combo.HumanFirstBloodComboInfo = combo.AlienFirstBloodComboInfo = Combo("first_blood");
+		combo.HumanKillComboInfoMas = combo.AlienKillComboInfoMas = new[] { Combo("kill"), Combo("double_kill"), Combo("triple_kill") };
+		combo.HumanHeadshotComboInfo = combo.AlienHeadshotComboInfo = Combo("headshot");
+		combo.ExplosionComboInfo = Combo("explosion");
+		combo.AssistComboInfo = Combo("assist");
+		CrosshairPanel crosshair = P<CrosshairPanel>();
+		crosshair.MinCrosshairSize = 40;
+		crosshair.MaxCrosshairSize = 120;
+		crosshair.CrosshairSprites = new[] { "Up", "Down", "Left", "Right" }.Select(n => Sprite(n, crosshair.CrosshairWidget.transform)).ToArray();
+		P<BossHealthPanel>().HealthColors = new[] { Color.red, Color.yellow, Color.green };
+		P<BossWarningPanel>().ShowTime = 2f;
+		P<BloodScreenPanel>().HitTime = 0.5f;
+		P<BloodScreenPanel>().HitCurve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f));
+		P<LoadingScreenPanel>().ProgressBarSmoothTime = 0.1f;
+		P<HelperController>().SoftnessFactor = 0.1f;
+		Label("Label", P<DailyRewardPanel>().ClaimButton.transform, "menu\\claim");
+		Label("Label", P<GearUpgradePanel>().UpgradeButton.transform, "menu\\upgrade");
+		Label("Label", P<NotEnoughMoneyPanel>().OkButton.transform, "OK");
+		Label("Label", P<BattleFailedPanel>().Button.transform, "OK");
+		P<PlayerRenderPanel>().RotateSpeed = 0.5f;
+		P<PlayerRenderPanel>().AnimationSmoothness = 5f;
+		P<HelperController>().BackTexture.material = new Material((Shader)null);
+		P<PlayerRenderPanel>().TownPlayerPrefab = Prefab(Town(null).gameObject);
+
+		GUICommonGodVoice voice = Add<GUICommonGodVoice>("GodVoice", root.transform);
+		voice.gameObject.AddComponent<UIPanel>();
+		Label("Text", Add<UIWidget>("Container", voice.transform).transform);
+		return Prefab(root);
+	}
+
+	// An item prefab: a widget that takes touches, holding a t (wired) when t is given.
+	static GameObject Item(string name, Type t)
+	{
+		GameObject item = Go(name, null, typeof(UIWidget), typeof(BoxCollider2D));
+		if (t != null) Widget(item, t);
+		return Prefab(item);
+	}
+
+	static BattleComboPanel.ComboInfo Combo(string name)
+	{
+		return new BattleComboPanel.ComboInfo { SpriteName = "combo_" + name, TextKey = "combo\\" + name };
+	}
+}

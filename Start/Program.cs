@@ -1,0 +1,149 @@
+// The start: does the engine's part (host settings, scenes, frames, the player's input) and runs the game. The
+// player's input comes a line at a time: tap/hold/release NAME, drag DX DY, wait SECONDS, screen, quit.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using Gui;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static class Program
+{
+	public static void Main(string[] args)
+	{
+		Setup(args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("START_SAVE_DIR") ?? Path.Combine(AppContext.BaseDirectory, "save"));
+		string line;
+		while ((line = Console.ReadLine()) != null && Execute(line)) { }
+	}
+
+	// The host settings and the first scene, as the engine starts the game; the save goes to saveFolder.
+	public static void Setup(string saveFolder)
+	{
+		Directory.CreateDirectory(saveFolder);
+		EngineHost.PersistentDataPath = saveFolder;
+		EngineHost.SetResourceRoots(Path.Combine(AppContext.BaseDirectory, "Resources"));
+		EngineHost.SetScreen(1280, 720);
+		BattleAssets.Register();
+		MainScene.Register();
+		string[] levels = StaticData.Instance.LevelObjectData.GetAllLevelObjects().Select(l => l.SceneName).Distinct().ToArray();
+		EngineHost.SetScenes(BuildScene, new[] { "Logo", LevelName.SCENE_MAIN }.Concat(levels).ToArray());
+		EngineHost.LoadScene("Logo");
+	}
+
+	static void BuildScene(string name)
+	{
+		if (name == "Logo") MainScene.BuildLogo();
+		else if (name == LevelName.SCENE_MAIN) MainScene.Build();
+		else LevelScenes.Build(name);
+	}
+
+	// Carries out one line of input; false once the game is to end.
+	public static bool Execute(string line)
+	{
+		string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		string rest = w.Length > 1 ? line.Trim().Substring(w[0].Length).Trim() : "";
+		switch (w.Length > 0 ? w[0] : "")
+		{
+			case "": break;
+			case "tap":
+				if (Press(rest)) Release(rest);
+				break;
+			case "hold": Press(rest); break;
+			case "release": Release(rest); break;
+			case "drag": Drag(float.Parse(w[1], CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture)); break;
+			case "wait": EngineHost.Run(float.Parse(rest, CultureInfo.InvariantCulture)); break;
+			case "screen": Console.WriteLine(Screen()); break;
+			case "quit": return false;
+			default: Console.WriteLine("Unknown input: " + line); break;
+		}
+		return !EngineHost.QuitRequested;
+	}
+
+	static bool Press(string name)
+	{
+		GameObject go = Find(name);
+		if (go == null) Console.WriteLine("No widget " + name);
+		else
+		{
+			EngineHost.TouchDown(0, new Vector2(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2));
+			UICamera.Press(go);
+			EngineHost.Frame();
+		}
+		return go != null;
+	}
+
+	static void Release(string name)
+	{
+		UICamera.Release(Find(name));
+		EngineHost.TouchUp(0);
+		EngineHost.Frame();
+	}
+
+	// A touch that starts outside the widgets and moves by (dx, dy) pixels over a few frames.
+	static void Drag(float dx, float dy)
+	{
+		Vector2 from = new Vector2(UnityEngine.Screen.width * 0.75f, UnityEngine.Screen.height * 0.5f);
+		EngineHost.TouchDown(1, from);
+		EngineHost.Frame();
+		for (int i = 1; i <= 5; i++)
+		{
+			EngineHost.TouchMove(1, from + new Vector2(dx, dy) * (i / 5f));
+			EngineHost.Frame();
+		}
+		EngineHost.TouchUp(1);
+		EngineHost.Frame();
+	}
+
+	static BasePanel[] VisiblePanels()
+	{
+		return Object.FindObjectsOfType<BasePanel>().Where(p => p.IsInitialize && p.IsVisible).ToArray();
+	}
+
+	// The first active object of that name, in the visible panels first; else a button showing that text.
+	static GameObject Find(string name)
+	{
+		var found = VisiblePanels().SelectMany(p => p.GetComponentsInChildren<Transform>())
+			.Concat(Object.FindObjectsOfType<Transform>().Where(t => t.gameObject.activeInHierarchy));
+		return (found.FirstOrDefault(t => t.name == name) ?? found.FirstOrDefault(t => IsButton(t) && Text(t) != null && Plain(Text(t).text) == name))?.gameObject;
+	}
+
+	static bool IsButton(Transform t)
+	{
+		return t.GetComponent<Collider2D>() != null && (t.GetComponent<UIButton>() != null || t.GetComponent<UIToggle>() != null || t.GetComponent<UIEventTrigger>() != null);
+	}
+
+	// The label a button shows: its own, or else its item's.
+	static UILabel Text(Transform button)
+	{
+		return button.GetComponentInChildren<UILabel>() ?? (button.parent.GetComponent<BasePanel>() == null ? button.parent.GetComponentInChildren<UILabel>() : null);
+	}
+
+	// A label's text as shown, without its colour codes.
+	static string Plain(string text)
+	{
+		return Regex.Replace(text, @"\[([0-9A-Fa-f]{6}|-)\]", "");
+	}
+
+	// The visible panels, each with its labels and buttons (by object name, with the text they show); `screen` ends
+	// it with a blank line.
+	public static string Screen()
+	{
+		StringBuilder sb = new StringBuilder();
+		foreach (BasePanel panel in VisiblePanels())
+		{
+			sb.AppendLine("[" + panel.GetType().Name + "]");
+			Transform[] all = panel.GetComponentsInChildren<Transform>();
+			UILabel[] shown = all.Where(IsButton).Select(Text).ToArray();
+			foreach (Transform t in all)
+			{
+				UILabel label = t.GetComponent<UILabel>();
+				if (IsButton(t)) sb.AppendLine("  button " + t.name + (Text(t) != null && Text(t).text != "" ? " \"" + Plain(Text(t).text) + "\"" : ""));
+				else if (label != null && label.text != "" && !shown.Contains(label)) sb.AppendLine("  " + t.name + ": " + Plain(label.text));
+			}
+		}
+		return sb.ToString();
+	}
+}
