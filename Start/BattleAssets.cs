@@ -15,8 +15,10 @@ public static class BattleAssets
 
 	public static GameObject Player;
 	static RuntimeAnimatorController s_Character;
-	static GameObject s_Impact, s_Explosion, s_Fire, s_Opponent;
+	static GameObject s_Impact, s_Explosion, s_Fire, s_Opponent, s_Frag, s_Molotov;
 	static AICharacterController s_BonusHolder;
+	static VoiceSystem.SoundBank s_Bank;
+	static VoiceSystem.SoundLocksInfo s_Locks;
 
 	public static void Register()
 	{
@@ -26,6 +28,10 @@ public static class BattleAssets
 		EngineHost.Build(() =>
 		{
 			s_Character = CharacterAnimator();
+			s_Bank = ScriptableObject.CreateInstance<VoiceSystem.SoundBank>();
+			s_Bank.CallMedic = s_Bank.Death = s_Bank.Grenade = s_Bank.Panic = s_Bank.Reload = new[] { new AudioClip() };
+			s_Locks = ScriptableObject.CreateInstance<VoiceSystem.SoundLocksInfo>();
+			s_Locks.CallMedic = s_Locks.Death = s_Locks.Grenade = s_Locks.Panic = s_Locks.Reload = new VoiceSystem.SoundLockInfoDescriptor();
 			s_Impact = Prefab(Go("BulletImpact", null), "Prefabs/Effects/BulletImpact");
 			s_Explosion = Prefab(Go("Explosion", null, typeof(ParticleSystem)), "Prefabs/Effects/Explosion");
 			s_Fire = Prefab(Go("Fire", null, typeof(ParticleSystem)), "Prefabs/Effects/Fire");
@@ -41,9 +47,16 @@ public static class BattleAssets
 			rocket.Radius = 4f;
 			rocket.Particles = s_Explosion;
 			Prefab(rocket.gameObject, "Prefabs/Bullets/Rocket");
+			s_Frag = Grenade("Frag", DamageType.EXPLOSION);
+			s_Molotov = Grenade("Molotov", DamageType.DOT_FIRE);
 			Prefab(CamTrack(), "Prefabs/CamTrackPlayer");
 			Player = Prefab(PlayerModel(), "Prefabs/Player");
 			Prefab(Enemy("Trooper", "Weapons/Npc/HostileRifle", 80).gameObject, "Prefabs/Enemies/Trooper");
+			AICharacterController grenadier = Enemy("Grenadier", "Weapons/Npc/HostileRifle", 80);
+			grenadier.Specialization = AICharacterController.AISpecializationType.Grenadier;
+			grenadier.AIParams = new AIProbabilityVector { ToUseItem = 0.5f };
+			grenadier.WeaponController.GrenadeContainer = new List<WeaponController.GrenadeContainerItem> { InHand(grenadier, WeaponController.GrenadeType.FRAG, s_Frag) };
+			Prefab(grenadier.gameObject, "Prefabs/Enemies/Grenadier");
 			AICharacterController boss = Enemy("Boss", "Weapons/Npc/HostileRifle", 600);
 			boss.Specialization = AICharacterController.AISpecializationType.Boss;
 			boss.PoolSize = 1;
@@ -216,13 +229,14 @@ public static class BattleAssets
 		weapons.RocketLauncherContainer = Resources.Load<WeaponInfoContainer>("Weapons/RocketLauncher");
 		weapons.GrenadeContainer = new List<WeaponController.GrenadeContainerItem>
 		{
-			Grenade(player, WeaponController.GrenadeType.FRAG, "Frag", DamageType.EXPLOSION),
-			Grenade(player, WeaponController.GrenadeType.MOLOTOV, "Molotov", DamageType.DOT_FIRE)
+			InHand(player, WeaponController.GrenadeType.FRAG, s_Frag),
+			InHand(player, WeaponController.GrenadeType.MOLOTOV, s_Molotov)
 		};
 		return player.gameObject;
 	}
 
-	static WeaponController.GrenadeContainerItem Grenade(BaseCharacterController host, WeaponController.GrenadeType type, string name, DamageType effect)
+	// A grenade thrown from the pool; the firebomb sets fire to what it hits.
+	static GameObject Grenade(string name, DamageType effect)
 	{
 		GrenadeScript grenade = Add<GrenadeScript>(name, null);
 		grenade.Damage = 300;
@@ -231,16 +245,21 @@ public static class BattleAssets
 		{
 			grenade.Effects.Add(new EffectOverTimeType { EffectType = effect, Power = 20, TickDuration = 1, TicksCount = 5, Particles = s_Fire, Visible = true });
 		}
-		Prefab(grenade.gameObject, "Prefabs/Grenades/" + name);
+		return Prefab(grenade.gameObject, "Prefabs/Grenades/" + name);
+	}
+
+	// A grenade of the character's, shown in its hand until thrown.
+	static WeaponController.GrenadeContainerItem InHand(BaseCharacterController host, WeaponController.GrenadeType type, GameObject grenade)
+	{
 		return new WeaponController.GrenadeContainerItem
 		{
 			Type = type,
-			GrenadePrefab = grenade.gameObject,
-			ObjectInHand = Model(Go(name + "InHand", host.WeaponController.WeaponParent)).gameObject
+			GrenadePrefab = grenade,
+			ObjectInHand = Model(Go(grenade.name + "InHand", host.WeaponController.WeaponParent)).gameObject
 		};
 	}
 
-	// An AI character: its weapon, the aim helper capsule the player's aim finds it by, and a marker for the HUD.
+	// An AI character: its weapon, the aim helper capsule the player's aim finds it by, a marker for the HUD and a voice.
 	static AICharacterController Soldier(string name, string weapon, CharacterRelations relations, string hitBoxLayer)
 	{
 		AICharacterController soldier = Body<AICharacterController>(name, "Character", hitBoxLayer);
@@ -250,9 +269,12 @@ public static class BattleAssets
 		soldier.WeaponController.WeaponSlots = weapon == null ? new WeaponSlot[0] : new[] { new WeaponSlot { WeaponInfoContainer = Resources.Load<WeaponInfoContainer>(weapon) } };
 		CapsuleCollider aim = Layer(Go("AimHelper", soldier.transform, typeof(AimHelper), typeof(CapsuleCollider)), "AimHelper").GetComponent<CapsuleCollider>();
 		aim.center = new Vector3(0f, 1f, 0f);
-		aim.height = 2.2f;
-		aim.radius = 0.7f;
+		aim.height = 2.4f;
+		aim.radius = 1f;
 		soldier.gameObject.AddComponent<BaseCharacterMarkerComponent>().Offset = new Vector3(0f, 0.4f, 0f);
+		VoiceSystem.CharacterVoice voice = soldier.gameObject.AddComponent<VoiceSystem.CharacterVoice>();
+		voice.Bank = s_Bank;
+		voice.LocksInfo = s_Locks;
 		return soldier;
 	}
 
@@ -262,6 +284,7 @@ public static class BattleAssets
 		enemy.CharacteristicsController.BaseHp = hp;
 		enemy.CharacteristicsController.HealthFactorPerLvl = 0.1f;
 		enemy.CharacteristicsController.DamageFactorPerLvl = 0.05f;
+		enemy.AimParameters = new AimParams { AccurateAimBaseTime = 2f, AccurateAimRandomTime = 2f, BurstFireBaseTime = 0.5f, BurstFireRandomTime = 0.5f };
 		return enemy;
 	}
 

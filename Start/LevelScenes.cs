@@ -26,7 +26,7 @@ public static class LevelScenes
 		GameObject mission = Scenario("Mission01", true, 3, 4, 5);
 		Helpers(mission, "LevelStart", HelperWidgetEnum.SWAP_WEAPON);
 		Prefab(mission, "Scenarios/Mission01");
-		mission = Scenario("Mission02", true, 4, 5, 6);
+		mission = Grenadiers(Scenario("Mission02", true, 4, 5, 6));
 		Helpers(mission, "FirstWaveEnd", HelperWidgetEnum.CHANGE_COVER);
 		Prefab(mission, "Scenarios/Mission02");
 		Prefab(Scenario("Mission03", true, 5, 6, 7), "Scenarios/Mission03");
@@ -97,11 +97,11 @@ public static class LevelScenes
 		for (int w = 0; w < waves.Length; w++)
 		{
 			level.Waves[w] = new LevelWave { MoveToBeforeStart = covers[w % covers.Length], StartDelay = 1f, FinishDelay = 1f, WaitUntillAllDie = true };
-			int sequences = Mathf.Min(waves[w], 3);
+			int sequences = Mathf.Min(waves[w], enemyCovers.Length);
 			for (int s = 0; s < sequences; s++)
 			{
 				WayPoint dest = enemyCovers[(2 * s + w) % enemyCovers.Length];
-				WayPoint point = Point("Spawn" + w + "_" + s, root, -6f + 6f * s, 30f, CoverType.NoCover);
+				WayPoint point = Point("Spawn" + w + "_" + s, root, dest.transform.localPosition.x, 30f, CoverType.NoCover);
 				Link(point, dest, TraverseLinkType.Link);
 				SpawnSequence sequence = point.gameObject.AddComponent<SpawnSequence>();
 				sequence.Name = point.name;
@@ -123,7 +123,7 @@ public static class LevelScenes
 			AllySpawnSequence mercenary = Point("AllySpawn", root, 3f, -4f, CoverType.NoCover).gameObject.AddComponent<AllySpawnSequence>();
 			mercenary.MercenaryType = MercenaryType.MT_SNIPER;
 			mercenary.AutoLaunch = 1;
-			mercenary.StartDest = Point("AllyCover", root, 3f, 1f);
+			mercenary.StartDest = Point("AllyCover", root, 3f, 1f, CoverType.CoverRight);
 			Link(mercenary.GetComponent<WayPoint>(), mercenary.StartDest, TraverseLinkType.Link);
 		}
 		level.AllyDronePathPoint = Point("DronePath", root, 0f, 6f, CoverType.NoCover);
@@ -158,7 +158,8 @@ public static class LevelScenes
 		}
 	}
 
-	// The PvP map: two covers a side, each with the spawner whose index the server picks.
+	// The PvP map: two covers a side, each with the spawner whose index the server picks (even indices one side,
+	// odd ones the other).
 	static GameObject PvpYard()
 	{
 		GameObject yard = Scenario("PvpYard", false);
@@ -166,13 +167,14 @@ public static class LevelScenes
 		settings.Spawners = new CustomSpawner[4];
 		for (int i = 0; i < settings.Spawners.Length; i++)
 		{
-			float side = i < 2 ? 0f : 20f, x = i % 2 == 0 ? -4f : 4f;
+			bool near = i % 2 == 0;
+			float x = i < 2 ? -4f : 4f;
 			PlayerCover cover = Add<PlayerCover>("PvpCover" + i, yard.transform);
-			cover.transform.localPosition = new Vector3(x, 0f, side);
-			cover.transform.localRotation = Quaternion.Euler(0f, i < 2 ? 0f : 180f, 0f);
+			cover.transform.localPosition = new Vector3(x, 0f, near ? 0f : 20f);
+			cover.transform.localRotation = Quaternion.Euler(0f, near ? 0f : 180f, 0f);
 			cover.PlayerCoverTransform = Point("Point", cover.transform, 0f, 0f).transform;
 			cover.CamLocalOffset = new Vector3(0.5f, 1.6f, 0f);
-			WayPoint point = Point("PvpSpawn" + i, yard.transform, x, i < 2 ? -4f : 24f, CoverType.NoCover);
+			WayPoint point = Point("PvpSpawn" + i, yard.transform, x, near ? -4f : 24f, CoverType.NoCover);
 			point.transform.localRotation = cover.transform.localRotation;
 			Link(point, cover.GetComponentInChildren<WayPoint>(), TraverseLinkType.Link);
 			settings.Spawners[i] = point.gameObject.AddComponent<CustomSpawner>();
@@ -181,6 +183,16 @@ public static class LevelScenes
 		}
 		yard.GetComponent<LevelSettings>().Waves = new[] { new LevelWave() };
 		return yard;
+	}
+
+	// The second sequence of each wave brings grenadiers, whose grenades the hazard warnings announce.
+	static GameObject Grenadiers(GameObject scenario)
+	{
+		foreach (SpawnSequence sequence in scenario.GetComponentsInChildren<SpawnSequence>())
+		{
+			if (sequence.name.EndsWith("_1")) sequence.Rule.EnemyTemplate = Resources.Load<AICharacterController>("Prefabs/Enemies/Grenadier");
+		}
+		return scenario;
 	}
 
 	// The last wave ends with the boss: a tougher trooper that the KillBoss objective counts.

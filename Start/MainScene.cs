@@ -72,6 +72,11 @@ public static class MainScene
 		main.HazardWarningController = new HazardWarningSystem();
 		main.TutorialController = new TutorialController();
 		Wire(main);
+		// Blank sounds, one to each clip field (SoundController.Play2DSound reads their length).
+		foreach (var f in typeof(SoundController).GetFields().Where(f => f.FieldType == typeof(AudioClip) || f.FieldType == typeof(AudioClip[])))
+		{
+			f.SetValue(main.SoundController, f.FieldType == typeof(AudioClip) ? new AudioClip() : new[] { new AudioClip() });
+		}
 		Wire(Add<NetClient.Core.NetworkClient>("NetworkClient", main.transform));
 		BattleAssets.Fill(main);
 		UnityEngine.Object.Instantiate(s_Gui).name = s_Gui.name;
@@ -99,6 +104,12 @@ public static class MainScene
 		items.InventoryWeaponObject.TierStarObject.transform.parent = Widget(Go("TierStars", items.InventoryWeaponObject.transform), typeof(UIGrid)).transform;
 		items.MapObject.gameObject.AddComponent<CustomUICenterOnClick>();
 		items.MapObjectObjective.AddComponent<UISprite>();
+		// Groups that the items' code shows and hides hold their widgets; an inspector's weapon panel fades as one.
+		items.MapObject.ObjectiveRequiredCountLabel.transform.SetParent(items.MapObject.LockedGroup.transform, false);
+		items.AchievementObject.ClaimButton.transform.SetParent(items.AchievementObject.ClaimGroup.transform, false);
+		items.ModeToggle.LockButton.transform.SetParent(items.ModeToggle.LockGroup.transform, false);
+		items.WeaponInfoContainer.TweenAlpha = (TweenAlpha)Widget(items.WeaponInfoContainer.gameObject, typeof(TweenAlpha));
+		items.WeaponInfoContainer.TweenAlpha.from = 0f;
 		items.PvpRewardInfo.gameObject.AddComponent<CenteredGrid>();
 		Wire(items.DailyRewardObject.gameObject.AddComponent<TweenAnimationGroup>()).IsShowGroup = true;
 		Wire(items.DailyRewardObject.gameObject.AddComponent<TweenAnimationGroup>());
@@ -118,9 +129,11 @@ public static class MainScene
 
 		BasePanel top = P<TopPanel>(), bottom = P<BottomNavigationPanel>(), render = P<PlayerRenderPanel>();
 		P<LobbyPanel>().SubPanelObjects = new[] { top, bottom, render };
-		P<MarketPanel>().SubPanelObjects = new[] { top, bottom, render };
-		P<InventoryPanel>().SubPanelObjects = new[] { top, bottom, render };
-		P<MercenaryPanel>().SubPanelObjects = new[] { top, bottom };
+		// The bottom bar is the lobby's: it shows anew on each return there, re-reading its badges and giving the
+		// tutorial's next hint.
+		P<MarketPanel>().SubPanelObjects = new[] { top, render };
+		P<InventoryPanel>().SubPanelObjects = new[] { top, render };
+		P<MercenaryPanel>().SubPanelObjects = new[] { top };
 		P<AchievementsPanel>().SubPanelObjects = new[] { top, bottom };
 		P<MissionPanel>().SubPanelObjects = new[] { top, bottom };
 		P<MultiplayerPanel>().SubPanelObjects = new[] { top, bottom };
@@ -137,6 +150,11 @@ public static class MainScene
 		P<PvPLoadingScreenPanel>().InitializeOrder = 3;
 		P<MultiplayerPanel>().InitializeOrder = P<ClaimPanel>().InitializeOrder = P<RenamePanel>().InitializeOrder = 2;
 		P<ProfilePanel>().InitializeOrder = P<SettingsPanel>().InitializeOrder = 1;
+		SettingsPanel settings = P<SettingsPanel>();
+		foreach (Component c in new Component[] { settings.SensvityProgressBar, settings.InvertAxisToggle, settings.EnableSoundToggle, settings.EnableMusicToggle })
+			c.transform.SetParent(settings.MainGroup.transform, false);
+		settings.MissionNameLabel.transform.SetParent(settings.BattleGroup.transform, false);
+		settings.ObjectiveInfoParent.transform.SetParent(settings.BattleGroup.transform, false);
 		P<TutorialLoadScreenPanel>().PanelType = BasePanel.PanelTypeEnum.InstantDisable;
 
 		LobbyPanel lobby = P<LobbyPanel>();
@@ -189,9 +207,16 @@ public static class MainScene
 		P<BloodScreenPanel>().HitCurve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f));
 		P<LoadingScreenPanel>().ProgressBarSmoothTime = 0.1f;
 		P<HelperController>().SoftnessFactor = 0.1f;
+		// The helper's UIPanel is a child, so that its own object stays active and runs its coroutines while hidden.
+		HelperController helper = P<HelperController>();
+		helper.Panel = Go("Panel", helper.transform, typeof(UIPanel)).GetComponent<UIPanel>();
+		foreach (Transform t in helper.transform.Cast<Transform>().Where(t => t != helper.Panel.transform)) t.SetParent(helper.Panel.transform, false);
+		helper.gameObject.SetActive(true);
 		Label("Label", P<DailyRewardPanel>().ClaimButton.transform, "menu\\claim");
 		Label("Label", P<GearUpgradePanel>().UpgradeButton.transform, "menu\\upgrade");
 		Label("Label", P<NotEnoughMoneyPanel>().OkButton.transform, "OK");
+		P<NotEnoughMoneyPanel>().CreditsColor = Color.yellow;
+		P<NotEnoughMoneyPanel>().DiamondsColor = Color.magenta;
 		Label("Label", P<BattleFailedPanel>().Button.transform, "OK");
 		P<PlayerRenderPanel>().RotateSpeed = 0.5f;
 		P<PlayerRenderPanel>().AnimationSmoothness = 5f;

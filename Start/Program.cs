@@ -1,5 +1,5 @@
 // The start: does the engine's part (host settings, scenes, frames, the player's input) and runs the game. The
-// player's input comes a line at a time: tap/hold/release NAME, drag DX DY, wait SECONDS, screen, quit.
+// player's input comes a line at a time: tap/hold/release NAME, type NAME TEXT, drag DX DY, wait SECONDS, screen, quit.
 using System;
 using System.Globalization;
 using System.IO;
@@ -53,6 +53,11 @@ public static class Program
 				break;
 			case "hold": Press(rest); break;
 			case "release": Release(rest); break;
+			case "type":
+				GameObject input = Find(w[1]);
+				if (input == null) Console.WriteLine("No widget " + w[1]);
+				else input.GetComponent<UIInput>().value = rest.Substring(w[1].Length).Trim();
+				break;
 			case "drag": Drag(float.Parse(w[1], CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture)); break;
 			case "wait": EngineHost.Run(float.Parse(rest, CultureInfo.InvariantCulture)); break;
 			case "screen": Console.WriteLine(Screen()); break;
@@ -102,12 +107,12 @@ public static class Program
 		return Object.FindObjectsOfType<BasePanel>().Where(p => p.IsInitialize && p.IsVisible).ToArray();
 	}
 
-	// The first active object of that name, in the visible panels first; else a button showing that text.
+	// The first active object of that name (or "parent/name"), in the visible panels first; else a button showing that text (or icon).
 	static GameObject Find(string name)
 	{
 		var found = VisiblePanels().SelectMany(p => p.GetComponentsInChildren<Transform>())
 			.Concat(Object.FindObjectsOfType<Transform>().Where(t => t.gameObject.activeInHierarchy));
-		return (found.FirstOrDefault(t => t.name == name) ?? found.FirstOrDefault(t => IsButton(t) && Text(t) != null && Plain(Text(t).text) == name))?.gameObject;
+		return (found.FirstOrDefault(t => t.name == name || t.parent != null && t.parent.name + "/" + t.name == name) ?? found.FirstOrDefault(t => IsButton(t) && (Text(t) != null ? Plain(Text(t).text) : Icon(t)) == name))?.gameObject;
 	}
 
 	static bool IsButton(Transform t)
@@ -118,7 +123,14 @@ public static class Program
 	// The label a button shows: its own, or else its item's.
 	static UILabel Text(Transform button)
 	{
-		return button.GetComponentInChildren<UILabel>() ?? (button.parent.GetComponent<BasePanel>() == null ? button.parent.GetComponentInChildren<UILabel>() : null);
+		return button.GetComponentInChildren<UILabel>() ?? (button.parent.GetComponent<UIPanel>() == null ? button.parent.GetComponentInChildren<UILabel>() : null);
+	}
+
+	// The icon a button without a label shows: the first named sprite of the button, or else of its item.
+	static string Icon(Transform button)
+	{
+		Func<Transform, string> icon = t => t.GetComponentsInChildren<UISprite>().Select(s => s.spriteName).FirstOrDefault(n => !string.IsNullOrEmpty(n));
+		return icon(button) ?? (button.parent.GetComponent<UIPanel>() == null ? icon(button.parent) : null);
 	}
 
 	// A label's text as shown, without its colour codes.
@@ -127,20 +139,29 @@ public static class Program
 		return Regex.Replace(text, @"\[([0-9A-Fa-f]{6}|-)\]", "");
 	}
 
+	// A toggle's check mark, and a button that takes no touch.
+	static string State(Transform button)
+	{
+		UIToggle toggle = button.GetComponent<UIToggle>();
+		return (toggle == null ? "" : toggle.value ? " [x]" : " [ ]") + (button.GetComponent<Collider2D>().enabled ? "" : " (disabled)");
+	}
+
 	// The visible panels, each with its labels and buttons (by object name, with the text they show); `screen` ends
 	// it with a blank line.
 	public static string Screen()
 	{
 		StringBuilder sb = new StringBuilder();
-		foreach (BasePanel panel in VisiblePanels())
+		// The panels, and the banner of the game's messages while it shows.
+		foreach (MonoBehaviour panel in VisiblePanels().Concat<MonoBehaviour>(Object.FindObjectsOfType<GUICommonGodVoice>()))
 		{
 			sb.AppendLine("[" + panel.GetType().Name + "]");
 			Transform[] all = panel.GetComponentsInChildren<Transform>();
 			UILabel[] shown = all.Where(IsButton).Select(Text).ToArray();
-			foreach (Transform t in all)
+			// Widgets faded out by their own or a parent's alpha are not seen.
+			foreach (Transform t in all.Where(t => t.GetComponent<UIWidget>() == null || t.GetComponent<UIWidget>().isVisible))
 			{
 				UILabel label = t.GetComponent<UILabel>();
-				if (IsButton(t)) sb.AppendLine("  button " + t.name + (Text(t) != null && Text(t).text != "" ? " \"" + Plain(Text(t).text) + "\"" : ""));
+				if (IsButton(t)) sb.AppendLine("  button " + t.name + (Text(t) != null && Text(t).text != "" ? " \"" + Plain(Text(t).text) + "\"" : Text(t) == null && Icon(t) != null ? " <" + Icon(t) + ">" : "") + State(t));
 				else if (label != null && label.text != "" && !shown.Contains(label)) sb.AppendLine("  " + t.name + ": " + Plain(label.text));
 			}
 		}

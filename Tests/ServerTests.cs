@@ -48,22 +48,22 @@ public class ServerTests
 		}
 	}
 
-	// A save in a new folder, written by the game's own state classes, whose tutorial is finished.
-	static string SaveOfAPlayerPastTheTutorial()
+	// A save in a new folder, written by the game's own state classes, whose tutorial is finished (or at the stage given).
+	internal static string SaveOfAPlayerPastTheTutorial(TutorialStageEnum stage = TutorialStageEnum.FINISHED_TUTORIAL)
 	{
 		string folder = StartedGame.NewSaveFolder();
 		Directory.CreateDirectory(folder);
 		EngineHost.PersistentDataPath = folder;
 		typeof(MainController).GetProperty("BuildOptions").SetValue(null, ScriptableObject.CreateInstance<BuildOptionsInfoContainer>());
 		GameState state = new GameState();
-		state.GlobalVars.Integer[TutorialController.TutorialParamName] = (int)TutorialStageEnum.FINISHED_TUTORIAL;
+		state.GlobalVars.Integer[TutorialController.TutorialParamName] = (int)stage;
 		state.SaveStates();
 		return folder;
 	}
 
 	// Runs the games half a second at a time, about at the pace of the server's clock, until each has printed the
 	// text (two minutes at most).
-	static bool Until(string text, params StartedGame[] games)
+	internal static bool Until(string text, params StartedGame[] games)
 	{
 		bool[] seen = new bool[games.Length];
 		for (int i = 0; i < 240 && !seen.All(x => x); i++)
@@ -71,7 +71,7 @@ public class ServerTests
 			for (int g = 0; g < games.Length; g++)
 			{
 				games[g].Input("wait 0.5");
-				string sc = games[g].Screen(); File.AppendAllText("/tmp/until" + g + ".log", sc); seen[g] |= sc.Contains(text);
+				seen[g] |= games[g].Screen().Contains(text);
 			}
 			Thread.Sleep(250);
 		}
@@ -80,7 +80,7 @@ public class ServerTests
 
 	// The server stand-in (Server.dll, beside the tests) in a process of its own until disposed; what it prints is
 	// gathered as it comes.
-	sealed class RunningServer : IDisposable
+	internal sealed class RunningServer : IDisposable
 	{
 		readonly Process m_Server;
 		readonly StringBuilder m_Output = new StringBuilder();

@@ -8,7 +8,7 @@ public abstract class UITweener : MonoBehaviour
 	public enum Style { Once, Loop, PingPong }
 
 	public Style style = Style.Once;
-	public AnimationCurve animationCurve;
+	public AnimationCurve animationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
 	public bool ignoreTimeScale = true;
 	public float delay = 0f;
 	public float duration = 1f;

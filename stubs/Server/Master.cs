@@ -38,6 +38,11 @@ namespace Server
         public uint Mission = uint.MaxValue;
         public Dictionary<uint, HashSet<int>> Missions = new Dictionary<uint, HashSet<int>>();
         /// <summary>
+        /// The daily login rewards given so far, and the day of the last one.
+        /// </summary>
+        public int DailyRewardDay;
+        public DateTime DailyRewardDate;
+        /// <summary>
         /// The master connection the account logged in on last (null once it is closed).
         /// </summary>
         public Session Master;
@@ -71,6 +76,7 @@ namespace Server
         public static LevelObjectData Levels;
         public static ExpTableData ExpTable;
         private static LeaguesData s_Leagues;
+        private static DailyRewardContainer s_DailyReward;
         private static readonly Dictionary<byte, ShopAbstractTemplate> s_Slots = new Dictionary<byte, ShopAbstractTemplate>();
         private static readonly Dictionary<int, AchievementMeta> s_Achievements = new Dictionary<int, AchievementMeta>();
         private static readonly Dictionary<string, Account> s_Accounts = new Dictionary<string, Account>();
@@ -91,6 +97,7 @@ namespace Server
             Levels = new LevelObjectData();
             ExpTable = new ExpTableData();
             s_Leagues = new LeaguesData();
+            s_DailyReward = new DailyRewardData().Container;
             Battle.Load();
         }
 
@@ -118,6 +125,13 @@ namespace Server
                 return;
             }
             Regenerate(account);
+            // A new week opens the previous one's league reward (a client whose countdown runs out claims it at once).
+            if (account.Week != Week())
+            {
+                account.Week = Week();
+                account.League.PreRating = account.League.Rating;
+                account.League.CanClaim = true;
+            }
             switch (packet)
             {
                 case NCRequestFunds _:
@@ -149,12 +163,6 @@ namespace Server
                     session.Reply(request, Error.Ok, new NSSendStats { Stats = { account.Stats } });
                     break;
                 case NCRequestLeagues _:
-                    if (account.Week != Week())
-                    {
-                        account.Week = Week();
-                        account.League.PreRating = account.League.Rating;
-                        account.League.CanClaim = true;
-                    }
                     long seconds = (long)(DateTime.UtcNow - new DateTime(2001, 1, 1)).TotalSeconds;
                     session.Reply(request, Error.Ok, new NSLeagues { TicksLeftToWeeklyReward = (uint)(SecondsPerWeek - seconds % SecondsPerWeek), League = account.League });
                     break;
@@ -219,6 +227,7 @@ namespace Server
         public static List<CurrencyInfo> Grant(Account account, int[] funds, bool push)
         {
             List<CurrencyInfo> currency = new List<CurrencyInfo>();
+            int level = ExpTable.GetLevel(account.Funds[(int)ArmoryPriceType.EXPERIENCE]);
             for (int i = 0; i < funds.Length; i++)
             {
                 if (funds[i] == 0)
@@ -234,6 +243,16 @@ namespace Server
                 {
                     Currency = new CurrencyUpdate { List = currency.Select(x => new CurrencyUpdateElement { Operation = CurrencyUpdateElement.OpType.Delta, CurrencyType = x.CurrencyType, Count = x.Count }).ToList() }
                 });
+            }
+            // A new level gives its reward and fills the PvE energy up; the client shows the reward.
+            int reached = ExpTable.GetLevel(account.Funds[(int)ArmoryPriceType.EXPERIENCE]);
+            if (reached > level)
+            {
+                int[] reward = (int[])ExpTable.GetReward(reached).Funds.Clone();
+                reward[(int)ArmoryPriceType.ENERGY_PVE] = PlayerFund.ENERGY_MAX - account.Funds[(int)ArmoryPriceType.ENERGY_PVE];
+                List<CurrencyInfo> given = Grant(account, reward, true);
+                if (account.Master != null)
+                    account.Master.Push(new NSPlayerLevelUp { Currency = given.Where(x => x.CurrencyType != (byte)ArmoryPriceType.ENERGY_PVE).ToList() });
             }
             return currency;
         }
@@ -265,6 +284,12 @@ namespace Server
             }
             session.Account = account;
             account.Master = session;
+            // The first login of a day gives the next day's pack of the daily reward, as the client shows it.
+            if (account.DailyRewardDate != DateTime.Today && account.DailyRewardDay < s_DailyReward.Days.Count)
+            {
+                account.DailyRewardDate = DateTime.Today;
+                Give(account, s_DailyReward.Days[account.DailyRewardDay++].Pack);
+            }
             Console.WriteLine("Login: " + account.Nick + " (client " + account.ClientId + ")");
             session.Reply(request, Error.Ok, new NSConnectToMaster { ClientId = account.ClientId });
         }

@@ -51,16 +51,13 @@ namespace Achievement
         }
 
         /// <summary>
-        /// Takes every achievement's state from the funds sync.
+        /// Takes every achievement's state from the funds sync; one the server doesn't list has no
+        /// progress there yet.
         /// </summary>
         public void SetAchievementFunds(List<AchievementInfo> achievements)
         {
-            foreach (AchievementInfo achievement in achievements)
-            {
-                BaseAchievementInfo info = GetAchievementInfo(achievement.AchievementId);
-                if (info != null)
-                    info.UpdateInfo(achievement, false);
-            }
+            foreach (BaseAchievementInfo info in m_Infos.Values)
+                info.UpdateInfo(achievements.Find(a => a.AchievementId == info.Id) ?? new AchievementInfo { AchievementId = info.Id }, false);
             Recount();
         }
 

@@ -60,7 +60,7 @@ namespace Gui.Mono
                 return;
             }
 
-            WeaponNameLabel.text = string.Format("{0}{1} {2}", Translator.Get("menu\\lv"), slotWeapon.GetEnhanceLevel(), slotWeapon.WeaponTemplate.Weapon.WeaponName);
+            WeaponNameLabel.text = string.Format("{0}{1} {2}", Translator.Get("menu\\lv"), slotWeapon.GetEnhanceLevel() + 1, slotWeapon.WeaponTemplate.Weapon.WeaponName);
             WeaponNameLabel.color = slotWeapon.WeaponTemplate.GetGlowColor();
 
             int dps = GetWeaponDps(slotWeapon);

@@ -79,6 +79,8 @@ namespace Gui.Panels
         public void Show(AchievementTimeType achievementTimeType)
         {
             _currentAchievementTimeType = achievementTimeType;
+            // Opened from the other tab, the panel is already shown and gets no PreShow.
+            UpdateInfo();
 
             BaseGuiController.OpenPanel<AchievementsPanel>(true, false);
         }
