@@ -65,7 +65,9 @@ public class MenuTests
 		{
 			string screen = Play(game, "tap Shop", "wait 1", "tap Field Case", "wait 2", "tap 800", "wait 3");
 			string weapon = Regex.Match(screen, @"\[OpenCasePanel\][\s\S]*?button Toggle ""([^""]+)""").Groups[1].Value;
+			System.IO.File.WriteAllText("/tmp/menus/case.txt", screen);
 			screen = Play(game, "tap ClaimButton", "wait 1", "tap Inventory", "wait 1", "tap Empty", "tap " + weapon, "tap EquipButton", "wait 1");
+			System.IO.File.AppendAllText("/tmp/menus/case.txt", screen);
 			Assert.Matches("SlotTypeLabel: Secondary\\s+button Toggle \"Lv\\.\\d+ " + weapon + "\"", screen);
 		}
 	}
