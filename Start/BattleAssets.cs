@@ -59,7 +59,8 @@ public static class BattleAssets
 			Prefab(grenadier.gameObject, "Prefabs/Enemies/Grenadier");
 			AICharacterController boss = Enemy("Boss", "Weapons/Npc/HostileRifle", 600);
 			boss.Specialization = AICharacterController.AISpecializationType.Boss;
-			boss.PoolSize = 1;
+			// Not preloaded: the boss takes the stage (and its health panel) when it spawns.
+			boss.PoolSize = 0;
 			Prefab(boss.gameObject, "Prefabs/Enemies/Boss");
 			Prefab(Ally("Hawk", "Weapons/Longshot", MercenaryType.MT_SNIPER).gameObject, "Prefabs/Mercenaries/Hawk");
 			s_BonusHolder = Prefab(BonusHolder().gameObject).GetComponent<AICharacterController>();
@@ -225,6 +226,14 @@ public static class BattleAssets
 		player.HealParticles = s_Fire;
 		player.DronePrefab = Prefab(Drone("Drone", "Weapons/Npc/HostileRifle", Relations(CharacterGroup.Ally, CharacterGroup.Enemy)).gameObject).GetComponent<AICharacterController>();
 		player.InvisibilityMaterial = new Material((Shader)null);
+		// Fury fills by damage dealt and kills and cools down; full fury starts a rampage. Kills within 4 s make a combo.
+		CharacteristicsController fury = player.CharacteristicsController;
+		fury.MaxFury = 100f;
+		fury.FuryByKill = 25f;
+		fury.FuryDamageFactor = 0.1f;
+		fury.CoolSpeed = 1f;
+		fury.RampageTime = 10f;
+		fury.TimeBetweenCombo = 4f;
 		WeaponController weapons = player.WeaponController;
 		weapons.RocketLauncherContainer = Resources.Load<WeaponInfoContainer>("Weapons/RocketLauncher");
 		weapons.GrenadeContainer = new List<WeaponController.GrenadeContainerItem>

@@ -1,4 +1,6 @@
 // The start's level scenes and the scenario prefabs that the level data names: what the editor saved for each level.
+using System.Collections.Generic;
+using System.Linq;
 using AckSystem;
 using ArrayExtension;
 using UnityEngine;
@@ -28,8 +30,8 @@ public static class LevelScenes
 		Prefab(mission, "Scenarios/Mission01");
 		mission = Grenadiers(Scenario("Mission02", true, 4, 5, 6));
 		Helpers(mission, "FirstWaveEnd", HelperWidgetEnum.CHANGE_COVER);
-		Prefab(mission, "Scenarios/Mission02");
-		Prefab(Scenario("Mission03", true, 5, 6, 7), "Scenarios/Mission03");
+		Prefab(Pickups(mission), "Scenarios/Mission02");
+		Prefab(Turret(PathChoice(Intro(Scenario("Mission03", true, 5, 6, 7)))), "Scenarios/Mission03");
 		mission = Boss(Scenario("Mission04", true, 5, 6, 6));
 		Items(mission, "LevelStart", "Shop/Items/Drone", "Shop/Items/AidKit");
 		Helpers(mission, "LevelStart", HelperWidgetEnum.DRONE_BUTTON);
@@ -158,6 +160,98 @@ public static class LevelScenes
 		}
 	}
 
+	// The level opens on a view of the enemy lines, the player out of harm, until a tap (or 3 s); then the camera
+	// comes back to the player.
+	static GameObject Intro(GameObject scenario)
+	{
+		Transform start = scenario.transform.Find("Acks/LevelStart");
+		Add<AckGameStates>("Invulnerable", start).PlayerState = AckGameStates.EPlayer.Invuriable;
+		AckCameraFlyTo fly = Add<AckCameraFlyTo>("FlyTo", start);
+		fly.Point = Go("IntroView", scenario.transform).transform;
+		fly.Point.localPosition = new Vector3(0f, 8f, 2f);
+		fly.BlendTime = 1f;
+		AckCameraLookTo look = Add<AckCameraLookTo>("LookTo", start);
+		look.Point = scenario.transform.Find("EnemyCover2");
+		look.BlendTime = 1f;
+		Add<AckGameWaitTap>("WaitTap", start).WaitTime = 3f;
+		Add<AckCameraReturnToPlayer>("ReturnToPlayer", start).BlendTime = 0.5f;
+		Add<AckGameStates>("Vulnerable", start).PlayerState = AckGameStates.EPlayer.Regular;
+		return scenario;
+	}
+
+	// After the first wave the player falls back to a crossroads and picks the next wave on the ground: the left
+	// cover's or the right one's; either is the last.
+	static GameObject PathChoice(GameObject scenario)
+	{
+		LevelSettings level = scenario.GetComponent<LevelSettings>();
+		PlayerCover crossroads = Add<PlayerCover>("Crossroads", scenario.transform);
+		crossroads.transform.localPosition = new Vector3(0f, 0f, -2f);
+		crossroads.PlayerCoverTransform = Point("Point", crossroads.transform, 0f, 0f, CoverType.NoCover).transform;
+		crossroads.CamLocalOffset = new Vector3(0.5f, 1.6f, 0f);
+		Transform choice = Add<WayPointAction_WaveSelect>("Choice", crossroads.PlayerCoverTransform).transform;
+		foreach (int wave in new[] { 1, 2 })
+		{
+			GameObject selector = Go(wave == 1 ? "LeftPath" : "RightPath", choice, typeof(WaveSelectorObject), typeof(BoxCollider));
+			selector.transform.localPosition = new Vector3(wave == 1 ? -3f : 3f, 1.5f, 6f);
+			selector.GetComponent<WaveSelectorObject>().WaveIndex = wave + 1;
+		}
+		level.Waves[0].MoveToAfterEnd = crossroads;
+		level.Waves[1].NextType = LevelWaveNextEnum.CUSTOM;
+		level.Waves[1].NextCustomWave = level.Waves.Length;
+		return scenario;
+	}
+
+	// The left cover holds a mounted machine gun: the player at that cover mans it, and it takes the hits meant for him.
+	static GameObject Turret(GameObject scenario)
+	{
+		PlayerCover cover = scenario.transform.Find("Cover1").GetComponent<PlayerCover>();
+		WeaponSystem turret = Add<WeaponSystem>("Turret", cover.transform);
+		turret.transform.localPosition = new Vector3(0f, 1.2f, 0.8f);
+		turret.Hp = 1500;
+		turret.XJoint = turret.YJoint = Go("Gun", turret.transform).transform;
+		turret.XRotationSpeed = turret.YRotationSpeed = 10f;
+		turret.OperatorDock = Go("Dock", turret.transform).transform;
+		turret.OperatorDock.localPosition = new Vector3(0.3f, 0.4f, -2.5f);
+		turret.WeaponController = new WeaponController
+		{
+			WeaponParent = turret.XJoint,
+			WeaponSlots = new[] { new WeaponSlot { WeaponInfoContainer = Resources.Load<WeaponInfoContainer>("Weapons/Hailstorm") } },
+			FireFlashCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)),
+			GrenadeContainer = new List<WeaponController.GrenadeContainerItem>()
+		};
+		Box(turret.transform, 1f);
+		cover.WeaponSystem = turret;
+		return scenario;
+	}
+
+	// An explosive barrel by the middle enemy cover, and a crate in the field that a shot opens for gold and an item.
+	static GameObject Pickups(GameObject scenario)
+	{
+		DestructibleObjScript barrel = Add<DestructibleObjScript>("Barrel", scenario.transform);
+		barrel.transform.localPosition = new Vector3(1.5f, 0f, 16f);
+		barrel.ObjectSettings = ScriptableObject.CreateInstance<DestructibleObjSettings>();
+		barrel.ObjectSettings.IsExploBurrel = true;
+		barrel.ObjectSettings.ExplosionRadius = 4f;
+		barrel.ObjectSettings.Damage = 300;
+		barrel.ObjectSettings.ParticleSystem = Resources.Load<GameObject>("Prefabs/Effects/Explosion");
+		barrel.ObjectSettings.EffectsOverTime = new List<EffectOverTimeType>();
+		Box(barrel.transform, 0.8f);
+		LevelItemGiver crate = Add<LevelItemGiver>("Crate", scenario.transform);
+		crate.transform.localPosition = new Vector3(-2f, 0f, 8f);
+		crate.FundReward = new PlayerPureReward { FundList_INSPECTOR_ONLY = new List<PlayerPureReward.CurrencyPair> { new PlayerPureReward.CurrencyPair { PriceType = ArmoryPriceType.GOLD, Amount = 100 } } };
+		crate.Items = new[] { ItemEnum.GRENADE, ItemEnum.AID_KIT }.Select(item => new LevelItemGiver_ItemNode { ItemType = item, ModelNode = Go(item.ToString(), crate.transform) }).ToArray();
+		Box(crate.transform, 0.8f);
+		return scenario;
+	}
+
+	// A hit box that the player's shots find: a cube of the given size standing on the ground.
+	static void Box(Transform parent, float size)
+	{
+		BoxCollider box = Layer(Go("HitBox", parent, typeof(HitBox), typeof(BoxCollider)), "HitBox").GetComponent<BoxCollider>();
+		box.center = new Vector3(0f, size / 2f, 0f);
+		box.size = Vector3.one * size;
+	}
+
 	// The PvP map: two covers a side, each with the spawner whose index the server picks (even indices one side,
 	// odd ones the other).
 	static GameObject PvpYard()
@@ -180,8 +274,20 @@ public static class LevelScenes
 			settings.Spawners[i] = point.gameObject.AddComponent<CustomSpawner>();
 			settings.Spawners[i].CustomActivate = true;
 			settings.Spawners[i].Rule = new SpawnRule { StartCover = cover, StartDest = cover.GetComponentInChildren<WayPoint>() };
+			// The cover's slide path: a point to either side of its own.
+			foreach (float side in new[] { -3f, 3f })
+			{
+				WayPoint end = Point("Slide", cover.transform, side, 0f);
+				Link(cover.GetComponentInChildren<WayPoint>(), end, TraverseLinkType.SlideMove);
+				Link(end, cover.GetComponentInChildren<WayPoint>(), TraverseLinkType.SlideMove);
+			}
 		}
 		yard.GetComponent<LevelSettings>().Waves = new[] { new LevelWave() };
+		// The HUD opens with the round, after its countdown.
+		yard.GetComponentInChildren<AckHideLoadingScreen>().ShowHud = false;
+		// Each way point has the id that names it to the other players.
+		WayPoint[] points = yard.GetComponentsInChildren<WayPoint>();
+		for (int i = 0; i < points.Length; i++) points[i].gameObject.AddComponent<NetworkIdentity>().Id = i + 1;
 		return yard;
 	}
 
@@ -213,6 +319,20 @@ public static class LevelScenes
 			StartDelay = 5f,
 			StartDest = last.Rule.StartDest,
 			BlockWave = true
+		};
+		// The boss's fall ends the mission: the camera turns to it and the level finishes with its main objectives
+		// (kill all, and the time limit after the level's three) met.
+		AckManager acks = scenario.GetComponentInChildren<AckManager>();
+		AckEvent death = Event(acks.transform, "BossDeath", AckActivationType.ByKill);
+		death.KillFilter = new EnemyInfoFilter { Mode = EnemyInfoFilter.ModeEnum.Specialization, Specialization = AICharacterController.AISpecializationType.Boss };
+		acks.Events = acks.Events.Add(new[] { death });
+		AckCameraLookTo look = Add<AckCameraLookTo>("LookAtBoss", death.Actions);
+		look.Target = AckCameraLookTo.LookToEnum.ContextEnemy;
+		look.BlendTime = 0.5f;
+		Add<AckForceFinishLevel>("Finish", death.Actions).SetObjectivesStatus = new[]
+		{
+			new AckForceFinishLevel.NewObjectiveStatus { Index = 0, Status = ObjectiveStatus.Succeeded },
+			new AckForceFinishLevel.NewObjectiveStatus { Index = 3, Status = ObjectiveStatus.Succeeded }
 		};
 		return scenario;
 	}

@@ -77,6 +77,7 @@ public static class MainScene
 		{
 			f.SetValue(main.SoundController, f.FieldType == typeof(AudioClip) ? new AudioClip() : new[] { new AudioClip() });
 		}
+		main.SoundController.SlowMotion = new LoopedTripleSound { Intro = new AudioClip(), Loop = new AudioClip(), Outro = new AudioClip() };
 		Wire(Add<NetClient.Core.NetworkClient>("NetworkClient", main.transform));
 		BattleAssets.Fill(main);
 		UnityEngine.Object.Instantiate(s_Gui).name = s_Gui.name;
@@ -156,6 +157,13 @@ public static class MainScene
 		settings.MissionNameLabel.transform.SetParent(settings.BattleGroup.transform, false);
 		settings.ObjectiveInfoParent.transform.SetParent(settings.BattleGroup.transform, false);
 		P<TutorialLoadScreenPanel>().PanelType = BasePanel.PanelTypeEnum.InstantDisable;
+		MultiplayerPanel multiplayer = P<MultiplayerPanel>();
+		foreach (Component c in new Component[] { multiplayer.PlayButton, multiplayer.OnBattleEnergyLabel }) c.transform.SetParent(multiplayer.PlayGroup.transform, false);
+		foreach (Component c in new Component[] { multiplayer.ModeLabel, multiplayer.TimerLabel }) c.transform.SetParent(multiplayer.PendingGroup.transform, false);
+		TimerPanel timer = P<TimerPanel>();
+		timer.TimeLabel.transform.SetParent(timer.TimerGroupObject.transform, false);
+		foreach (Component c in new Component[] { timer.WaveLabel, timer.ScoreLabel }) c.transform.SetParent(timer.SurviveGroup.transform, false);
+		foreach (Component c in new Component[] { timer.YourScoreLabel, timer.EnemyScoreLabel, timer.FragLimitLabel, timer.MultiplayerTimerLabel }) c.transform.SetParent(timer.MultiplayerGroup.transform, false);
 
 		LobbyPanel lobby = P<LobbyPanel>();
 		lobby.CampaingButtonInfo.GameMode = GameMode.RegularBattle;
@@ -174,6 +182,9 @@ public static class MainScene
 		hud.BattlePersonInfoController.PersonInfoPrefab = Item("PersonInfo", typeof(UISprite));
 		Widget(Go("Health", hud.BattlePersonInfoController.PersonInfoPrefab.transform), typeof(UIProgressBar));
 		Widget(hud.RageInfoController.TrailLabel.gameObject, typeof(TweenPosition));
+		// The rampage label shows on the rage panel, which fades in for a rampage.
+		hud.RageInfoController.TrailLabel.transform.SetParent(hud.RageInfoController.RagePanelTweenAlpha.transform, false);
+		hud.RageInfoController.TrailLabel.GetComponent<UILabel>().text = "Rampage!";
 		hud.BonusInfoController.BonusInfoPrefab = Item("BonusInfo", typeof(UISprite));
 		Label("Time", hud.BonusInfoController.BonusInfoPrefab.transform);
 		hud.BonusInfoController.BonusSpriteNames = Enum.GetNames(typeof(BonusType)).Select(n => "bonus_" + n.ToLowerInvariant()).ToArray();
@@ -192,6 +203,7 @@ public static class MainScene
 		BattleComboPanel combo = P<BattleComboPanel>();
 		combo.BaseScale = 1f;
 		combo.ScaleDeltaFactor = 0.1f;
+		combo.TweenAlpha.duration = 2f;
 		combo.HumanFirstBloodComboInfo = combo.AlienFirstBloodComboInfo = Combo("first_blood");
 		combo.HumanKillComboInfoMas = combo.AlienKillComboInfoMas = new[] { Combo("kill"), Combo("double_kill"), Combo("triple_kill") };
 		combo.HumanHeadshotComboInfo = combo.AlienHeadshotComboInfo = Combo("headshot");
@@ -218,6 +230,7 @@ public static class MainScene
 		P<NotEnoughMoneyPanel>().CreditsColor = Color.yellow;
 		P<NotEnoughMoneyPanel>().DiamondsColor = Color.magenta;
 		Label("Label", P<BattleFailedPanel>().Button.transform, "OK");
+		P<GUICommonScreenLock>().TapLabel.gameObject.AddComponent<LocalizeLabel>().Key = "battle\\tap";
 		P<PlayerRenderPanel>().RotateSpeed = 0.5f;
 		P<PlayerRenderPanel>().AnimationSmoothness = 5f;
 		P<HelperController>().BackTexture.material = new Material((Shader)null);

@@ -73,7 +73,9 @@ public static class Program
 		if (go == null) Console.WriteLine("No widget " + name);
 		else
 		{
-			EngineHost.TouchDown(0, new Vector2(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2));
+			// A widget takes the finger at the screen's centre, an object in the world where the main camera shows it.
+			bool world = go.GetComponent<Collider>() != null && Camera.main != null;
+			EngineHost.TouchDown(0, world ? (Vector2)Camera.main.WorldToScreenPoint(go.transform.position) : new Vector2(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2));
 			UICamera.Press(go);
 			EngineHost.Frame();
 		}

@@ -1,6 +1,7 @@
 // The menus' jobs as a player past the tutorial does them, each game run as the start runs it with the server
 // stand-in: missions, going back, the inventory, achievements, the side menu, settings, the profile, the level-up
 // reward, hints and the leagues.
+using System;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -65,9 +66,7 @@ public class MenuTests
 		{
 			string screen = Play(game, "tap Shop", "wait 1", "tap Field Case", "wait 2", "tap 800", "wait 3");
 			string weapon = Regex.Match(screen, @"\[OpenCasePanel\][\s\S]*?button Toggle ""([^""]+)""").Groups[1].Value;
-			System.IO.File.WriteAllText("/tmp/menus/case.txt", screen);
-			screen = Play(game, "tap ClaimButton", "wait 1", "tap Inventory", "wait 1", "tap Empty", "tap " + weapon, "tap EquipButton", "wait 1");
-			System.IO.File.AppendAllText("/tmp/menus/case.txt", screen);
+			screen = Play(game, "tap ClaimButton", "wait 1", "tap BackButton", "wait 1", "tap Inventory", "wait 1", "tap Empty", "tap " + weapon, "tap EquipButton", "wait 1");
 			Assert.Matches("SlotTypeLabel: Secondary\\s+button Toggle \"Lv\\.\\d+ " + weapon + "\"", screen);
 		}
 	}
@@ -162,7 +161,7 @@ public class MenuTests
 				string screen = Play(game, "tap ClaimButton", "wait 1", "tap DropDownButton", "wait 1", "tap icon_settings", "wait 1", "tap Debug", "tap +1 level", "tap Unlock missions", "wait 1");
 				Assert.Contains("LevelLabel: Lvl 2", screen);
 				screen = Play(game, "tap CloseButton", "wait 1", "tap Campaign", "wait 1", "tap 1 - 5", "wait 1");
-				Assert.Contains("button PlayButton" + System.Environment.NewLine, screen);
+				Assert.Contains("button PlayButton" + Environment.NewLine, screen);
 				Play(game, "tap DropDownButton", "wait 1", "tap icon_settings", "wait 1");
 				game.Input("tap Reset game");
 				Assert.True(game.Quit());
@@ -215,10 +214,10 @@ public class MenuTests
 		using (StartedGame game = ShopTests.InTheLobby())
 		{
 			string screen = Play(game, "tap Multiplayer", "wait 1", "tap RatingsButton", "wait 1", "tap 15", "wait 0.5");
-			Assert.Contains("[HintPanel]" + System.Environment.NewLine + "  TextLabel: Diamonds", screen);
+			Assert.Contains("[HintPanel]" + Environment.NewLine + "  TextLabel: Diamonds", screen);
 			Assert.DoesNotContain("[HintPanel]", Play(game, "wait 3"));
 			screen = Play(game, "tap DropDownButton", "wait 1", "tap icon_statistic", "wait 1", "tap RenameButton", "wait 1", "type PlayerNameInput", "tap RenamePanel/RenameButton", "wait 0.5");
-			Assert.Contains("[GUICommonGodVoice]" + System.Environment.NewLine + "  Text: Name can't be empty", screen);
+			Assert.Contains("[GUICommonGodVoice]" + Environment.NewLine + "  Text: Name can't be empty", screen);
 			Assert.Contains("[RenamePanel]", screen);
 			Assert.DoesNotContain("[GUICommonGodVoice]", Play(game, "wait 5"));
 		}

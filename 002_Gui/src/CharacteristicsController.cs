@@ -281,13 +281,14 @@ public class CharacteristicsController : BaseController
 
     public void GetDamage(int damage, WeaponHitInfo hitInfo = null)
     {
-        // In a network game the local player's hits are reported to the server first. Without hit
+        // In a network game the local player's hits on a player's body (a dead one is detached from
+        // its player) are reported to the server first. Without hit
         // info the call does nothing at all, and the local value changes below only predict the
         // server's result.
         if (MainController.IsNetworkGame)
         {
             if (hitInfo == null) return;
-            if (hitInfo.Initiator == CharacterManager.Player)
+            if (hitInfo.Initiator == CharacterManager.Player && m_Host.NetPlayer)
             {
                 var request = new NCDamageEvent();
                 request.TargetBattlePlayerId = m_Host.NetPlayer.BattlePlayerId;

@@ -974,7 +974,7 @@ public class MainCharacterController : BaseCharacterController
             return;
         }
 
-        if(CharacterState != CharacterStateEnum.DEF)
+        if(CharacterState != CharacterStateEnum.DEF && CharacterState != CharacterStateEnum.AIM)
         {
             return;
         }

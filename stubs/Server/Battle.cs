@@ -194,6 +194,8 @@ namespace Server
             foreach (Fighter fighter in match.Fighters)
                 start.SpawnInfo.Add(Spawn(fighter));
             Push(match, start);
+            // The round's stats start at naught: the client counts the first kill as first blood by them.
+            Push(match, new NSBattleStats { Stats = new BattleStats { PlayerStats = match.Fighters.Select(x => x.Stats).ToList() } });
             After(StartDelay + Duration, () => Finish(match));
         }
 
@@ -213,15 +215,20 @@ namespace Server
             if (!attacker.Alive || target == null || target.Team == attacker.Team || damage.Damage <= 0)
                 return;
             target.Health = Math.Max(0, target.Health - damage.Damage);
-            Push(match, new NSHealthStatus { BattlePlayerId = target.BattlePlayerId, HealthLeft = target.Health });
+            NSHealthStatus health = new NSHealthStatus { BattlePlayerId = target.BattlePlayerId, HealthLeft = target.Health };
             if (target.Health > 0)
+            {
+                Push(match, health);
                 return;
+            }
             target.Alive = false;
             target.Stats.Deaths++;
             attacker.Stats.Frags++;
             if (damage.BodyPart == (byte)BodyPart.HEAD)
                 attacker.Stats.Headshots++;
+            // The kill goes first: its handler reads the victim's body, which the health that ends it takes away.
             Push(match, new NSPlayerKilled { AttackerClientId = attacker.Account.ClientId, KilledClientId = target.Account.ClientId, SlotId = damage.NetSlotId, BodyPart = damage.BodyPart });
+            Push(match, health);
             Push(match, new NSBattleStats { Stats = new BattleStats { PlayerStats = match.Fighters.Select(x => x.Stats).ToList() } });
             if (Frags(match, attacker.Team) >= FragLimitPerTeam)
                 Finish(match);
