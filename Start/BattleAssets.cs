@@ -66,6 +66,12 @@ public static class BattleAssets
 			s_BonusHolder = Prefab(BonusHolder().gameObject).GetComponent<AICharacterController>();
 			AICharacterController opponent = Enemy("Opponent", "Weapons/Carbine", 400);
 			opponent.Specialization = AICharacterController.AISpecializationType.Opponent;
+			// The other player's hero throws the grenades its player throws.
+			opponent.WeaponController.GrenadeContainer = new List<WeaponController.GrenadeContainerItem>
+			{
+				InHand(opponent, WeaponController.GrenadeType.FRAG, s_Frag),
+				InHand(opponent, WeaponController.GrenadeType.MOLOTOV, s_Molotov)
+			};
 			s_Opponent = Prefab(opponent.gameObject);
 			LevelScenes.Register();
 		});
@@ -276,10 +282,14 @@ public static class BattleAssets
 		soldier.AIBasicType = AICharacterController.AIBasicTypeEnum.StormTrooper;
 		soldier.PoolSize = 4;
 		soldier.WeaponController.WeaponSlots = weapon == null ? new WeaponSlot[0] : new[] { new WeaponSlot { WeaponInfoContainer = Resources.Load<WeaponInfoContainer>(weapon) } };
-		CapsuleCollider aim = Layer(Go("AimHelper", soldier.transform, typeof(AimHelper), typeof(CapsuleCollider)), "AimHelper").GetComponent<CapsuleCollider>();
-		aim.center = new Vector3(0f, 1f, 0f);
-		aim.height = 2.4f;
-		aim.radius = 1f;
+		// Allies have none: the player's aim is drawn to the others only.
+		if (relations.Group != CharacterGroup.Ally)
+		{
+			CapsuleCollider aim = Layer(Go("AimHelper", soldier.transform, typeof(AimHelper), typeof(CapsuleCollider)), "AimHelper").GetComponent<CapsuleCollider>();
+			aim.center = new Vector3(0f, 1f, 0f);
+			aim.height = 2.4f;
+			aim.radius = 1f;
+		}
 		soldier.gameObject.AddComponent<BaseCharacterMarkerComponent>().Offset = new Vector3(0f, 0.4f, 0f);
 		VoiceSystem.CharacterVoice voice = soldier.gameObject.AddComponent<VoiceSystem.CharacterVoice>();
 		voice.Bank = s_Bank;

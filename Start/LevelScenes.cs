@@ -188,6 +188,12 @@ public static class LevelScenes
 		crossroads.transform.localPosition = new Vector3(0f, 0f, -2f);
 		crossroads.PlayerCoverTransform = Point("Point", crossroads.transform, 0f, 0f, CoverType.NoCover).transform;
 		crossroads.CamLocalOffset = new Vector3(0.5f, 1.6f, 0f);
+		for (int i = 0; i < 3; i++)
+		{
+			WayPoint cover = scenario.transform.Find("Cover" + i + "/Point").GetComponent<WayPoint>();
+			Link(cover, crossroads.GetComponentInChildren<WayPoint>(), TraverseLinkType.Link);
+			Link(crossroads.GetComponentInChildren<WayPoint>(), cover, TraverseLinkType.Link);
+		}
 		Transform choice = Add<WayPointAction_WaveSelect>("Choice", crossroads.PlayerCoverTransform).transform;
 		foreach (int wave in new[] { 1, 2 })
 		{
@@ -201,21 +207,25 @@ public static class LevelScenes
 		return scenario;
 	}
 
-	// The left cover holds a mounted machine gun: the player at that cover mans it, and it takes the hits meant for him.
+	// The left cover holds a mounted gun (endless belt, cooled between bursts): the player at that cover mans it, and it
+	// takes the hits meant for him.
 	static GameObject Turret(GameObject scenario)
 	{
 		PlayerCover cover = scenario.transform.Find("Cover1").GetComponent<PlayerCover>();
-		WeaponSystem turret = Add<WeaponSystem>("Turret", cover.transform);
+		WeaponSystem turret = Go("Turret", cover.transform, typeof(WeaponSystem), typeof(WeaponHeatSystem)).GetComponent<WeaponSystem>();
 		turret.transform.localPosition = new Vector3(0f, 1.2f, 0.8f);
 		turret.Hp = 1500;
 		turret.XJoint = turret.YJoint = Go("Gun", turret.transform).transform;
 		turret.XRotationSpeed = turret.YRotationSpeed = 10f;
+		// Heat is taken on each frame of fire: some 3 s of fire overheat it.
+		turret.GetComponent<WeaponHeatSystem>().HeatByShot = 0.5f;
+		turret.GetComponent<WeaponHeatSystem>().CoolingBySecond = 25f;
 		turret.OperatorDock = Go("Dock", turret.transform).transform;
 		turret.OperatorDock.localPosition = new Vector3(0.3f, 0.4f, -2.5f);
 		turret.WeaponController = new WeaponController
 		{
 			WeaponParent = turret.XJoint,
-			WeaponSlots = new[] { new WeaponSlot { WeaponInfoContainer = Resources.Load<WeaponInfoContainer>("Weapons/Hailstorm") } },
+			WeaponSlots = new[] { new WeaponSlot { WeaponInfoContainer = Resources.Load<WeaponInfoContainer>("Weapons/Npc/MountedGun") } },
 			FireFlashCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)),
 			GrenadeContainer = new List<WeaponController.GrenadeContainerItem>()
 		};

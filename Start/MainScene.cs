@@ -112,6 +112,9 @@ public static class MainScene
 		items.WeaponInfoContainer.TweenAlpha = (TweenAlpha)Widget(items.WeaponInfoContainer.gameObject, typeof(TweenAlpha));
 		items.WeaponInfoContainer.TweenAlpha.from = 0f;
 		items.PvpRewardInfo.gameObject.AddComponent<CenteredGrid>();
+		// A team's name shows in battle, its result at the end.
+		items.TeamResultContainer.TeamLabel.transform.SetParent(items.TeamResultContainer.TeamGroup.transform, false);
+		items.TeamResultContainer.ResultLabel.transform.SetParent(items.TeamResultContainer.ResultGroup.transform, false);
 		Wire(items.DailyRewardObject.gameObject.AddComponent<TweenAnimationGroup>()).IsShowGroup = true;
 		Wire(items.DailyRewardObject.gameObject.AddComponent<TweenAnimationGroup>());
 
@@ -141,6 +144,8 @@ public static class MainScene
 		P<BuyCreditsPanel>().SubPanelObjects = new[] { top, bottom };
 		P<BuyDiamondsPanel>().SubPanelObjects = new[] { top, bottom };
 		P<HudPanel>().AssignPanels = add.GetComponentsInChildren<BasePanel>(true).Where(p => !(p is HudPanel)).ToArray();
+		// They show with the HUD too when it is opened anew while open (taking a weapon system's control does so).
+		P<HudPanel>().SubPanelObjects = P<HudPanel>().AssignPanels;
 		foreach (Transform t in root.GetComponentsInChildren<Transform>(true).Concat(add.GetComponentsInChildren<Transform>(true)))
 		{
 			if (new[] { "NavigationButtonsParent", "WeaponTypeToggleParent", "MarketTypeButtonParent", "MeracenaryToggleParent", "GameModeToggleParent" }.Contains(t.name)) t.gameObject.AddComponent<CenteredGrid>();
@@ -164,6 +169,9 @@ public static class MainScene
 		timer.TimeLabel.transform.SetParent(timer.TimerGroupObject.transform, false);
 		foreach (Component c in new Component[] { timer.WaveLabel, timer.ScoreLabel }) c.transform.SetParent(timer.SurviveGroup.transform, false);
 		foreach (Component c in new Component[] { timer.YourScoreLabel, timer.EnemyScoreLabel, timer.FragLimitLabel, timer.MultiplayerTimerLabel }) c.transform.SetParent(timer.MultiplayerGroup.transform, false);
+		// The top bar's connection bars; a tap on them shows the ping.
+		WifiSignalWidget wifi = Wire(Add<WifiSignalWidget>("WifiSignalWidget", top.transform));
+		wifi.SignalSprites = Enumerable.Range(0, 4).Select(i => Sprite("Signal" + i, wifi.transform)).ToArray();
 
 		LobbyPanel lobby = P<LobbyPanel>();
 		lobby.CampaingButtonInfo.GameMode = GameMode.RegularBattle;
@@ -179,6 +187,12 @@ public static class MainScene
 		hud.HudController.InventoryItemPrefab = Item("InventoryItem", typeof(InventoryItemScript));
 		hud.DamageDirectionController.DamageDirectionPrefab = Item("DamageDirection", typeof(DamageDirectionScript));
 		hud.DamageMessageController.DamageMessagePrefab = Item("DamageMessage", typeof(DamageMessageScript));
+		// A damage number fades out as it flies, and like the markers it takes no touch (a drag may start on it).
+		DamageMessageScript message = hud.DamageMessageController.DamageMessagePrefab.GetComponent<DamageMessageScript>();
+		message.TweenAlpha = (TweenAlpha)Widget(message.gameObject, typeof(TweenAlpha));
+		message.TweenAlpha.from = 1f;
+		message.TweenAlpha.to = 0f;
+		message.GetComponent<BoxCollider2D>().enabled = false;
 		hud.BattlePersonInfoController.PersonInfoPrefab = Item("PersonInfo", typeof(UISprite));
 		Widget(Go("Health", hud.BattlePersonInfoController.PersonInfoPrefab.transform), typeof(UIProgressBar));
 		Widget(hud.RageInfoController.TrailLabel.gameObject, typeof(TweenPosition));
@@ -196,6 +210,7 @@ public static class MainScene
 		hud.RageInfoController.TrailLabel.TrailTime = hud.HudController.ItemGetTrailLabel.TrailTime = 0.2f;
 		EnemyMarkersPanel markers = P<EnemyMarkersPanel>();
 		markers.MarkersPrefab = Item("Marker", typeof(MarkerScript));
+		markers.MarkersPrefab.GetComponent<BoxCollider2D>().enabled = false;
 		markers.PreloadCount = 5;
 		markers.TimeShowHealthBar = 2f;
 		markers.TimeToEnableArrow = 1f;

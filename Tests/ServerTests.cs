@@ -48,8 +48,10 @@ public class ServerTests
 		}
 	}
 
-	// A save in a new folder, written by the game's own state classes, whose tutorial is finished (or at the stage given).
-	internal static string SaveOfAPlayerPastTheTutorial(TutorialStageEnum stage = TutorialStageEnum.FINISHED_TUTORIAL)
+	// A save in a new folder, written by the game's own state classes, whose tutorial is finished (or at the stage given,
+	// with the experience given).
+	internal static string SaveOfAPlayerPastTheTutorial(TutorialStageEnum stage = TutorialStageEnum.FINISHED_TUTORIAL,
+		int experience = 0)
 	{
 		string folder = StartedGame.NewSaveFolder();
 		Directory.CreateDirectory(folder);
@@ -57,6 +59,7 @@ public class ServerTests
 		typeof(MainController).GetProperty("BuildOptions").SetValue(null, ScriptableObject.CreateInstance<BuildOptionsInfoContainer>());
 		GameState state = new GameState();
 		state.GlobalVars.Integer[TutorialController.TutorialParamName] = (int)stage;
+		state.Player.Funds[ArmoryPriceType.EXPERIENCE] = experience;
 		state.SaveStates();
 		return folder;
 	}

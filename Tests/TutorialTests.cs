@@ -2,6 +2,7 @@
 // that the helper walks the player through, stage by stage.
 using System.Collections.Generic;
 using System.Text;
+using System.Threading;
 using Xunit;
 
 public class TutorialTests
@@ -55,21 +56,57 @@ public class TutorialTests
 		}
 	}
 
-	[Fact]
-	// From the lobby the helper leads to the first mission again, to the shop for a case, to the inventory to equip its
-	// weapon, to the next mission, whose hint swaps to that weapon, and to a second case.
-	public void MenuTutorialLeadsFromStageToStage()
+	// A player at the stage, from a new save (at level 3 past the first mission, as the missions before would have
+	// made the player), follows the helper until the game prints the text; what it printed holds the parts in order.
+	static void FollowFrom(TutorialStageEnum stage, string until, params string[] parts)
 	{
-		using (StartedGame game = new StartedGame(ServerTests.SaveOfAPlayerPastTheTutorial(TutorialStageEnum.START_MISSION)))
+		int experience = stage > TutorialStageEnum.BATTLE_SWAP_WEAPON ? 500 : 0;
+		using (StartedGame game = new StartedGame(ServerTests.SaveOfAPlayerPastTheTutorial(stage, experience)))
 		{
 			game.Input("wait 5");
-			InOrder(Follow(game, "BATTLE_HAZARD_TUTORIAL"),
-				"TextLabel: Open the campaign", "TextLabel: Start the mission", "level end, success True", "BUY_SECONADY_WEAPON",
-				"TextLabel: Visit the shop", "TextLabel: Pick the field case", "TextLabel: Buy the case", "EQUIP_WEAPON", "use Gold x800",
-				"TextLabel: Go back", "TextLabel: Open your inventory", "TextLabel: Select the secondary slot", "TextLabel: Select your new weapon",
-				"TextLabel: Equip it", "BATTLE_SWAP_WEAPON", "TextLabel: Go back", "TextLabel: Open the campaign", "TextLabel: Start the mission",
-				"TextLabel: Switch to your secondary weapon", "level end, success True", "UPGRADE_WEAPON", "TextLabel: Visit the shop",
-				"TextLabel: Buy the case", "BATTLE_HAZARD_TUTORIAL");
+			InOrder(Follow(game, until), parts);
+			Assert.True(game.Quit());
+		}
+	}
+
+	[Fact]
+	// From the lobby the helper leads to the first mission again, to the shop for a case, to the inventory to equip its
+	// weapon and into the next mission, whose hint swaps to that weapon; then (from a save at each stage, as the
+	// battles between are the battle tests' ground) to a second case, to the squad to hire a mercenary, past the armor
+	// step to an aid kit bought on the mission panel, each time into the mission that the stage points at; and at the
+	// end into the lobby, where the finished tutorial waits for the server as any player does.
+	public void MenuTutorialLeadsFromStageToStage()
+	{
+		FollowFrom(TutorialStageEnum.START_MISSION, "TextLabel: Switch to your secondary weapon",
+			"TextLabel: Open the campaign", "TextLabel: Start the mission", "level end, success True", "BUY_SECONADY_WEAPON",
+			"TextLabel: Visit the shop", "TextLabel: Pick the field case", "TextLabel: Buy the case", "EQUIP_WEAPON",
+			"use Gold x800", "TextLabel: Go back", "TextLabel: Open your inventory", "TextLabel: Select the secondary slot",
+			"TextLabel: Select your new weapon", "TextLabel: Equip it", "BATTLE_SWAP_WEAPON", "TextLabel: Go back",
+			"TextLabel: Open the campaign", "TextLabel: Start the mission", "DescriptionLabel: Clear the checkpoint",
+			"TextLabel: Switch to your secondary weapon");
+		FollowFrom(TutorialStageEnum.UPGRADE_WEAPON, "[HudPanel]",
+			"TextLabel: Visit the shop", "TextLabel: Pick the field case", "TextLabel: Buy the case", "BATTLE_HAZARD_TUTORIAL",
+			"use Gold x800", "TextLabel: Go back", "TextLabel: Open the campaign", "TextLabel: Start the mission",
+			"DescriptionLabel: Raiders hold the depot");
+		FollowFrom(TutorialStageEnum.BUY_MERCENARY, "[HudPanel]",
+			"TextLabel: Open your squad", "TextLabel: Hire a mercenary", "use Gold x1500", "BATTLE_MERCENARY_TRY",
+			"TextLabel: Go back", "TextLabel: Open the campaign", "TextLabel: Start the mission", "DescriptionLabel: Take Hawk along");
+		FollowFrom(TutorialStageEnum.UPGRADE_ARMOR, "[HudPanel]",
+			"BUY_ITEM", "TextLabel: Open the campaign", "TextLabel: Buy an aid kit", "DescriptionLabel: Their commander",
+			"use Gold x150", "BATTLE_USE_ITEM", "TextLabel: Start the mission");
+		using (ServerTests.RunningServer server = new ServerTests.RunningServer())
+		using (StartedGame game = new StartedGame(ServerTests.SaveOfAPlayerPastTheTutorial(TutorialStageEnum.FB_CONNECT)))
+		{
+			Assert.True(ServerTests.Until("FINISHED_TUTORIAL", game));
+			string screen = game.Screen();
+			for (int i = 0; i < 240 && screen.Contains("[WaitResponsePanel]"); i++)
+			{
+				game.Input("wait 0.5");
+				screen = game.Screen();
+				Thread.Sleep(250);
+			}
+			Assert.Contains("[LobbyPanel]", screen);
+			Assert.DoesNotContain("[WaitResponsePanel]", screen);
 			Assert.True(game.Quit());
 		}
 	}

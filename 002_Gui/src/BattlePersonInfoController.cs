@@ -76,6 +76,6 @@ public class BattlePersonInfoController
 
 	private void UpdateHealth(Person person)
 	{
-		person.Widget.GetComponentInChildren<UIProgressBar>().value = IsDead(person) ? 0f : person.Ally.CharacteristicsController.HealthFactor;
+		person.Widget.GetComponentInChildren<UIProgressBar>(true).value = IsDead(person) ? 0f : person.Ally.CharacteristicsController.HealthFactor;
 	}
 }

@@ -78,7 +78,7 @@ namespace Server
             for (int i = 0; i < PlayersPerMatch; i++)
             {
                 Account account = s_Queue[i].Account;
-                account.Funds[(int)ArmoryPriceType.ENERGY_PVP] -= StaticData.EnergyOnPvpBattle;
+                Master.SpendEnergy(account, ArmoryPriceType.ENERGY_PVP, StaticData.EnergyOnPvpBattle);
                 match.Fighters.Add(new Fighter { Match = match, Account = account, Team = i % 2, SpawnId = i, MaxHealth = MaxHealth(account), Stats = new BattlePlayerStats { ClientId = account.ClientId } });
                 s_Queue[i].Push(new NSFindGame { GameServerAddress = Program.Address, Token = match.Token });
             }

@@ -77,6 +77,7 @@ namespace Server
         public static ExpTableData ExpTable;
         private static LeaguesData s_Leagues;
         private static DailyRewardContainer s_DailyReward;
+        private static int s_MissionEnergy;
         private static readonly Dictionary<byte, ShopAbstractTemplate> s_Slots = new Dictionary<byte, ShopAbstractTemplate>();
         private static readonly Dictionary<int, AchievementMeta> s_Achievements = new Dictionary<int, AchievementMeta>();
         private static readonly Dictionary<string, Account> s_Accounts = new Dictionary<string, Account>();
@@ -98,6 +99,8 @@ namespace Server
             ExpTable = new ExpTableData();
             s_Leagues = new LeaguesData();
             s_DailyReward = new DailyRewardData().Container;
+            // The client plays its missions on the normal difficulty.
+            s_MissionEnergy = Resources.Load<LevelObjectContainer>(LevelObjectData.ContainerAssetName).CampaignNormalEnergyRequirments;
             Battle.Load();
         }
 
@@ -191,6 +194,7 @@ namespace Server
                     break;
                 case NCBattlePvEBegin begin:
                     account.Mission = begin.MissionId;
+                    SpendEnergy(account, ArmoryPriceType.ENERGY_PVE, s_MissionEnergy);
                     session.Reply(request, Error.Ok);
                     break;
                 case NCBattlePvEEnd end:
@@ -255,6 +259,17 @@ namespace Server
                     account.Master.Push(new NSPlayerLevelUp { Currency = given.Where(x => x.CurrencyType != (byte)ArmoryPriceType.ENERGY_PVE).ToList() });
             }
             return currency;
+        }
+
+        /// <summary>
+        /// A battle's energy is taken here, not by the client, which learns the new count from the
+        /// push.
+        /// </summary>
+        public static void SpendEnergy(Account account, ArmoryPriceType energy, int price)
+        {
+            int[] funds = new int[account.Funds.Length];
+            funds[(int)energy] = -price;
+            Grant(account, funds, true);
         }
 
         public static int Level(Dictionary<byte, ArmorInfo> armors, ShopArmorTemplate armor)

@@ -226,6 +226,8 @@ namespace NetClient.Core
             if (!Finished)
             {
                 GUICommonGodVoice.ShowText("Connection lost!", 5);
+                // The players leave the battle as at its finish, so their monitors stop sending.
+                FinishBattle();
             }
             GuiController.Instance.GetPanel<HudPanel>().ToMenuAction();
         }

@@ -29,6 +29,7 @@ namespace NetClient.Handlers
 			if (packet.Pvp)
 			{				
 				MainController.GameStates.Player.Funds.AddReward(new PlayerPureReward(packet.Currency));
+				GameEvents.PlayerFundsChanged();
 
                 var rewardPanel = GuiController.Instance.GetPanel<MultiplayerRewardPanel>();
                 rewardPanel.BattleReward(packet);
