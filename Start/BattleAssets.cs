@@ -66,7 +66,8 @@ public static class BattleAssets
 			s_BonusHolder = Prefab(BonusHolder().gameObject).GetComponent<AICharacterController>();
 			AICharacterController opponent = Enemy("Opponent", "Weapons/Carbine", 400);
 			opponent.Specialization = AICharacterController.AISpecializationType.Opponent;
-			// The other player's hero throws the grenades its player throws.
+			// The other player's hero throws the grenades and fires the rocket launcher its player takes up.
+			opponent.WeaponController.RocketLauncherContainer = Resources.Load<WeaponInfoContainer>("Weapons/RocketLauncher");
 			opponent.WeaponController.GrenadeContainer = new List<WeaponController.GrenadeContainerItem>
 			{
 				InHand(opponent, WeaponController.GrenadeType.FRAG, s_Frag),

@@ -8,7 +8,7 @@ using static SceneKit;
 
 public static class LevelScenes
 {
-	// A level scene: its camera and listener, and the ground. The level itself comes with the scenario.
+	// A level scene: its camera and listener, the ground and the buildings. The level itself comes with the scenario.
 	public static void Build(string sceneName)
 	{
 		GameObject camera = Tag(Go("Main Camera", null, typeof(Camera), typeof(AudioListener)), "MainCamera");
@@ -16,6 +16,10 @@ public static class LevelScenes
 		BoxCollider ground = Layer(Go("Ground", null, typeof(BoxCollider)), "Environment").GetComponent<BoxCollider>();
 		ground.center = new Vector3(0f, -0.5f, 0f);
 		ground.size = new Vector3(200f, 1f, 200f);
+		// The buildings behind the enemy lines, which a shot over their heads ends on.
+		BoxCollider wall = Layer(Go("Wall", null, typeof(BoxCollider)), "Environment").GetComponent<BoxCollider>();
+		wall.center = new Vector3(0f, 10f, 40f);
+		wall.size = new Vector3(200f, 20f, 1f);
 	}
 
 	// The scenarios, by the enemies of each wave; the last level's last wave brings its boss.
@@ -179,8 +183,8 @@ public static class LevelScenes
 		return scenario;
 	}
 
-	// After the first wave the player falls back to a crossroads and picks the next wave on the ground: the left
-	// cover's or the right one's; either is the last.
+	// After the first wave the player falls back to a crossroads and picks the next wave by the sign ahead, on either
+	// side of his line of sight: the left cover's or the right one's; either is the last.
 	static GameObject PathChoice(GameObject scenario)
 	{
 		LevelSettings level = scenario.GetComponent<LevelSettings>();
@@ -198,7 +202,7 @@ public static class LevelScenes
 		foreach (int wave in new[] { 1, 2 })
 		{
 			GameObject selector = Go(wave == 1 ? "LeftPath" : "RightPath", choice, typeof(WaveSelectorObject), typeof(BoxCollider));
-			selector.transform.localPosition = new Vector3(wave == 1 ? -3f : 3f, 1.5f, 6f);
+			selector.transform.localPosition = new Vector3(wave == 1 ? -0.3f : 2.7f, 2f, 11f);
 			selector.GetComponent<WaveSelectorObject>().WaveIndex = wave + 1;
 		}
 		level.Waves[0].MoveToAfterEnd = crossroads;

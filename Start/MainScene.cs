@@ -211,6 +211,9 @@ public static class MainScene
 		EnemyMarkersPanel markers = P<EnemyMarkersPanel>();
 		markers.MarkersPrefab = Item("Marker", typeof(MarkerScript));
 		markers.MarkersPrefab.GetComponent<BoxCollider2D>().enabled = false;
+		// A marker's widgets show and hide with its root.
+		Transform markerRoot = markers.MarkersPrefab.GetComponent<MarkerScript>().MarkerRoot.transform;
+		foreach (Transform t in markers.MarkersPrefab.transform.Cast<Transform>().Where(t => t != markerRoot).ToArray()) t.SetParent(markerRoot, false);
 		markers.PreloadCount = 5;
 		markers.TimeShowHealthBar = 2f;
 		markers.TimeToEnableArrow = 1f;

@@ -10,64 +10,303 @@ using Xunit;
 
 public class BattleJobTests
 {
-	// A player at the tutorial's first menu stage (every mission open, no server needed), with what the job needs.
-	static string Save(Action<GameState> edit)
+	// A player at the tutorial's stage whose battle is the job's mission (offline; the helper leads to it), of that
+	// level, past the tutorial's own battle, with what the job needs.
+	static string Save(TutorialStageEnum stage, int level, Action<GameState> edit = null)
 	{
-		string folder = ServerTests.SaveOfAPlayerPastTheTutorial(TutorialStageEnum.START_MISSION);
+		string folder = ServerTests.SaveOfAPlayerPastTheTutorial(stage);
 		GameState state = new GameState();
-		state.GlobalVars.Integer[TutorialController.TutorialParamName] = (int)TutorialStageEnum.START_MISSION;
-		edit(state);
+		state.GlobalVars.Integer[TutorialController.TutorialParamName] = (int)stage;
+		state.Levels.Info("Tutorial").Completed = true;
+		state.Player.Funds[ArmoryPriceType.EXPERIENCE] = new[] { 0, 200, 500, 900, 1400, 2000, 2700, 3500 }[level - 1];
+		if (edit != null) edit(state);
 		state.SaveStates();
 		return folder;
 	}
 
-	// A player of that level, done with the tutorial's battle.
-	static string Save(int level)
+	// From the lobby as the helper leads: the campaign, the items bought on the mission's panel, and its battle.
+	static void Play(StartedGame game, params string[] items)
 	{
-		return Save(state =>
-		{
-			state.Levels.Info("Tutorial").Completed = true;
-			state.Player.Funds[ArmoryPriceType.EXPERIENCE] = new[] { 0, 200, 500, 900, 1400, 2000, 2700, 3500 }[level - 1];
-		});
-	}
-
-	// From the lobby: the campaign's map, the mission ("1 - 4" is the third after the tutorial), the items bought on
-	// its panel, and the battle under way.
-	static void Play(StartedGame game, string mission, params string[] items)
-	{
-		foreach (string line in new[] { "wait 5", "tap Campaign", "wait 2", "tap " + mission }.Concat(items.Select(i => "tap " + i)).Concat(new[] { "tap PlayButton", "wait 12" }))
+		foreach (string line in new[] { "wait 5", "tap HelperEventTrigger", "wait 2" }.Concat(items.Select(i => "tap " + i)).Concat(new[] { "tap HelperEventTrigger", "wait 10" }))
 			game.Input(line);
 	}
 
-	// Fires rounds at the enemy covers from the middle cover until the screen shows the text; gives what it showed.
-	static string ShootUntil(StartedGame game, string text, int rounds)
+	// Plays on as a player who follows the hints shown and otherwise fires a round from the cover that the arrows
+	// show, until the screen shows the text; gives all that it showed.
+	static string Fight(StartedGame game, string until, int rounds)
 	{
 		string printed = "";
-		for (int i = 0; i < rounds && !printed.Contains(text); i++)
+		for (int i = 0; i < rounds && !printed.Contains(until); i++)
 		{
-			foreach (string line in BattleTests.ShootRound(0f)) game.Input(line);
-			printed += game.Screen();
+			string screen = game.Screen();
+			printed += screen;
+			bool left = screen.Contains("button MoveToLeftCoverButton"), right = screen.Contains("button MoveToRightCoverButton");
+			IEnumerable<string> lines = screen.Contains("button HelperEventTrigger") ? new[] { "tap HelperEventTrigger", "wait 1" } :
+				left || right ? BattleTests.ShootRound(left == right ? 0f : right ? -5f : 5f) : new[] { "wait 1" };
+			foreach (string line in lines) game.Input(line);
 		}
 		return printed;
+	}
+
+	// A round of fire from the cover at coverX (BattleTests.ShootRound), looking at the screen at each enemy cover.
+	static string Round(StartedGame game, float coverX)
+	{
+		string printed = "";
+		foreach (string line in BattleTests.ShootRound(coverX))
+		{
+			game.Input(line);
+			if (line.StartsWith("wait")) printed += game.Screen();
+		}
+		return printed;
+	}
+
+	static string Label(string screen, string name)
+	{
+		return Regex.Match(screen, "  " + name + ": (.*)").Groups[1].Value.Trim();
 	}
 
 	[Fact]
 	// The last mission's last wave brings the boss, whose health shows once it comes; its fall ends the mission, won.
 	public void BossFallEndsTheMission()
 	{
-		using (StartedGame game = new StartedGame(Save(4)))
+		using (StartedGame game = new StartedGame(Save(TutorialStageEnum.BATTLE_USE_ITEM, 5)))
 		{
-			Play(game, "1 - 5");
+			Play(game);
 			Assert.DoesNotContain("[BossHealthPanel]", game.Screen());
-			string printed = BattleTests.ShootUntilTheEnd(game, 40);
-			Assert.Contains("[BossHealthPanel]", printed);
-			Assert.Contains("level end, success True", printed);
+			string printed = Fight(game, "[BattleRewardPanel]", 40);
+			Assert.Matches(@"\[BossHealthPanel\][\s\S]*level end, success True", printed);
 			Assert.True(game.Quit());
 		}
 	}
 
-	static string Label(string screen, string name)
+	[Fact]
+	// The third mission opens on a view of the enemy lines, the HUD away, until the player taps; then the battle is
+	// on.
+	public void MissionOpensOnTheEnemyLinesUntilATap()
 	{
-		return Regex.Match(screen, "  " + name + ": (.*)").Groups[1].Value.Trim();
+		using (StartedGame game = new StartedGame(Save(TutorialStageEnum.BATTLE_MERCENARY_TRY, 4)))
+		{
+			foreach (string line in new[] { "wait 5", "tap HelperEventTrigger", "wait 2", "tap HelperEventTrigger", "wait 2.5" }) game.Input(line);
+			string intro = game.Screen();
+			Assert.Contains("[GUICommonScreenLock]" + Environment.NewLine + "  TapLabel: Tap to continue", intro);
+			Assert.DoesNotContain("[BattleActionPanel]", intro);
+			game.Input("tap GUICommonScreenLock/Button");
+			game.Input("wait 1");
+			string battle = game.Screen();
+			Assert.DoesNotContain("[GUICommonScreenLock]", battle);
+			Assert.Contains("button FireButton", battle);
+			Assert.True(game.Quit());
+		}
+	}
+
+	[Fact]
+	// After the third mission's first wave the player picks the next wave on the ground while the game waits; the left
+	// path leads to the cover with the mounted gun, whose shots are its own.
+	public void PathChoiceLeadsToTheMountedGun()
+	{
+		using (StartedGame game = new StartedGame(Save(TutorialStageEnum.BATTLE_MERCENARY_TRY, 4)))
+		{
+			Play(game);
+			Assert.Contains("[ChoosePathPanel]", Fight(game, "[ChoosePathPanel]", 10));
+			// The player looks ahead, where the two ways show.
+			foreach (string line in new[] { "wait 3", "drag -1000 -1000", "drag 0 200", "drag 600 0" }) game.Input(line);
+			string choice = game.Screen();
+			Assert.Contains("[ChoosePathPanel]", choice);
+			Assert.DoesNotContain("[HudPanel]", choice);
+			foreach (string line in new[] { "tap LeftPath", "wait 8" }) game.Input(line);
+			string gun = Round(game, -5f) + Round(game, -5f);
+			Assert.DoesNotContain("[ChoosePathPanel]", gun);
+			Assert.Contains("DamageLabel: 45", gun);
+			Assert.True(game.Quit());
+		}
+	}
+
+	[Fact]
+	// With a second weapon and a grenade bought on the mission's panel: the helper's swap and the swap button, a shot
+	// that stands the player up, the cover button that takes him back, a reload and a grenade thrown.
+	public void SwapFireCoverReloadAndThrow()
+	{
+		string save = Save(TutorialStageEnum.BATTLE_SWAP_WEAPON, 2, state =>
+		{
+			// A weapon's slot goes by its name as the game shows it.
+			state.Shop.WeaponSlotInfo("[00FF00]Longshot Rifle[-]").Buyed = true;
+			state.Player.Equip.SecondarySlotKey = "[00FF00]Longshot Rifle[-]";
+		});
+		using (StartedGame game = new StartedGame(save))
+		{
+			Play(game, "Frag Grenade");
+			Assert.Contains("TextLabel: Switch to your secondary weapon", game.Screen());
+			game.Input("tap HelperEventTrigger");
+			game.Input("wait 2");
+			Assert.Contains("MainWeaponNameLabel: Longshot Rifle", game.Screen());
+			game.Input("tap SwapWeaponButton");
+			game.Input("wait 2");
+			Assert.Contains("MainWeaponNameLabel: Ranger Carbine", game.Screen());
+			foreach (string line in new[] { "hold FireButton", "drag -1000 -1000", "drag 0 200", "drag 540 0", "wait 1", "release FireButton", "wait 0.5" }) game.Input(line);
+			string aiming = game.Screen();
+			Assert.DoesNotContain("AmmoLabel: 30/30", aiming);
+			Assert.Contains("button CoverButton" + Environment.NewLine, aiming);
+			game.Input("tap CoverButton");
+			game.Input("wait 0.5");
+			Assert.Contains("button CoverButton (disabled)", game.Screen());
+			game.Input("tap ReloadButton");
+			game.Input("wait 3");
+			Assert.Contains("AmmoLabel: 30/30", game.Screen());
+			Assert.Contains("button Button \"1\"", game.Screen());
+			game.Input("tap Button");
+			game.Input("wait 2");
+			Assert.Contains("button Button \"0\"", game.Screen());
+			Assert.True(game.Quit());
+		}
+	}
+
+	[Fact]
+	// In the second mission the grenadiers' grenades are announced; a shot at the barrel by the enemies' middle cover
+	// blows it up with the enemy beside it, and a shot at the crate in the field gives an item.
+	public void BarrelCrateAndGrenadeWarnings()
+	{
+		using (StartedGame game = new StartedGame(Save(TutorialStageEnum.BATTLE_HAZARD_TUTORIAL, 3)))
+		{
+			Play(game);
+			string warned = game.Screen();
+			for (int i = 0; i < 20 && !warned.Contains("[HazardPanel]"); i++)
+			{
+				game.Input("wait 0.5");
+				warned += game.Screen();
+			}
+			Assert.Contains("[HazardPanel]", warned);
+			// The barrel stands 17.7 m ahead, 1 m right of the view and 1.2 m below it; the crate 9.7 m ahead, 2.5 m left.
+			foreach (string line in new[] { "drag -1000 -1000", "drag 0 161", "drag 632 0", "hold FireButton", "wait 1" }) game.Input(line);
+			Assert.Contains("TextLabel: Boom!", game.Screen());
+			foreach (string line in new[] { "release FireButton", "drag -1000 -1000", "drag 0 132", "drag 455 0", "hold FireButton", "wait 0.4" }) game.Input(line);
+			Assert.Contains("ItemGetTrailLabel: Frag Grenade x1", game.Screen());
+			game.Input("release FireButton");
+			Assert.True(game.Quit());
+		}
+	}
+
+	[Fact]
+	// The enemies' hits flash the screen, kills show their combo; fury from hits and kills fills up to a rampage:
+	// explosive bullets for 10 s of game time, which runs slowed to 0.8 meanwhile.
+	public void CombosAndTheRampageInSlowMotion()
+	{
+		using (StartedGame game = new StartedGame(Save(TutorialStageEnum.START_MISSION, 2)))
+		{
+			Play(game);
+			// Rounds from the cover the arrows show, up to the rampage.
+			string printed = "";
+			for (int i = 0; i < 5 && !printed.Contains("TrailLabel: Rampage!"); i++)
+			{
+				string screen = game.Screen();
+				bool left = screen.Contains("button MoveToLeftCoverButton"), right = screen.Contains("button MoveToRightCoverButton");
+				foreach (string line in BattleTests.ShootRound(left == right ? 0f : right ? -5f : 5f))
+				{
+					if (printed.Contains("TrailLabel: Rampage!")) break;
+					game.Input(line);
+					if (line.StartsWith("wait")) printed += game.Screen();
+				}
+			}
+			game.Input("release FireButton");
+			// The enemies' hits flash the screen red.
+			Assert.Contains("[BloodScreenPanel]", printed);
+			Assert.Contains("TextLabel: Kill!", printed);
+			Assert.Contains("TextLabel: Double kill!", printed);
+			string rampage = game.Screen();
+			Assert.Contains("TrailLabel: Rampage!", rampage);
+			game.Input("wait 2.5");
+			Assert.Equal(int.Parse(Label(rampage, "Time")) - 2, int.Parse(Label(game.Screen(), "Time")));
+			Assert.True(game.Quit());
+		}
+	}
+
+	[Fact]
+	// A player who holds out with aid kits but clears no wave loses when the mission's five minutes run out, and
+	// plays the mission again from the menu.
+	public void TimeRunsOutAndTheMissionIsPlayedAgain()
+	{
+		using (StartedGame game = new StartedGame(Save(TutorialStageEnum.START_MISSION, 8)))
+		{
+			Play(game, "Aid Kit", "Aid Kit", "Aid Kit", "Aid Kit", "Aid Kit");
+			string screen = "";
+			for (int i = 0; i < 10 && !screen.Contains("[BattleFailedPanel]"); i++)
+			{
+				game.Input("wait 40");
+				screen = game.Screen();
+				if (!screen.Contains("[BattleFailedPanel]")) game.Input("tap Button");
+			}
+			Assert.Contains("level end, success False", screen);
+			Assert.Contains("AdviceLabel: Time's up!", screen);
+			foreach (string line in new[] { "tap BattleFailedPanel/Button", "wait 5", "tap HelperEventTrigger", "wait 2", "tap HelperEventTrigger", "wait 10" }) game.Input(line);
+			string again = game.Screen();
+			Assert.DoesNotContain("[BattleFailedPanel]", again);
+			Assert.Contains("TimeLabel: 04:5", again);
+			Assert.Contains("button FireButton", again);
+			Assert.True(game.Quit());
+		}
+	}
+
+	[Fact]
+	// The pause button stops the battle under the settings, which show the mission; closing them goes on, and their
+	// menu button leaves the battle for the lobby.
+	public void PauseAndLeaveTheBattle()
+	{
+		using (StartedGame game = new StartedGame(Save(TutorialStageEnum.START_MISSION, 2)))
+		{
+			Play(game);
+			game.Input("tap PauseButton");
+			string paused = game.Screen();
+			Assert.Contains("MissionNameLabel: Tutorial", paused);
+			game.Input("wait 5");
+			Assert.Equal(Label(paused, "TimeLabel"), Label(game.Screen(), "TimeLabel"));
+			game.Input("tap CloseButton");
+			game.Input("wait 3");
+			string resumed = game.Screen();
+			Assert.DoesNotContain("[SettingsPanel]", resumed);
+			Assert.NotEqual(Label(paused, "TimeLabel"), Label(resumed, "TimeLabel"));
+			foreach (string line in new[] { "tap PauseButton", "wait 1", "tap MainMenuButton", "wait 5" }) game.Input(line);
+			string lobby = game.Screen();
+			Assert.Contains("[LobbyPanel]", lobby);
+			Assert.DoesNotContain("[HudPanel]", lobby);
+			Assert.True(game.Quit());
+		}
+	}
+
+	[Fact]
+	// The challenge mode stays locked in the lobby: its button opens nothing.
+	public void ChallengeStaysLocked()
+	{
+		using (StartedGame game = new StartedGame(Save(TutorialStageEnum.START_MISSION, 2)))
+		{
+			foreach (string line in new[] { "wait 5", "tap Challenge", "wait 2" }) game.Input(line);
+			string lobby = game.Screen();
+			Assert.Contains("[LobbyPanel]", lobby);
+			Assert.Equal(new[] { "[BackgroundPanel]", "[BottomNavigationPanel]", "[HelperController]", "[LobbyPanel]", "[PlayerRenderPanel]", "[TopPanel]" }, Regex.Matches(lobby, @"^\[\w+\]", RegexOptions.Multiline).Select(m => m.Value));
+			Assert.True(game.Quit());
+		}
+	}
+
+	[Fact]
+	// A hired and active mercenary joins the player in battle: Hawk's rifle clears the third mission's first wave
+	// while the player holds his fire.
+	public void MercenaryClearsAWaveBesideThePlayer()
+	{
+		string save = Save(TutorialStageEnum.BATTLE_MERCENARY_TRY, 4, state =>
+		{
+			MercenaryStateInfo hawk = state.Shop.MercenarySlotInfo(MercenaryType.MT_SNIPER.ToString());
+			hawk.Buyed = hawk.Active = true;
+		});
+		using (StartedGame game = new StartedGame(save))
+		{
+			Play(game);
+			string printed = "";
+			for (int i = 0; i < 12 && !printed.Contains("[ChoosePathPanel]"); i++)
+			{
+				game.Input("wait 5");
+				printed += game.Screen();
+			}
+			Assert.Contains("[ChoosePathPanel]", printed);
+			Assert.DoesNotContain("[BattleComboPanel]", printed);
+			Assert.True(game.Quit());
+		}
 	}
 }

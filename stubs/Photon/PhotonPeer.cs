@@ -48,8 +48,9 @@ namespace ExitGames.Client.Photon
     /// <summary>
     /// Whatever the protocol asked for, the peer speaks TCP to "host:port" (port 5055 when none is
     /// given). A thread of its own opens the socket and reads frames; Service() hands the statuses,
-    /// responses and events to the listener on the caller's thread. Encryption is not done:
-    /// EstablishEncryption reports EncryptionEstablished.
+    /// responses and events to the listener on the caller's thread. The first Service() after Connect
+    /// waits for the outcome of the connect, so that it comes at the same frame whatever the thread's
+    /// timing. Encryption is not done: EstablishEncryption reports EncryptionEstablished.
     /// </summary>
     public class PhotonPeer
     {
@@ -60,6 +61,7 @@ namespace ExitGames.Client.Photon
         // a debug message or the body of a frame; entries of a socket that was closed meanwhile are dropped.
         private readonly ConcurrentQueue<(TcpClient from, object item)> m_Incoming = new ConcurrentQueue<(TcpClient, object)>();
         private volatile TcpClient m_Client;
+        private ManualResetEventSlim m_Connecting;
 
         public DebugLevel DebugOut { get; set; }
 
@@ -88,7 +90,8 @@ namespace ExitGames.Client.Photon
             PeerState = PeerStateValue.Connecting;
             TcpClient client = new TcpClient();
             m_Client = client;
-            new Thread(() => Receive(client, serverAddress, applicationName)) { IsBackground = true }.Start();
+            ManualResetEventSlim connecting = m_Connecting = new ManualResetEventSlim();
+            new Thread(() => Receive(client, connecting, serverAddress, applicationName)) { IsBackground = true }.Start();
             return true;
         }
 
@@ -135,6 +138,8 @@ namespace ExitGames.Client.Photon
         public void Service()
         {
             (TcpClient from, object item) next;
+            if (m_Connecting != null)
+                m_Connecting.Wait();
             while (m_Incoming.TryDequeue(out next))
             {
                 if (next.from != null && next.from != m_Client)
@@ -181,7 +186,7 @@ namespace ExitGames.Client.Photon
             PeerState = PeerStateValue.Disconnected;
         }
 
-        private void Receive(TcpClient client, string serverAddress, string applicationName)
+        private void Receive(TcpClient client, ManualResetEventSlim connecting, string serverAddress, string applicationName)
         {
             bool connected = false;
             try
@@ -192,6 +197,7 @@ namespace ExitGames.Client.Photon
                 new Frame { Kind = Frame.Init, Message = applicationName }.Write(stream);
                 connected = true;
                 m_Incoming.Enqueue((client, StatusCode.Connect));
+                connecting.Set();
                 byte[] body;
                 while ((body = Frame.ReadBytes(stream)) != null)
                     m_Incoming.Enqueue((client, body));
@@ -201,6 +207,7 @@ namespace ExitGames.Client.Photon
                 m_Incoming.Enqueue((client, e.Message));
             }
             m_Incoming.Enqueue((client, connected ? StatusCode.DisconnectByServer : StatusCode.Disconnect));
+            connecting.Set();
         }
     }
 }

@@ -266,7 +266,11 @@ namespace Server
                 account.Stats.TotalReward += reward[(int)ArmoryPriceType.GOLD];
                 List<CurrencyInfo> currency = Master.Grant(account, reward, false);
                 if (account.Master != null)
+                {
                     account.Master.Push(new NSBattleReward { Pvp = true, Currency = currency, Win = win, Rating = account.League.Rating, RatingDiff = diff });
+                    // The lobby's league shows the new rating.
+                    account.Master.Push(Master.Leagues(account));
+                }
             }
             Console.WriteLine("Match over: " + (winner == null ? "draw" : "team " + winner + " won"));
         }

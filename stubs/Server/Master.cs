@@ -166,8 +166,7 @@ namespace Server
                     session.Reply(request, Error.Ok, new NSSendStats { Stats = { account.Stats } });
                     break;
                 case NCRequestLeagues _:
-                    long seconds = (long)(DateTime.UtcNow - new DateTime(2001, 1, 1)).TotalSeconds;
-                    session.Reply(request, Error.Ok, new NSLeagues { TicksLeftToWeeklyReward = (uint)(SecondsPerWeek - seconds % SecondsPerWeek), League = account.League });
+                    session.Reply(request, Error.Ok, Leagues(account));
                     break;
                 case NCRequestClaimWeeklyReward _:
                     if (!account.League.CanClaim)
@@ -270,6 +269,12 @@ namespace Server
             int[] funds = new int[account.Funds.Length];
             funds[(int)energy] = -price;
             Grant(account, funds, true);
+        }
+
+        public static NSLeagues Leagues(Account account)
+        {
+            long seconds = (long)(DateTime.UtcNow - new DateTime(2001, 1, 1)).TotalSeconds;
+            return new NSLeagues { TicksLeftToWeeklyReward = (uint)(SecondsPerWeek - seconds % SecondsPerWeek), League = account.League };
         }
 
         public static int Level(Dictionary<byte, ArmorInfo> armors, ShopArmorTemplate armor)

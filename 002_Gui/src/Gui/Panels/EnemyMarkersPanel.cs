@@ -100,14 +100,12 @@ namespace Gui.Panels
         public void MarkerRegisterHandler(GameEvents.MarkerEventInfo markerInfo)
         {
             MarkerScript markerFromPool = this.GetMarkerFromPool();
-System.Console.WriteLine("TMPDEBUG reg " + markerInfo.MarkerComponent.GetType().Name + " " + ((Component)markerInfo.MarkerComponent).gameObject.GetHashCode() + " " + System.Environment.StackTrace.Split('\n')[3]);
             markerFromPool.SetMarkerInfo(markerInfo.MarkerComponent);
         }
 
         [PublicAPI]
         public void MarkerUnregisterHandler(GameEvents.MarkerEventInfo markerInfo)
         {
-System.Console.WriteLine("TMPDEBUG unreg " + markerInfo.MarkerComponent.GetType().Name + " " + ((Component)markerInfo.MarkerComponent).gameObject.GetHashCode()+ " " + System.Environment.StackTrace.Split('\n')[3]);
             foreach (MarkerScript script in this._markerScriptList)
             {
                 // Every marker bound to the component is released, not only the first.
