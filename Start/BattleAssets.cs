@@ -325,6 +325,8 @@ public static class BattleAssets
 		AICharacterController drone = Drone("BonusHolder", null, Relations(CharacterGroup.Civil));
 		BonusHolderController holder = drone.gameObject.AddComponent<BonusHolderController>();
 		holder.BonusNode = Go("BonusNode", drone.transform).transform;
+		// A drone has no head: a hit on its hull, where the aim magnet draws the view, is the head hit that drops the bonus.
+		drone.ChestBone.Find("BodyHitBox").GetComponent<HitBox>().BodyPart = BodyPart.HEAD;
 		foreach (BonusType type in Enum.GetValues(typeof(BonusType)))
 		{
 			Model(Go(type.ToString(), holder.BonusNode, typeof(BonusHolderNodeSelector))).GetComponent<BonusHolderNodeSelector>().type = type;

@@ -31,6 +31,8 @@ public static class LevelScenes
 		Prefab(tutorial, "Scenarios/Tutorial");
 		GameObject mission = Scenario("Mission01", true, 3, 4, 5);
 		Helpers(mission, "LevelStart", HelperWidgetEnum.SWAP_WEAPON);
+		// The bonus carrier comes down over the field, 10 m ahead of the first cover.
+		Add<AckBonusDroneControl>("BonusDrone", mission.transform.Find("Acks/LevelStart"));
 		Prefab(mission, "Scenarios/Mission01");
 		mission = Grenadiers(Scenario("Mission02", true, 4, 5, 6));
 		Helpers(mission, "FirstWaveEnd", HelperWidgetEnum.CHANGE_COVER);
@@ -115,6 +117,7 @@ public static class LevelScenes
 				sequence.Rule = new SpawnRule
 				{
 					EnemyTemplate = trooper,
+					SpawnTag = "",
 					RepeatCount = waves[w] / sequences + (s < waves[w] % sequences ? 1 : 0),
 					StartDelay = s,
 					Delay = 3f,
@@ -184,7 +187,8 @@ public static class LevelScenes
 	}
 
 	// After the first wave the player falls back to a crossroads and picks the next wave by the sign ahead, on either
-	// side of his line of sight: the left cover's or the right one's; either is the last.
+	// side of his line of sight: the left cover's or the right one's; either is the last. The left wave's enemies are
+	// the left path's, which the mission's main objective has the player clear.
 	static GameObject PathChoice(GameObject scenario)
 	{
 		LevelSettings level = scenario.GetComponent<LevelSettings>();
@@ -204,6 +208,10 @@ public static class LevelScenes
 			GameObject selector = Go(wave == 1 ? "LeftPath" : "RightPath", choice, typeof(WaveSelectorObject), typeof(BoxCollider));
 			selector.transform.localPosition = new Vector3(wave == 1 ? -0.3f : 2.7f, 2f, 11f);
 			selector.GetComponent<WaveSelectorObject>().WaveIndex = wave + 1;
+		}
+		foreach (SpawnSequence sequence in scenario.GetComponentsInChildren<SpawnSequence>())
+		{
+			if (sequence.AutoLaunch == 2) sequence.Rule.SpawnTag = "LeftPath";
 		}
 		level.Waves[0].MoveToAfterEnd = crossroads;
 		level.Waves[1].NextType = LevelWaveNextEnum.CUSTOM;

@@ -122,6 +122,23 @@ public class BattleJobTests
 	}
 
 	[Fact]
+	// The third mission's main objective is to clear the left path: a player who takes the right one fights its wave
+	// out and loses the mission on that objective.
+	public void RightPathFailsTheMissionObjective()
+	{
+		using (StartedGame game = new StartedGame(Save(TutorialStageEnum.BATTLE_MERCENARY_TRY, 4)))
+		{
+			Play(game);
+			Fight(game, "[ChoosePathPanel]", 10);
+			foreach (string line in new[] { "wait 3", "drag -1000 -1000", "drag 0 200", "drag 600 0", "tap RightPath", "wait 8" }) game.Input(line);
+			string printed = Fight(game, "[BattleFailedPanel]", 40);
+			Assert.Contains("level end, success False", printed);
+			Assert.Equal("Mission failed: Clear the left path", Label(printed, "AdviceLabel"));
+			Assert.True(game.Quit());
+		}
+	}
+
+	[Fact]
 	// With a second weapon and a grenade bought on the mission's panel: the helper's swap and the swap button, a shot
 	// that stands the player up, the cover button that takes him back, a reload and a grenade thrown.
 	public void SwapFireCoverReloadAndThrow()
@@ -156,6 +173,22 @@ public class BattleJobTests
 			game.Input("tap Button");
 			game.Input("wait 2");
 			Assert.Contains("button Button \"0\"", game.Screen());
+			Assert.True(game.Quit());
+		}
+	}
+
+	[Fact]
+	// The first mission opens on the bonus carrier coming down over the field: the player looks up where it comes and
+	// fires; a hit on its hull, a drone's head, drops its bonus, whose time shows on the HUD.
+	public void CarrierDropsItsBonusToAHeadHit()
+	{
+		using (StartedGame game = new StartedGame(Save(TutorialStageEnum.BATTLE_SWAP_WEAPON, 2)))
+		{
+			Play(game);
+			foreach (string line in new[] { "tap HelperEventTrigger", "wait 2", "drag -1000 -1000", "drag 0 200", "drag 571 108", "hold FireButton", "wait 5", "release FireButton" }) game.Input(line);
+			string screen = game.Screen();
+			Assert.Matches(@"\[HudPanel\]\s+Time: \d+", screen);
+			Assert.DoesNotContain("Rampage!", screen);
 			Assert.True(game.Quit());
 		}
 	}

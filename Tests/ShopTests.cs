@@ -15,6 +15,16 @@ public class ShopTests
 		return game;
 	}
 
+	// From the lobby, the first mission won online (level 2, with its level reward claimed): back on the missions.
+	static void WinTheFirstMission(StartedGame game)
+	{
+		foreach (string line in new[] { "tap Campaign", "wait 2", "tap 1 - 2", "tap PlayButton", "wait 15" })
+			game.Input(line);
+		Assert.Contains("level end, success True", BattleTests.ShootUntilTheEnd(game, 40));
+		foreach (string line in new[] { "tap BattleRewardPanel/Button", "wait 5", "tap ClaimButton", "wait 1" })
+			game.Input(line);
+	}
+
 	// The line of the screen that shows a widget, from its panel on.
 	static string Line(string screen, string panel, string widget)
 	{
@@ -77,8 +87,9 @@ public class ShopTests
 	}
 
 	[Fact]
-	// Full energy takes no refill: the player is told so and pays nothing.
-	public void FullEnergyIsNotRefilled()
+	// Full energy takes no refill: the player is told so and pays nothing. Once a mission has taken some, the
+	// diamonds of the first mission won fill it up.
+	public void EnergyIsRefilledOnceBelowFull()
 	{
 		using (new ServerTests.RunningServer())
 		using (StartedGame game = InTheLobby())
@@ -89,12 +100,23 @@ public class ShopTests
 			Assert.Equal("EnergyValueLabel: 100/100", Line(screen, "BuyEnergyPanel", "EnergyValueLabel"));
 			Assert.Contains("[GUICommonGodVoice]" + Environment.NewLine + "  Text: Your energy is already full", screen);
 			Assert.DoesNotContain("[NotEnoughMoneyPanel]", screen);
+			game.Input("tap CloseButton");
+			WinTheFirstMission(game);
+			foreach (string line in new[] { "tap PlayButton", "wait 15", "tap PauseButton", "wait 1", "tap MainMenuButton", "wait 5", "tap 90/100", "wait 1" })
+				game.Input(line);
+			Assert.Equal("RefillButtonValue: 5", Line(game.Screen(), "BuyEnergyPanel", "RefillButtonValue"));
+			game.Input("tap RefillButton");
+			Assert.True(ServerTests.Until("button Button \"100/100\"", game));
+			screen = game.Screen();
+			Assert.DoesNotContain("[BuyEnergyPanel]", screen);
+			Assert.Contains("button Button \"0\"", screen);
 		}
 	}
 
 	[Fact]
-	// The helmet's first upgrade costs 3 of its parts, which a new player hasn't: it stays at its level.
-	public void GearUpgradeWantsItsParts()
+	// The helmet's first upgrade costs 3 of its parts, which a new player hasn't: it stays at its level. The level
+	// that the first mission won brings gives them, and the helmet goes up a level.
+	public void GearIsUpgradedWithItsParts()
 	{
 		using (new ServerTests.RunningServer())
 		using (StartedGame game = InTheLobby())
@@ -105,12 +127,22 @@ public class ShopTests
 			Assert.Equal("GearCountLabel: 0/3", Line(screen, "GearUpgradePanel", "GearCountLabel"));
 			Assert.Equal("FromValueLabel: 1", Line(screen, "GearUpgradePanel", "FromValueLabel"));
 			Assert.Contains("[GUICommonGodVoice]" + Environment.NewLine + "  Text: Not enough Combat Helmet", screen);
+			foreach (string line in new[] { "tap CloseButton", "tap BackButton", "wait 1" })
+				game.Input(line);
+			WinTheFirstMission(game);
+			foreach (string line in new[] { "tap Inventory", "wait 1", "tap Lv. 1", "wait 1" })
+				game.Input(line);
+			Assert.Equal("GearCountLabel: 3/3", Line(game.Screen(), "GearUpgradePanel", "GearCountLabel"));
+			game.Input("tap UpgradeButton");
+			Assert.True(ServerTests.Until("FromValueLabel: 2", game));
+			Assert.Equal("GearCountLabel: 0/5", Line(game.Screen(), "GearUpgradePanel", "GearCountLabel"));
 		}
 	}
 
 	[Fact]
-	// The mercenary is hired from level 2: a new player is told so and keeps the price.
-	public void MercenaryIsHiredFromLevelTwo()
+	// The mercenary is hired from level 2: a new player is told so and keeps the price. At level 2, from the first
+	// mission won, he is hired, left at base and taken to battle again, and renamed.
+	public void MercenaryIsHiredFromLevelTwoAndRenamed()
 	{
 		using (new ServerTests.RunningServer())
 		using (StartedGame game = InTheLobby())
@@ -122,6 +154,21 @@ public class ShopTests
 			Assert.Equal("LockLabel: 2", Line(screen, "MercenaryPanel", "LockLabel"));
 			Assert.Contains("[GUICommonGodVoice]" + Environment.NewLine + "  Text: A higher level is required", screen);
 			Assert.Contains("button Button \"4500\"", screen);
+			game.Input("tap BackButton");
+			WinTheFirstMission(game);
+			foreach (string line in new[] { "tap Squad", "wait 1", "tap BuyButton" })
+				game.Input(line);
+			Assert.True(ServerTests.Until("button Button \"3950\"", game));
+			Assert.Equal("ActivateButtonLabel: Leave at base", Line(game.Screen(), "MercenaryPanel", "ActivateButtonLabel"));
+			game.Input("tap ActivateButton");
+			Assert.Equal("ActivateButtonLabel: Take to battle", Line(game.Screen(), "MercenaryPanel", "ActivateButtonLabel"));
+			game.Input("tap ActivateButton");
+			Assert.Equal("ActivateButtonLabel: Leave at base", Line(game.Screen(), "MercenaryPanel", "ActivateButtonLabel"));
+			foreach (string line in new[] { "tap RenameButton", "wait 1", "type PlayerNameInput Rook", "tap RenamePanel/RenameButton", "wait 1" })
+				game.Input(line);
+			screen = game.Screen();
+			Assert.DoesNotContain("[RenamePanel]", screen);
+			Assert.Equal("MercenaryNameLabel: Rook", Line(screen, "MercenaryPanel", "MercenaryNameLabel"));
 		}
 	}
 
