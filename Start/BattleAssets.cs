@@ -57,6 +57,13 @@ public static class BattleAssets
 			grenadier.AIParams = new AIProbabilityVector { ToUseItem = 0.5f };
 			grenadier.WeaponController.GrenadeContainer = new List<WeaponController.GrenadeContainerItem> { InHand(grenadier, WeaponController.GrenadeType.FRAG, s_Frag) };
 			Prefab(grenadier.gameObject, "Prefabs/Enemies/Grenadier");
+			// The medic heals the wounded of its own side who call for it.
+			AICharacterController medic = Enemy("Medic", "Weapons/Npc/HostileRifle", 80);
+			medic.AIBasicType = AICharacterController.AIBasicTypeEnum.Medic;
+			medic.Specialization = AICharacterController.AISpecializationType.Medic;
+			medic.Relations.Friends = new[] { CharacterGroup.Enemy };
+			medic.SkillTemplates = new[] { Resources.Load<SkillInfoContainer>("Skills/Active/MedicHeal") };
+			Prefab(medic.gameObject, "Prefabs/Enemies/Medic");
 			AICharacterController boss = Enemy("Boss", "Weapons/Npc/HostileRifle", 600);
 			boss.Specialization = AICharacterController.AISpecializationType.Boss;
 			// Not preloaded: the boss takes the stage (and its health panel) when it spawns.
@@ -119,8 +126,8 @@ public static class BattleAssets
 		return new AnimationEvent { time = time, functionName = function };
 	}
 
-	// Base layer: idle, the throw (its event releases the grenade) and death; the body overlay swaps the weapon
-	// (its event takes the new one); the custom layer holds the win taunts.
+	// Base layer: idle, the throw (its event releases the grenade), the heal cast and death; the body overlay swaps the
+	// weapon (its event takes the new one); the custom layer holds the win taunts.
 	static RuntimeAnimatorController CharacterAnimator()
 	{
 		RuntimeAnimatorController c = new RuntimeAnimatorController();
@@ -134,6 +141,8 @@ public static class BattleAssets
 		EngineHost.State(c, 0, "Death", EngineHost.Clip("Death", 1f, false));
 		EngineHost.Transition(c, 0, null, "Throw", 0.1f, -1f, "Throw");
 		EngineHost.Transition(c, 0, "Throw", "Idle", 0.1f, 1f);
+		EngineHost.State(c, 0, "HealCast", EngineHost.Clip("HealCast", 1f, false));
+		EngineHost.Transition(c, 0, "HealCast", "Idle", 0.1f, 1f);
 		EngineHost.Transition(c, 0, null, "Death", 0.1f, -1f, "Death");
 		EngineHost.Transition(c, 0, "Death", "Idle", 0.1f, -1f, "!Death");
 		EngineHost.State(c, 1, "Idle", null);

@@ -38,7 +38,7 @@ public static class LevelScenes
 		Helpers(mission, "FirstWaveEnd", HelperWidgetEnum.CHANGE_COVER);
 		Prefab(Pickups(mission), "Scenarios/Mission02");
 		Prefab(Turret(PathChoice(Intro(Scenario("Mission03", true, 5, 6, 7)))), "Scenarios/Mission03");
-		mission = Boss(Scenario("Mission04", true, 5, 6, 6));
+		mission = Medic(Boss(Scenario("Mission04", true, 5, 6, 6)));
 		Items(mission, "LevelStart", "Shop/Items/Drone", "Shop/Items/AidKit");
 		Helpers(mission, "LevelStart", HelperWidgetEnum.DRONE_BUTTON);
 		Helpers(mission, "FirstWaveEnd", HelperWidgetEnum.AID_KIT_BUTTON);
@@ -320,6 +320,13 @@ public static class LevelScenes
 		{
 			if (sequence.name.EndsWith("_1")) sequence.Rule.EnemyTemplate = Resources.Load<AICharacterController>("Prefabs/Enemies/Grenadier");
 		}
+		return scenario;
+	}
+
+	// The first wave's last enemy is a medic, who heals the wounded of its side that call for it.
+	static GameObject Medic(GameObject scenario)
+	{
+		scenario.transform.Find("Spawn0_3").GetComponent<SpawnSequence>().Rule.EnemyTemplate = Resources.Load<AICharacterController>("Prefabs/Enemies/Medic");
 		return scenario;
 	}
 

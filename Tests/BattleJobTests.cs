@@ -342,4 +342,26 @@ public class BattleJobTests
 			Assert.True(game.Quit());
 		}
 	}
+
+	[Fact]
+	// The last mission's first wave brings a medic: past the drone's hint, the player's short burst at the middle enemy
+	// cover wounds the trooper there, who calls the medic beside him; its heal shows over him tick by tick, 10 a tick
+	// (the skill's 8 raised by the medic's level; the player's hits show 38).
+	public void MedicHealsAWoundedTrooper()
+	{
+		using (StartedGame game = new StartedGame(Save(TutorialStageEnum.BATTLE_USE_ITEM, 5)))
+		{
+			Play(game);
+			foreach (string line in new[] { "tap HelperEventTrigger", "wait 1", "drag -1000 -1000", "drag 0 200", "drag 583 0", "hold FireButton", "wait 0.6", "release FireButton" }) game.Input(line);
+			string printed = "";
+			// A number shows for a moment: the player looks at the screen every 0.1 s.
+			for (int i = 0; i < 50 && !Regex.IsMatch(printed, @"DamageLabel: 10\r?\n"); i++)
+			{
+				game.Input("wait 0.1");
+				printed += game.Screen();
+			}
+			Assert.Matches(@"DamageLabel: 10\r?\n", printed);
+			Assert.True(game.Quit());
+		}
+	}
 }
