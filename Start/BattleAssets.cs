@@ -64,6 +64,13 @@ public static class BattleAssets
 			medic.Relations.Friends = new[] { CharacterGroup.Enemy };
 			medic.SkillTemplates = new[] { Resources.Load<SkillInfoContainer>("Skills/Active/MedicHeal") };
 			Prefab(medic.gameObject, "Prefabs/Enemies/Medic");
+			// The commander raises the protection of the comrades near him, cooldown after cooldown.
+			AICharacterController commander = Enemy("Commander", "Weapons/Npc/HostileRifle", 80);
+			commander.AIBasicType = AICharacterController.AIBasicTypeEnum.Commander;
+			commander.Specialization = AICharacterController.AISpecializationType.Commander;
+			commander.Relations.Friends = new[] { CharacterGroup.Enemy };
+			commander.SkillTemplates = new[] { Resources.Load<SkillInfoContainer>("Skills/Active/CommanderProtection") };
+			Prefab(commander.gameObject, "Prefabs/Enemies/Commander");
 			AICharacterController boss = Enemy("Boss", "Weapons/Npc/HostileRifle", 600);
 			boss.Specialization = AICharacterController.AISpecializationType.Boss;
 			// Not preloaded: the boss takes the stage (and its health panel) when it spawns.

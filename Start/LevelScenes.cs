@@ -38,7 +38,7 @@ public static class LevelScenes
 		Helpers(mission, "FirstWaveEnd", HelperWidgetEnum.CHANGE_COVER);
 		Prefab(Pickups(mission), "Scenarios/Mission02");
 		Prefab(Turret(PathChoice(Intro(Scenario("Mission03", true, 5, 6, 7)))), "Scenarios/Mission03");
-		mission = Medic(Boss(Scenario("Mission04", true, 5, 6, 6)));
+		mission = Commander(Medic(Boss(Scenario("Mission04", true, 5, 6, 6))));
 		Items(mission, "LevelStart", "Shop/Items/Drone", "Shop/Items/AidKit");
 		Helpers(mission, "LevelStart", HelperWidgetEnum.DRONE_BUTTON);
 		Helpers(mission, "FirstWaveEnd", HelperWidgetEnum.AID_KIT_BUTTON);
@@ -327,6 +327,13 @@ public static class LevelScenes
 	static GameObject Medic(GameObject scenario)
 	{
 		scenario.transform.Find("Spawn0_3").GetComponent<SpawnSequence>().Rule.EnemyTemplate = Resources.Load<AICharacterController>("Prefabs/Enemies/Medic");
+		return scenario;
+	}
+
+	// The first wave's last comer is a commander, who raises the protection of the comrades at the covers beside his.
+	static GameObject Commander(GameObject scenario)
+	{
+		scenario.transform.Find("Spawn0_4").GetComponent<SpawnSequence>().Rule.EnemyTemplate = Resources.Load<AICharacterController>("Prefabs/Enemies/Commander");
 		return scenario;
 	}
 

@@ -364,4 +364,26 @@ public class BattleJobTests
 			Assert.True(game.Quit());
 		}
 	}
+
+	[Fact]
+	// The last mission's first wave brings a commander, who raises the protection of the comrades at the covers beside
+	// his for 3 s: the player's burst at the middle one shows 19 a hit, half the 38 that an unprotected trooper takes.
+	public void CommanderProtectsTheTrooperBesideHim()
+	{
+		using (StartedGame game = new StartedGame(Save(TutorialStageEnum.BATTLE_USE_ITEM, 5)))
+		{
+			Play(game);
+			foreach (string line in new[] { "tap HelperEventTrigger", "wait 1", "drag -1000 -1000", "drag 0 200", "drag 583 0", "hold FireButton" }) game.Input(line);
+			string printed = "";
+			for (int i = 0; i < 6; i++)
+			{
+				game.Input("wait 0.1");
+				printed += game.Screen();
+			}
+			game.Input("release FireButton");
+			Assert.Matches(@"DamageLabel: 19\r?\n", printed);
+			Assert.DoesNotContain("DamageLabel: 38", printed);
+			Assert.True(game.Quit());
+		}
+	}
 }

@@ -351,7 +351,7 @@ public class CharacteristicsController : BaseController
         if (MainController.IsNetworkGame || InvuriableState == InvuriableStateType.DEATH_PROTECTED)
             CurrentHp = Math.Max(1, CurrentHp);
 
-        GetDamageAction(damage, hitInfo);
+        GetDamageAction(actualDamage, hitInfo);
         OnReceiveDamage.Invoke(GameEvents.ZeroInfo);
     }
 
