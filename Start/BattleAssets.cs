@@ -71,6 +71,15 @@ public static class BattleAssets
 			commander.Relations.Friends = new[] { CharacterGroup.Enemy };
 			commander.SkillTemplates = new[] { Resources.Load<SkillInfoContainer>("Skills/Active/CommanderProtection") };
 			Prefab(commander.gameObject, "Prefabs/Enemies/Commander");
+			// The captain raises the attack power of the comrades near him, cooldown after cooldown.
+			AICharacterController captain = Enemy("Captain", "Weapons/Npc/HostileRifle", 80);
+			captain.AIBasicType = AICharacterController.AIBasicTypeEnum.Commander;
+			captain.Specialization = AICharacterController.AISpecializationType.Commander;
+			captain.Relations.Friends = new[] { CharacterGroup.Enemy };
+			captain.SkillTemplates = new[] { Resources.Load<SkillInfoContainer>("Skills/Active/CaptainAttackPower") };
+			// Not preloaded: he comes in a later wave, and the level's start draws no random numbers for him.
+			captain.PoolSize = 0;
+			Prefab(captain.gameObject, "Prefabs/Enemies/Captain");
 			AICharacterController boss = Enemy("Boss", "Weapons/Npc/HostileRifle", 600);
 			boss.Specialization = AICharacterController.AISpecializationType.Boss;
 			// Not preloaded: the boss takes the stage (and its health panel) when it spawns.

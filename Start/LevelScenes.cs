@@ -34,7 +34,7 @@ public static class LevelScenes
 		// The bonus carrier comes down over the field, 10 m ahead of the first cover.
 		Add<AckBonusDroneControl>("BonusDrone", mission.transform.Find("Acks/LevelStart"));
 		Prefab(mission, "Scenarios/Mission01");
-		mission = Grenadiers(Scenario("Mission02", true, 4, 5, 6));
+		mission = Captain(Grenadiers(Scenario("Mission02", true, 4, 5, 6)));
 		Helpers(mission, "FirstWaveEnd", HelperWidgetEnum.CHANGE_COVER);
 		Prefab(Pickups(mission), "Scenarios/Mission02");
 		Prefab(Turret(PathChoice(Intro(Scenario("Mission03", true, 5, 6, 7)))), "Scenarios/Mission03");
@@ -334,6 +334,13 @@ public static class LevelScenes
 	static GameObject Commander(GameObject scenario)
 	{
 		scenario.transform.Find("Spawn0_4").GetComponent<SpawnSequence>().Rule.EnemyTemplate = Resources.Load<AICharacterController>("Prefabs/Enemies/Commander");
+		return scenario;
+	}
+
+	// The second wave's first comer is a captain, who raises the attack power of the comrades at the covers beside his.
+	static GameObject Captain(GameObject scenario)
+	{
+		scenario.transform.Find("Spawn1_0").GetComponent<SpawnSequence>().Rule.EnemyTemplate = Resources.Load<AICharacterController>("Prefabs/Enemies/Captain");
 		return scenario;
 	}
 

@@ -148,8 +148,8 @@ public static class Program
 		return (toggle == null ? "" : toggle.value ? " [x]" : " [ ]") + (button.GetComponent<Collider2D>().enabled ? "" : " (disabled)");
 	}
 
-	// The visible panels, each with its labels and buttons (by object name, with the text they show); `screen` ends
-	// it with a blank line.
+	// The visible panels, each with its labels, buttons and bars (by object name, with the text or the share they
+	// show); `screen` ends it with a blank line.
 	public static string Screen()
 	{
 		StringBuilder sb = new StringBuilder();
@@ -165,6 +165,7 @@ public static class Program
 				UILabel label = t.GetComponent<UILabel>();
 				if (IsButton(t)) sb.AppendLine("  button " + t.name + (Text(t) != null && Text(t).text != "" ? " \"" + Plain(Text(t).text) + "\"" : Text(t) == null && Icon(t) != null ? " <" + Icon(t) + ">" : "") + State(t));
 				else if (label != null && label.text != "" && !shown.Contains(label)) sb.AppendLine("  " + t.name + ": " + Plain(label.text));
+				else if (t.GetComponent<UIProgressBar>() != null) sb.AppendLine("  " + t.name + ": " + Mathf.RoundToInt(t.GetComponent<UIProgressBar>().value * 100f) + "%");
 			}
 		}
 		return sb.ToString();

@@ -386,4 +386,27 @@ public class BattleJobTests
 			Assert.True(game.Quit());
 		}
 	}
+
+	[Fact]
+	// The second mission's second wave brings a captain, who raises the attack power of the comrades at the covers
+	// beside his by half for 3 s: the player, who cleared the first wave and now holds his fire (tapping the hints),
+	// sees their hits take 4% of his health on the HUD (23 to 25 of 616), where an unraised hit takes 2 or 3% (15 or 16).
+	public void CaptainRaisesTheAttackOfTheComradesBesideHim()
+	{
+		using (StartedGame game = new StartedGame(Save(TutorialStageEnum.BATTLE_HAZARD_TUTORIAL, 3)))
+		{
+			Play(game);
+			foreach (string line in BattleTests.ShootRound(0f).Concat(BattleTests.ShootRound(0f))) game.Input(line);
+			string printed = "";
+			for (int i = 0; i < 150; i++)
+			{
+				string screen = game.Screen();
+				printed += screen;
+				game.Input(screen.Contains("button HelperEventTrigger") ? "tap HelperEventTrigger" : "wait 0.1");
+			}
+			int[] health = Regex.Matches(printed, @"PlayerHealthProgressBar: (\d+)%").Select(m => int.Parse(m.Groups[1].Value)).Distinct().ToArray();
+			Assert.Contains(4, health.Zip(health.Skip(1), (before, after) => before - after));
+			Assert.True(game.Quit());
+		}
+	}
 }
