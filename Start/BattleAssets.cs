@@ -57,26 +57,9 @@ public static class BattleAssets
 			grenadier.AIParams = new AIProbabilityVector { ToUseItem = 0.5f };
 			grenadier.WeaponController.GrenadeContainer = new List<WeaponController.GrenadeContainerItem> { InHand(grenadier, WeaponController.GrenadeType.FRAG, s_Frag) };
 			Prefab(grenadier.gameObject, "Prefabs/Enemies/Grenadier");
-			// The medic heals the wounded of its own side who call for it.
-			AICharacterController medic = Enemy("Medic", "Weapons/Npc/HostileRifle", 80);
-			medic.AIBasicType = AICharacterController.AIBasicTypeEnum.Medic;
-			medic.Specialization = AICharacterController.AISpecializationType.Medic;
-			medic.Relations.Friends = new[] { CharacterGroup.Enemy };
-			medic.SkillTemplates = new[] { Resources.Load<SkillInfoContainer>("Skills/Active/MedicHeal") };
-			Prefab(medic.gameObject, "Prefabs/Enemies/Medic");
-			// The commander raises the protection of the comrades near him, cooldown after cooldown.
-			AICharacterController commander = Enemy("Commander", "Weapons/Npc/HostileRifle", 80);
-			commander.AIBasicType = AICharacterController.AIBasicTypeEnum.Commander;
-			commander.Specialization = AICharacterController.AISpecializationType.Commander;
-			commander.Relations.Friends = new[] { CharacterGroup.Enemy };
-			commander.SkillTemplates = new[] { Resources.Load<SkillInfoContainer>("Skills/Active/CommanderProtection") };
-			Prefab(commander.gameObject, "Prefabs/Enemies/Commander");
-			// The captain raises the attack power of the comrades near him, cooldown after cooldown.
-			AICharacterController captain = Enemy("Captain", "Weapons/Npc/HostileRifle", 80);
-			captain.AIBasicType = AICharacterController.AIBasicTypeEnum.Commander;
-			captain.Specialization = AICharacterController.AISpecializationType.Commander;
-			captain.Relations.Friends = new[] { CharacterGroup.Enemy };
-			captain.SkillTemplates = new[] { Resources.Load<SkillInfoContainer>("Skills/Active/CaptainAttackPower") };
+			Prefab(SkillUser("Medic", AICharacterController.AIBasicTypeEnum.Medic, AICharacterController.AISpecializationType.Medic, "MedicHeal").gameObject, "Prefabs/Enemies/Medic");
+			Prefab(SkillUser("Commander", AICharacterController.AIBasicTypeEnum.Commander, AICharacterController.AISpecializationType.Commander, "CommanderProtection").gameObject, "Prefabs/Enemies/Commander");
+			AICharacterController captain = SkillUser("Captain", AICharacterController.AIBasicTypeEnum.Commander, AICharacterController.AISpecializationType.Commander, "CaptainAttackPower");
 			// Not preloaded: he comes in a later wave, and the level's start draws no random numbers for him.
 			captain.PoolSize = 0;
 			Prefab(captain.gameObject, "Prefabs/Enemies/Captain");
@@ -334,6 +317,18 @@ public static class BattleAssets
 	}
 
 	// A hovering drone: the player's (an ally that shoots) or the bonus holder (carries a bonus model per type).
+	// An enemy that uses its skill on the comrades of its side near him, cooldown after cooldown: the medic heals the
+	// wounded who call for it; the commander raises their protection, the captain their attack power.
+	static AICharacterController SkillUser(string name, AICharacterController.AIBasicTypeEnum type, AICharacterController.AISpecializationType specialization, string skill)
+	{
+		AICharacterController enemy = Enemy(name, "Weapons/Npc/HostileRifle", 80);
+		enemy.AIBasicType = type;
+		enemy.Specialization = specialization;
+		enemy.Relations.Friends = new[] { CharacterGroup.Enemy };
+		enemy.SkillTemplates = new[] { Resources.Load<SkillInfoContainer>("Skills/Active/" + skill) };
+		return enemy;
+	}
+
 	static AICharacterController Drone(string name, string weapon, CharacterRelations relations)
 	{
 		AICharacterController drone = Soldier(name, weapon, relations, "HitBox");

@@ -34,11 +34,11 @@ public static class LevelScenes
 		// The bonus carrier comes down over the field, 10 m ahead of the first cover.
 		Add<AckBonusDroneControl>("BonusDrone", mission.transform.Find("Acks/LevelStart"));
 		Prefab(mission, "Scenarios/Mission01");
-		mission = Captain(Grenadiers(Scenario("Mission02", true, 4, 5, 6)));
+		mission = Swap(Grenadiers(Scenario("Mission02", true, 4, 5, 6)), "Spawn1_0", "Captain");
 		Helpers(mission, "FirstWaveEnd", HelperWidgetEnum.CHANGE_COVER);
 		Prefab(Pickups(mission), "Scenarios/Mission02");
 		Prefab(Turret(PathChoice(Intro(Scenario("Mission03", true, 5, 6, 7)))), "Scenarios/Mission03");
-		mission = Commander(Medic(Boss(Scenario("Mission04", true, 5, 6, 6))));
+		mission = Swap(Swap(Boss(Scenario("Mission04", true, 5, 6, 6)), "Spawn0_3", "Medic"), "Spawn0_4", "Commander");
 		Items(mission, "LevelStart", "Shop/Items/Drone", "Shop/Items/AidKit");
 		Helpers(mission, "LevelStart", HelperWidgetEnum.DRONE_BUTTON);
 		Helpers(mission, "FirstWaveEnd", HelperWidgetEnum.AID_KIT_BUTTON);
@@ -323,24 +323,11 @@ public static class LevelScenes
 		return scenario;
 	}
 
-	// The first wave's last enemy is a medic, who heals the wounded of its side that call for it.
-	static GameObject Medic(GameObject scenario)
+	// One spawn's enemy swapped for another: the medic of the last mission's first wave and the commander beside
+	// him, the captain who leads the second mission's second wave.
+	static GameObject Swap(GameObject scenario, string spawn, string enemy)
 	{
-		scenario.transform.Find("Spawn0_3").GetComponent<SpawnSequence>().Rule.EnemyTemplate = Resources.Load<AICharacterController>("Prefabs/Enemies/Medic");
-		return scenario;
-	}
-
-	// The first wave's last comer is a commander, who raises the protection of the comrades at the covers beside his.
-	static GameObject Commander(GameObject scenario)
-	{
-		scenario.transform.Find("Spawn0_4").GetComponent<SpawnSequence>().Rule.EnemyTemplate = Resources.Load<AICharacterController>("Prefabs/Enemies/Commander");
-		return scenario;
-	}
-
-	// The second wave's first comer is a captain, who raises the attack power of the comrades at the covers beside his.
-	static GameObject Captain(GameObject scenario)
-	{
-		scenario.transform.Find("Spawn1_0").GetComponent<SpawnSequence>().Rule.EnemyTemplate = Resources.Load<AICharacterController>("Prefabs/Enemies/Captain");
+		scenario.transform.Find(spawn).GetComponent<SpawnSequence>().Rule.EnemyTemplate = Resources.Load<AICharacterController>("Prefabs/Enemies/" + enemy);
 		return scenario;
 	}
 
