@@ -414,15 +414,14 @@ namespace UnityEngine
 
 	public struct Matrix4x4
 	{
-		// Row-major: m[row * 4 + column].
-		float[] m_M;
+		// The engine's fields (m<row><column>), declared column by column as the engine lays them out.
+		public float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
 
-		float[] M { get { return m_M ?? (m_M = new float[16]); } }
-
+		// A struct of floats keeps its fields in order, so the element's place is column * 4 + row.
 		internal float this[int row, int column]
 		{
-			get { return M[row * 4 + column]; }
-			set { M[row * 4 + column] = value; }
+			get { return System.Runtime.CompilerServices.Unsafe.Add(ref m00, column * 4 + row); }
+			set { System.Runtime.CompilerServices.Unsafe.Add(ref m00, column * 4 + row) = value; }
 		}
 
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
