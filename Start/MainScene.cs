@@ -78,6 +78,9 @@ public static class MainScene
 			f.SetValue(main.SoundController, f.FieldType == typeof(AudioClip) ? new AudioClip() : new[] { new AudioClip() });
 		}
 		main.SoundController.SlowMotion = new LoopedTripleSound { Intro = new AudioClip(), Loop = new AudioClip(), Outro = new AudioClip() };
+		// A blank looped track for each music signal that the game plays, and the scene's camera with its listener.
+		main.SoundController.MusicController.Nodes = new[] { JukeBox.MusicSignal.Town, JukeBox.MusicSignal.Battle }.Select(s => new JukeBox.Node { Signal = s, Sample = new AudioClip(), Looped = true }).ToArray();
+		Tag(Go("Main Camera", null, typeof(Camera), typeof(AudioListener)), "MainCamera");
 		Wire(Add<NetClient.Core.NetworkClient>("NetworkClient", main.transform));
 		BattleAssets.Fill(main);
 		UnityEngine.Object.Instantiate(s_Gui).name = s_Gui.name;
@@ -126,6 +129,8 @@ public static class MainScene
 			GameObject go = Go(t.Name, (battle.Contains(t) ? add : root).transform, typeof(UIPanel));
 			BasePanel panel = (BasePanel)go.AddComponent(t);
 			panel.Panel = go.GetComponent<UIPanel>();
+			// The sensitivity bar is a slider that the finger sets.
+			if (panel is SettingsPanel sensitivity) sensitivity.SensvityProgressBar = (UISlider)Widget(Go("SensvityProgressBar", go.transform), typeof(UISlider));
 			Wire(panel);
 			go.SetActive(t == typeof(SettingsPanel));
 		}
@@ -152,6 +157,13 @@ public static class MainScene
 			if (t.name.EndsWith("TeamPlayerInfoParent")) t.gameObject.AddComponent<StairsGrid>();
 		}
 		P<DailyRewardPanel>().RewardParent.AddComponent<CenteredGrid>();
+		// A won mission's objectives, a star each (a tap tells the objective).
+		BattleRewardPanel reward = P<BattleRewardPanel>();
+		reward.ObjectiveInfos = Enumerable.Range(1, 3).Select(i => Widget(Go("Objective" + i, reward.transform), typeof(UIButton))).Select(b => new Gui.Panels.ObjectiveInfo { Button = (UIButton)b, Sprite = b.GetComponent<UISprite>() }).ToArray();
+		// A case's reward (what it gave, its weapon and the claim button) fades in once the case opens.
+		OpenCasePanel openCase = P<OpenCasePanel>();
+		openCase.RewardTweeners = new Component[] { openCase.HeadLabel, openCase.DescriptionLabel, openCase.WeaponObjectParent.transform, openCase.ClaimButton }.Select(c => (UITweener)Widget(c.gameObject, typeof(TweenAlpha))).ToArray();
+		foreach (TweenAlpha a in openCase.RewardTweeners) a.from = 0f;
 		// Panels that others subscribe to while initializing come first.
 		P<PvPLoadingScreenPanel>().InitializeOrder = 3;
 		P<MultiplayerPanel>().InitializeOrder = P<ClaimPanel>().InitializeOrder = P<RenamePanel>().InitializeOrder = 2;
@@ -184,7 +196,10 @@ public static class MainScene
 		inventory.GearParents = new[] { Widget(Go("GearParent1", inventory.transform), typeof(UIGrid)).gameObject, Widget(Go("GearParent2", inventory.transform), typeof(UIGrid)).gameObject };
 		inventory.GearChildCount = 2;
 		HudPanel hud = P<HudPanel>();
-		hud.HudController.InventoryItemPrefab = Item("InventoryItem", typeof(InventoryItemScript));
+		// An item takes the touch on its own collider, which its script switches off at a count of 0.
+		InventoryItemScript slot = Go("InventoryItem", null, typeof(UIWidget), typeof(BoxCollider2D), typeof(UIEventTrigger)).AddComponent<InventoryItemScript>();
+		slot.Button = slot.GetComponent<UIEventTrigger>();
+		hud.HudController.InventoryItemPrefab = Prefab(Wire(slot).gameObject);
 		hud.DamageDirectionController.DamageDirectionPrefab = Item("DamageDirection", typeof(DamageDirectionScript));
 		hud.DamageMessageController.DamageMessagePrefab = Item("DamageMessage", typeof(DamageMessageScript));
 		// A damage number fades out as it flies, and like the markers it takes no touch (a drag may start on it).
@@ -235,7 +250,7 @@ public static class MainScene
 		P<BossWarningPanel>().ShowTime = 2f;
 		P<BloodScreenPanel>().HitTime = 0.5f;
 		P<BloodScreenPanel>().HitCurve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f));
-		P<LoadingScreenPanel>().ProgressBarSmoothTime = 0.1f;
+		P<LoadingScreenPanel>().ProgressBarSmoothTime = P<TutorialLoadScreenPanel>().ProgressBarSmoothTime = 0.1f;
 		P<HelperController>().SoftnessFactor = 0.1f;
 		// The helper's UIPanel is a child, so that its own object stays active and runs its coroutines while hidden.
 		HelperController helper = P<HelperController>();
@@ -257,6 +272,8 @@ public static class MainScene
 		GUICommonGodVoice voice = Add<GUICommonGodVoice>("GodVoice", root.transform);
 		voice.gameObject.AddComponent<UIPanel>();
 		Label("Text", Add<UIWidget>("Container", voice.transform).transform);
+		// A debug build's overlay (its frame rate and log line), kept across loads with the GUI.
+		Wire(Add<DebugOverlay>("DebugOverlay", root.transform));
 		return Prefab(root);
 	}
 

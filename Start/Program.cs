@@ -1,5 +1,6 @@
 // The start: does the engine's part (host settings, scenes, frames, the player's input) and runs the game. The
-// player's input comes a line at a time: tap/hold/release NAME, type NAME TEXT, drag DX DY, wait SECONDS, screen, quit.
+// player's input comes a line at a time: tap/hold/release NAME, type NAME TEXT, drag [NAME] DX DY, wait SECONDS, screen,
+// quit.
 using System;
 using System.Globalization;
 using System.IO;
@@ -14,9 +15,13 @@ public static class Program
 {
 	public static void Main(string[] args)
 	{
+		// START_DEBUG_BUILD=1 starts the game as a debug build.
+		EngineHost.DebugBuild = Environment.GetEnvironmentVariable("START_DEBUG_BUILD") == "1";
 		Setup(args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("START_SAVE_DIR") ?? Path.Combine(AppContext.BaseDirectory, "save"));
 		string line;
 		while ((line = Console.ReadLine()) != null && Execute(line)) { }
+		// As the engine ends, the live objects hear of it (unless the game quit itself).
+		Application.Quit();
 	}
 
 	// The host settings and the first scene, as the engine starts the game; the save goes to saveFolder.
@@ -58,7 +63,7 @@ public static class Program
 				if (input == null) Console.WriteLine("No widget " + w[1]);
 				else input.GetComponent<UIInput>().value = rest.Substring(w[1].Length).Trim();
 				break;
-			case "drag": Drag(float.Parse(w[1], CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture)); break;
+			case "drag": Drag(string.Join(" ", w[1..^2]), float.Parse(w[^2], CultureInfo.InvariantCulture), float.Parse(w[^1], CultureInfo.InvariantCulture)); break;
 			case "wait": EngineHost.Run(float.Parse(rest, CultureInfo.InvariantCulture)); break;
 			case "screen": Console.WriteLine(Screen()); break;
 			case "quit": return false;
@@ -76,10 +81,17 @@ public static class Program
 			// A widget takes the finger at the screen's centre, an object in the world where the main camera shows it.
 			bool world = go.GetComponent<Collider>() != null && Camera.main != null;
 			EngineHost.TouchDown(0, world ? (Vector2)Camera.main.WorldToScreenPoint(go.transform.position) : new Vector2(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2));
-			UICamera.Press(go);
+			UICamera.Press(Under(go));
 			EngineHost.Frame();
 		}
 		return go != null;
+	}
+
+	// What a finger on the widget touches: the tutorial helper's blocking shadow while it shows, but on the helper's own.
+	static GameObject Under(GameObject go)
+	{
+		UITexture shadow = Object.FindObjectOfType<Gui.Panels.HelperController>()?.BackTexture;
+		return shadow != null && shadow.isVisible && go.GetComponentInParent<Gui.Panels.HelperController>() == null ? shadow.gameObject : go;
 	}
 
 	static void Release(string name)
@@ -89,17 +101,27 @@ public static class Program
 		EngineHost.Frame();
 	}
 
-	// A touch that starts outside the widgets and moves by (dx, dy) pixels over a few frames.
-	static void Drag(float dx, float dy)
+	// A touch that moves by (dx, dy) pixels over a few frames: from outside the widgets, or pressing the named widget
+	// (a bar at its thumb) and dragging it.
+	static void Drag(string name, float dx, float dy)
 	{
-		Vector2 from = new Vector2(UnityEngine.Screen.width * 0.75f, UnityEngine.Screen.height * 0.5f);
+		GameObject go = name == "" ? null : Find(name);
+		if (name != "" && go == null)
+		{
+			Console.WriteLine("No widget " + name);
+			return;
+		}
+		Vector2 from = go == null ? new Vector2(UnityEngine.Screen.width * 0.75f, UnityEngine.Screen.height * 0.5f) : UICamera.currentCamera.WorldToScreenPoint((go.GetComponent<UIProgressBar>()?.thumb ?? go.transform).position);
 		EngineHost.TouchDown(1, from);
 		EngineHost.Frame();
+		UICamera.Press(go, 1);
 		for (int i = 1; i <= 5; i++)
 		{
 			EngineHost.TouchMove(1, from + new Vector2(dx, dy) * (i / 5f));
 			EngineHost.Frame();
+			UICamera.Drag(new Vector2(dx, dy) / 5f, 1);
 		}
+		UICamera.Release(go, 1);
 		EngineHost.TouchUp(1);
 		EngineHost.Frame();
 	}
@@ -153,8 +175,8 @@ public static class Program
 	public static string Screen()
 	{
 		StringBuilder sb = new StringBuilder();
-		// The panels, and the banner of the game's messages while it shows.
-		foreach (MonoBehaviour panel in VisiblePanels().Concat<MonoBehaviour>(Object.FindObjectsOfType<GUICommonGodVoice>()))
+		// The panels, the banner of the game's messages while it shows, and a debug build's overlay.
+		foreach (MonoBehaviour panel in VisiblePanels().Concat<MonoBehaviour>(Object.FindObjectsOfType<GUICommonGodVoice>()).Concat(Object.FindObjectsOfType<DebugOverlay>()))
 		{
 			sb.AppendLine("[" + panel.GetType().Name + "]");
 			Transform[] all = panel.GetComponentsInChildren<Transform>();

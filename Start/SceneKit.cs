@@ -111,7 +111,7 @@ public static class SceneKit
 		else if (t == typeof(Gui.Mono.BaseGrid)) t = typeof(Gui.Mono.CenteredGrid);
 		else if (t == typeof(UIRect) || t == typeof(UIBasicSprite)) t = typeof(UISprite);
 		bool tween = typeof(UITweener).IsAssignableFrom(t);
-		if (tween || t == typeof(UIToggle) || t == typeof(UIEventTrigger) || t == typeof(UIButton))
+		if (tween || t == typeof(UIToggle) || t == typeof(UIEventTrigger) || t == typeof(UIButton) || t == typeof(UISlider))
 		{
 			if (go.GetComponent<UIWidget>() == null) go.AddComponent<UISprite>();
 			if (!tween && go.GetComponent<Collider2D>() == null) go.AddComponent<BoxCollider2D>();

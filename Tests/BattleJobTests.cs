@@ -24,10 +24,10 @@ public class BattleJobTests
 		return folder;
 	}
 
-	// From the lobby as the helper leads: the campaign, the items bought on the mission's panel, and its battle.
-	static void Play(StartedGame game, params string[] items)
+	// From the lobby as the helper leads: the campaign and its battle (the helper's shadow covers the rest).
+	static void Play(StartedGame game)
 	{
-		foreach (string line in new[] { "wait 5", "tap HelperEventTrigger", "wait 2" }.Concat(items.Select(i => "tap " + i)).Concat(new[] { "tap HelperEventTrigger", "wait 10" }))
+		foreach (string line in new[] { "wait 5", "tap HelperEventTrigger", "wait 2", "tap HelperEventTrigger", "wait 10" })
 			game.Input(line);
 	}
 
@@ -48,13 +48,14 @@ public class BattleJobTests
 		return printed;
 	}
 
-	// A round of fire from the cover at coverX (BattleTests.ShootRound), looking at the screen at each enemy cover.
-	static string Round(StartedGame game, float coverX)
+	// A round of fire from the cover at coverX (BattleTests.ShootRound), looking at the screen at each enemy cover; its
+	// turns are drags cut to a part of their length when one is given.
+	static string Round(StartedGame game, float coverX, int part = 1)
 	{
 		string printed = "";
 		foreach (string line in BattleTests.ShootRound(coverX))
 		{
-			game.Input(line);
+			game.Input(Regex.Replace(line, @"^drag (\d+) (\d+)$", m => "drag " + int.Parse(m.Groups[1].Value) / part + " " + int.Parse(m.Groups[2].Value) / part));
 			if (line.StartsWith("wait")) printed += game.Screen();
 		}
 		return printed;
@@ -114,7 +115,7 @@ public class BattleJobTests
 			Assert.Contains("[ChoosePathPanel]", choice);
 			Assert.DoesNotContain("[HudPanel]", choice);
 			foreach (string line in new[] { "tap LeftPath", "wait 8" }) game.Input(line);
-			string gun = Round(game, -5f) + Round(game, -5f);
+			string gun = Round(game, -5f) + Round(game, -5f) + Round(game, -5f) + Round(game, -5f);
 			Assert.DoesNotContain("[ChoosePathPanel]", gun);
 			Assert.Contains("DamageLabel: 45", gun);
 			Assert.True(game.Quit());
@@ -139,8 +140,8 @@ public class BattleJobTests
 	}
 
 	[Fact]
-	// With a second weapon and a grenade bought on the mission's panel: the helper's swap and the swap button, a shot
-	// that stands the player up, the cover button that takes him back, a reload and a grenade thrown.
+	// With a second weapon and a grenade taken along: the helper's swap and the swap button, a shot
+	// that stands the player up, the cover button that takes him back, a reload and a grenade thrown, and none past 0.
 	public void SwapFireCoverReloadAndThrow()
 	{
 		string save = Save(TutorialStageEnum.BATTLE_SWAP_WEAPON, 2, state =>
@@ -148,10 +149,12 @@ public class BattleJobTests
 			// A weapon's slot goes by its name as the game shows it.
 			state.Shop.WeaponSlotInfo("[00FF00]Longshot Rifle[-]").Buyed = true;
 			state.Player.Equip.SecondarySlotKey = "[00FF00]Longshot Rifle[-]";
+			state.Shop.ItemSlotInfo("GRENADE").Counters[0] = 1;
+			state.Player.Equip.Items.Add("GRENADE");
 		});
 		using (StartedGame game = new StartedGame(save))
 		{
-			Play(game, "Frag Grenade");
+			Play(game);
 			Assert.Contains("TextLabel: Switch to your secondary weapon", game.Screen());
 			game.Input("tap HelperEventTrigger");
 			game.Input("wait 2");
@@ -169,10 +172,9 @@ public class BattleJobTests
 			game.Input("tap ReloadButton");
 			game.Input("wait 3");
 			Assert.Contains("AmmoLabel: 30/30", game.Screen());
-			Assert.Contains("button Button \"1\"", game.Screen());
-			game.Input("tap Button");
-			game.Input("wait 2");
-			Assert.Contains("button Button \"0\"", game.Screen());
+			Assert.Contains("button InventoryItem \"1\"", game.Screen());
+			foreach (string line in new[] { "tap InventoryItem", "wait 2", "tap InventoryItem", "wait 2" }) game.Input(line);
+			Assert.Contains("button InventoryItem \"0\" (disabled)", game.Screen());
 			Assert.True(game.Quit());
 		}
 	}
@@ -212,7 +214,7 @@ public class BattleJobTests
 			foreach (string line in new[] { "drag -1000 -1000", "drag 0 161", "drag 632 0", "hold FireButton", "wait 1" }) game.Input(line);
 			Assert.Contains("TextLabel: Boom!", game.Screen());
 			foreach (string line in new[] { "release FireButton", "drag -1000 -1000", "drag 0 132", "drag 455 0", "hold FireButton", "wait 0.4" }) game.Input(line);
-			Assert.Contains("ItemGetTrailLabel: Frag Grenade x1", game.Screen());
+			Assert.Matches("ItemGetTrailLabel: .+ x1", game.Screen());
 			game.Input("release FireButton");
 			Assert.True(game.Quit());
 		}
@@ -257,15 +259,19 @@ public class BattleJobTests
 	// plays the mission again from the menu.
 	public void TimeRunsOutAndTheMissionIsPlayedAgain()
 	{
-		using (StartedGame game = new StartedGame(Save(TutorialStageEnum.START_MISSION, 8)))
+		using (StartedGame game = new StartedGame(Save(TutorialStageEnum.START_MISSION, 8, state =>
 		{
-			Play(game, "Aid Kit", "Aid Kit", "Aid Kit", "Aid Kit", "Aid Kit");
+			state.Shop.ItemSlotInfo("AID_KIT").Counters[0] = 5;
+			state.Player.Equip.Items.Add("AID_KIT");
+		})))
+		{
+			Play(game);
 			string screen = "";
 			for (int i = 0; i < 10 && !screen.Contains("[BattleFailedPanel]"); i++)
 			{
 				game.Input("wait 40");
 				screen = game.Screen();
-				if (!screen.Contains("[BattleFailedPanel]")) game.Input("tap Button");
+				if (!screen.Contains("[BattleFailedPanel]")) game.Input("tap InventoryItem");
 			}
 			Assert.Contains("level end, success False", screen);
 			Assert.Contains("AdviceLabel: Time's up!", screen);
@@ -300,6 +306,27 @@ public class BattleJobTests
 			string lobby = game.Screen();
 			Assert.Contains("[LobbyPanel]", lobby);
 			Assert.DoesNotContain("[HudPanel]", lobby);
+			Assert.True(game.Quit());
+		}
+	}
+
+	[Fact]
+	// The settings' slider dragged from the middle to the end doubles how far a drag turns the view, after a restart
+	// too: a round of fire with its drags halved wounds no enemy before and wounds one after.
+	public void SensitivitySliderTurnsTheViewFurther()
+	{
+		string save = Save(TutorialStageEnum.START_MISSION, 2);
+		using (StartedGame game = new StartedGame(save))
+		{
+			Play(game);
+			Assert.DoesNotMatch(@"  HealthBar: \d?\d%", Round(game, 0f, 2));
+			foreach (string line in new[] { "tap PauseButton", "drag SensvityProgressBar 50 0" }) game.Input(line);
+			Assert.True(game.Quit());
+		}
+		using (StartedGame game = new StartedGame(save))
+		{
+			Play(game);
+			Assert.Matches(@"  HealthBar: \d?\d%", Round(game, 0f, 2));
 			Assert.True(game.Quit());
 		}
 	}

@@ -24,15 +24,16 @@ public class BattleTests
 		yield return "release FireButton";
 	}
 
-	// Shoots round after round until the battle ends; the cover the player stands at shows in the arrows to the
-	// covers beside it (the middle one has both; none while the player moves). Gives all that the game printed.
+	// Shoots round after round until the battle ends, taking the helper's hints as they show; the cover the player
+	// stands at shows in the arrows to the covers beside it (the middle one has both; none while the player moves).
+	// Gives all that the game printed.
 	internal static string ShootUntilTheEnd(StartedGame game, int rounds)
 	{
 		string screen = game.Screen(), printed = screen;
 		for (int i = 0; i < rounds && !screen.Contains("[BattleRewardPanel]") && !screen.Contains("[BattleFailedPanel]"); i++)
 		{
 			bool left = screen.Contains("button MoveToLeftCoverButton"), right = screen.Contains("button MoveToRightCoverButton");
-			foreach (string line in left || right ? ShootRound(left == right ? 0f : right ? -5f : 5f) : new[] { "wait 1" }) game.Input(line);
+			foreach (string line in screen.Contains("button HelperEventTrigger") ? new[] { "tap HelperEventTrigger", "wait 1" } : left || right ? ShootRound(left == right ? 0f : right ? -5f : 5f) : new[] { "wait 1" }) game.Input(line);
 			printed += screen = game.Screen();
 		}
 		return printed;
@@ -48,7 +49,7 @@ public class BattleTests
 		{
 			foreach (string line in TutorialStart) game.Input(line);
 			Assert.Contains("[BattleRewardPanel]", ShootUntilTheEnd(game, 30));
-			foreach (string line in new[] { "tap BattleRewardPanel/Button", "wait 5", "tap ClaimButton", "wait 1", "tap Campaign", "wait 2", "tap 1 - 2", "tap PlayButton", "wait 15" })
+			foreach (string line in new[] { "tap BattleRewardPanel/Button", "wait 5", "tap ClaimButton", "wait 1", "tap HelperEventTrigger", "wait 2", "tap HelperEventTrigger", "wait 15" })
 				game.Input(line);
 			string printed = ShootUntilTheEnd(game, 40);
 			Assert.Contains("level end, success True", printed);

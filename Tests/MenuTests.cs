@@ -180,7 +180,7 @@ public class MenuTests
 		{
 			string screen = Play(game, "tap DropDownButton", "wait 1", "tap icon_statistic", "wait 1");
 			Assert.Contains("ProfileStatLabel: League: Bronze League", screen);
-			Assert.Contains("ProfileStatLabel: Rating: 1", screen);
+			Assert.Contains("ProfileStatLabel: Rating: 0", screen);
 			Assert.Contains("PlayerNameLabel: Player", screen);
 			screen = Play(game, "tap RenameButton", "wait 1", "type PlayerNameInput Ace", "tap RenamePanel/RenameButton", "wait 2");
 			Assert.DoesNotContain("[RenamePanel]", screen);
@@ -189,15 +189,17 @@ public class MenuTests
 	}
 
 	[Fact]
-	// The first mission won takes the player to level 2: back in the menu, the server's level reward is shown and
-	// claimed.
+	// The first mission won shows each of its objectives with its state and takes the player to level 2: back in the
+	// menu, the server's level reward is shown and claimed.
 	public void LevelUpRewardIsClaimedAfterAWonMission()
 	{
 		using (new ServerTests.RunningServer())
 		using (StartedGame game = ShopTests.InTheLobby())
 		{
 			Play(game, "tap Campaign", "wait 2", "tap 1 - 2", "tap PlayButton", "wait 15");
-			Assert.Contains("level end, success True", BattleTests.ShootUntilTheEnd(game, 40));
+			string won = BattleTests.ShootUntilTheEnd(game, 40);
+			Assert.Contains("level end, success True", won);
+			Assert.Matches("button Objective1 <star_yellow>\\s+button Objective2 <star_empty>\\s+button Objective3 <star_empty>", won);
 			string screen = Play(game, "tap BattleRewardPanel/Button", "wait 5");
 			Assert.Matches("\\[LevelUpRewardClaimPanel\\]\\s+LevelLabel: 2\\s+button Button\\s+button Button \"300\"", screen);
 			screen = Play(game, "tap ClaimButton", "wait 1");
@@ -224,13 +226,15 @@ public class MenuTests
 	}
 
 	[Fact]
-	// The leagues' prizes, from the best league down, beside the countdown to the weekly reward.
-	public void LeaguePrizesAreListed()
+	// The leaderboard of the server's players, and the leagues' prizes, from the best league down, beside the countdown
+	// to the weekly reward.
+	public void LeaderboardAndLeaguePrizesAreListed()
 	{
 		using (new ServerTests.RunningServer())
 		using (StartedGame game = ShopTests.InTheLobby())
 		{
 			string screen = Play(game, "tap Multiplayer", "wait 1", "tap RatingsButton", "wait 1");
+			Assert.Matches("RankLabel: 1\\s+NameLabel: Player\\s+PointsLabel: 0\\s+WinsLabel: 0\\s+LossesLabel: 0", screen);
 			Assert.Matches("StatNameLabel: Weekly reward:\\s+StatValueLabel: \\d+D \\d+H", screen);
 			Assert.Matches("LeagueNameLabel: Elite League\\s+MinRankLabel: 2000\\s+button Button \"4000\"[\\s\\S]*LeagueNameLabel: Bronze League\\s+MinRankLabel: 0\\s+button Button \"500\"", screen);
 		}

@@ -2,6 +2,7 @@
 // the search to its result, the search called off, an item, leaving and losing the game server, the ping, and the
 // energy that a battle costs.
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
@@ -40,8 +41,9 @@ public class PvpTests
 	[Fact]
 	// A searches until B searches too; the match costs each of them PvP energy and loads; the round counts down and
 	// opens the HUD. A slides along his cover: B, firing where A stood, hits nothing; turned to where A is, B kills him.
-	// A comes back, and B fights on to the frag limit: the result, the team table and the rating follow, and the
-	// lobby shows the reward and the new rating.
+	// A comes back, and B wounds him and stops: A's own bar shows the health that the server gave him, as his marker on
+	// B's screen does. B fights on to the frag limit: the result, the team table and the rating follow, and the lobby
+	// and the profile show the reward and the new rating.
 	public void MatchIsFoughtFromTheSearchToItsResult()
 	{
 		using (new ServerTests.RunningServer())
@@ -81,6 +83,12 @@ public class PvpTests
 			Assert.Contains("EnemyScoreLabel: 1", screen);
 
 			b.Input("drag 85 0");
+			Run(b, a, 15, "DamageLabel");
+			Run(b, a, 0.5f);
+			b.Input("release FireButton");
+			string health = Regex.Match(Run(b, a, 2), "HealthBar: \\d+%", RegexOptions.RightToLeft).Value;
+			Assert.Contains("PlayerHealthProgressBar: " + health.Substring(11), a.Screen());
+			b.Input("hold FireButton");
 			screen = Run(b, a, 240, "[MultiplayerRewardPanel]");
 			Assert.Contains("YourScoreLabel: 9", screen);
 			Assert.Contains("BattleResultLabel: Victory", screen);
@@ -99,14 +107,17 @@ public class PvpTests
 			Assert.Contains("[MultiplayerPanel]", screen);
 			Assert.Contains("button Button \"4700\"", screen);
 			Assert.Contains("RankLabel: 25", screen);
+			foreach (string line in new[] { "tap DropDownButton", "wait 1", "tap icon_statistic" }) b.Input(line);
+			Assert.Contains("ProfileStatLabel: Rating: 25", Run(b, a, 2));
 			Assert.DoesNotContain("Exception", m_Printed.ToString());
 		}
 	}
 
 	[Fact]
-	// The top bar's signal bars show the ping. A's search is called off from the prompt that Back opens, so B's search
-	// finds no one until A searches again, with a PvP grenade bought: thrown, it hurts B. B leaves the battle from the
-	// pause menu and A loses it with the server: each is told the connection is gone, back in the multiplayer panel.
+	// The top bar's signal bars show the ping in ms, whole frames of 20 ms. A's search is called off from the prompt
+	// that Back opens, so B's search finds no one until A searches again, with a PvP grenade bought: thrown, it hurts B.
+	// B leaves the battle from the pause menu and A loses it with the server: each is told the connection is gone, back
+	// in the multiplayer panel.
 	public void SearchIsCalledOffAndTheBattleLeftOrLost()
 	{
 		ServerTests.RunningServer server = new ServerTests.RunningServer();
@@ -117,7 +128,7 @@ public class PvpTests
 			{
 				ToTheMultiplayerPanel(a, b);
 				a.Input("tap WifiSignalWidget/Button");
-				Assert.Matches("\\[HintPanel\\]\\s+TextLabel: \\d+ms", Run(a, b, 1));
+				Assert.Matches("\\[HintPanel\\]\\s+TextLabel: \\d*[02468]0ms", Run(a, b, 1));
 
 				a.Input("tap PlayButton");
 				Run(a, b, 5, "Searching");
@@ -131,11 +142,11 @@ public class PvpTests
 				Assert.DoesNotContain("Match:", server.Output);
 
 				foreach (string line in new[] { "tap Frag Grenade (PvP)", "wait 1", "tap PlayButton" }) a.Input(line);
-				Assert.Contains("button Button \"1\"", Run(a, b, 40, "button MultiplayerRightArrowButton"));
+				Assert.Contains("button InventoryItem \"1\"", Run(a, b, 40, "button MultiplayerRightArrowButton"));
 				a.Input("tap 1");
 				string screen = Run(a, b, 8, "DamageLabel");
 				Assert.Contains("DamageLabel: 315", screen);
-				Assert.Contains("button Button \"0\"", screen);
+				Assert.Contains("button InventoryItem \"0\"", screen);
 
 				foreach (string line in new[] { "tap PauseButton", "wait 1", "tap MainMenuButton" }) b.Input(line);
 				screen = Run(b, a, 15, "[MultiplayerPanel]");

@@ -1,6 +1,6 @@
 // The game's rules under the jobs: in the test process on the game's own classes and data, when a mission opens,
 // energy coming back and the paths over the waypoints; through the start, the daily reward past its last day, the
-// campaign at a tutorial stage of no mission, and the items a level takes into battle.
+// campaign under the helper's shadow at a tutorial stage of no mission, and the items a level takes into battle.
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -124,28 +124,32 @@ public class RulesTests
 	}
 
 	[Fact]
-	// At a tutorial stage that plays no mission of its own (hiring the mercenary), the campaign opens on its last
-	// open mission, not on the tutorial's.
-	public void CampaignAtAStageOfNoMissionKeepsItsMission()
+	// At a tutorial stage that plays no mission of its own (hiring the mercenary), the helper's shadow covers the
+	// campaign: a tap there opens nothing, and the hint stays.
+	public void CampaignAtAStageOfNoMissionIsUnderTheShadow()
 	{
 		using (StartedGame game = AtTutorialStage(TutorialStageEnum.BUY_MERCENARY))
 		{
 			game.Input("tap Campaign");
 			game.Input("wait 1");
-			Assert.Contains("DescriptionLabel: Their commander", game.Screen());
+			string screen = game.Screen();
+			Assert.DoesNotContain("[MissionPanel]", screen);
+			Assert.Contains("TextLabel: Open your squad", screen);
 		}
 	}
 
 	[Fact]
-	// At level 2 a player has two item slots: of three items bought on the mission's panel, two go into the
-	// battle.
+	// At level 2 (the first mission won online) a player has two item slots: of three items bought on the mission's
+	// panel, two go into the battle.
 	public void ItemsGoIntoBattleAsManyAsTheLevelHasSlots()
 	{
-		using (StartedGame game = new StartedGame(ServerTests.SaveOfAPlayerPastTheTutorial(TutorialStageEnum.START_MISSION, 200)))
+		using (new ServerTests.RunningServer())
+		using (StartedGame game = ShopTests.InTheLobby())
 		{
-			foreach (string line in new[] { "wait 5", "tap HelperEventTrigger", "wait 2", "tap Frag Grenade", "tap Aid Kit", "tap Combat Drone", "tap HelperEventTrigger", "wait 10" })
+			ShopTests.WinTheFirstMission(game);
+			foreach (string line in new[] { "tap Frag Grenade", "tap Aid Kit", "tap Combat Drone", "wait 1", "tap PlayButton", "wait 15" })
 				game.Input(line);
-			Assert.Equal(2, Regex.Matches(Regex.Match(game.Screen(), @"\[HudPanel\][^\[]*").Value, "button Button \"1\"").Count);
+			Assert.Equal(2, Regex.Matches(Regex.Match(game.Screen(), @"\[HudPanel\][^\[]*").Value, "button InventoryItem \"1\"").Count);
 		}
 	}
 }

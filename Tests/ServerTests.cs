@@ -13,13 +13,14 @@ public class ServerTests
 {
 	[Fact]
 	// With the server running, a player past the tutorial gets through the connection lock, takes the day's reward
-	// and is in the lobby.
+	// (the first day's, shown and selected) and is in the lobby.
 	public void PlayerPastTheTutorialGetsIntoTheLobby()
 	{
 		using (RunningServer server = new RunningServer())
 		using (StartedGame game = new StartedGame(SaveOfAPlayerPastTheTutorial()))
 		{
 			Assert.True(Until("[DailyRewardPanel]", game));
+			Assert.Matches("\"Day 1\" \\[x\\][\\s\\S]*ValueLabel: 500[\\s\\S]*DayRewardLabel: Day 1", game.Screen());
 			game.Input("tap ClaimButton");
 			game.Input("wait 1");
 			string screen = game.Screen();

@@ -16,7 +16,7 @@ public class ShopTests
 	}
 
 	// From the lobby, the first mission won online (level 2, with its level reward claimed): back on the missions.
-	static void WinTheFirstMission(StartedGame game)
+	internal static void WinTheFirstMission(StartedGame game)
 	{
 		foreach (string line in new[] { "tap Campaign", "wait 2", "tap 1 - 2", "tap PlayButton", "wait 15" })
 			game.Input(line);
@@ -46,7 +46,8 @@ public class ShopTests
 	}
 
 	[Fact]
-	// A field case bought for credits opens on a weapon the server gave: a new one, or one the player has, upgraded.
+	// A field case bought for credits opens on a weapon the server gave: a new one, or one the player has, upgraded;
+	// once claimed, the case opens anew at its buy step.
 	public void WeaponCaseIsBoughtAndOpened()
 	{
 		using (new ServerTests.RunningServer())
@@ -58,6 +59,8 @@ public class ShopTests
 			Assert.True(ServerTests.Until("button Button \"3700\"", game));
 			game.Input("wait 2");
 			Assert.Matches("HeadLabel: (New weapon|Weapon upgraded)!", Line(game.Screen(), "OpenCasePanel", "HeadLabel"));
+			foreach (string line in new[] { "tap ClaimButton", "wait 2", "tap Field Case", "wait 2" }) game.Input(line);
+			Assert.Matches("\\[OpenCasePanel\\]\\s+BoxNameLabel: Field Case\\s+button Button \"800\"", game.Screen());
 		}
 	}
 
@@ -115,7 +118,8 @@ public class ShopTests
 
 	[Fact]
 	// The helmet's first upgrade costs 3 of its parts, which a new player hasn't: it stays at its level. The level
-	// that the first mission won brings gives them, and the helmet goes up a level.
+	// that the first mission won brings gives them, which the inventory shows, and the helmet goes up a level, and the
+	// health with it.
 	public void GearIsUpgradedWithItsParts()
 	{
 		using (new ServerTests.RunningServer())
@@ -130,12 +134,17 @@ public class ShopTests
 			foreach (string line in new[] { "tap CloseButton", "tap BackButton", "wait 1" })
 				game.Input(line);
 			WinTheFirstMission(game);
-			foreach (string line in new[] { "tap Inventory", "wait 1", "tap Lv. 1", "wait 1" })
+			foreach (string line in new[] { "tap Inventory", "wait 1" })
+				game.Input(line);
+			Assert.Equal("CountLabel: 3/3", Line(game.Screen(), "InventoryPanel", "CountLabel"));
+			foreach (string line in new[] { "tap Lv. 1", "wait 1" })
 				game.Input(line);
 			Assert.Equal("GearCountLabel: 3/3", Line(game.Screen(), "GearUpgradePanel", "GearCountLabel"));
 			game.Input("tap UpgradeButton");
 			Assert.True(ServerTests.Until("FromValueLabel: 2", game));
-			Assert.Equal("GearCountLabel: 0/5", Line(game.Screen(), "GearUpgradePanel", "GearCountLabel"));
+			screen = game.Screen();
+			Assert.Equal("GearCountLabel: 0/5", Line(screen, "GearUpgradePanel", "GearCountLabel"));
+			Assert.Equal("ValueLabel: 585", Line(screen, "InventoryPanel", "ValueLabel"));
 		}
 	}
 

@@ -284,7 +284,8 @@ public class CharacteristicsController : BaseController
         // In a network game the local player's hits on a player's body (a dead one is detached from
         // its player) are reported to the server first. Without hit
         // info the call does nothing at all, and the local value changes below only predict the
-        // server's result.
+        // server's result. The local hero's own health follows the server's NSHealthStatus alone:
+        // a hit on him is shown but takes nothing.
         if (MainController.IsNetworkGame)
         {
             if (hitInfo == null) return;
@@ -299,6 +300,7 @@ public class CharacteristicsController : BaseController
                     : hitInfo.NetSlotId;
                 MainController.Instance.Network.GameServer.SendRequest(request, null, false, true);
             }
+            if (m_Host == CharacterManager.Player) damage = 0;
         }
 
         if (InvuriableState == InvuriableStateType.INVARIABLE || CurrentHp <= 0 || IgnoreAllDamage)

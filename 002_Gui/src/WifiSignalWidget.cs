@@ -35,9 +35,9 @@ public class WifiSignalWidget : MonoBehaviour
         Button.onClick.Add(new EventDelegate(() =>
         {
             var hintPanel = GuiController.Instance.GetPanel<HintPanel>();
-            // The shown figure is ConnectionDeltaTime times 100, rounded and labelled ms; it stays
+            // The shown figure is ConnectionDeltaTime (seconds) in milliseconds, rounded; it stays
             // up for 2 seconds.
-            hintPanel.Show(string.Format("{0}ms", Mathf.RoundToInt(MainController.Instance.Network.MasterServer.ConnectionDeltaTime * 100)), 2f);
+            hintPanel.Show(string.Format("{0}ms", Mathf.RoundToInt(MainController.Instance.Network.MasterServer.ConnectionDeltaTime * 1000)), 2f);
         }));
     }
 

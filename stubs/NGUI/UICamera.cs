@@ -77,6 +77,15 @@ public class UICamera : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The finger moves by delta: the object it pressed gets OnDrag(delta).
+	/// </summary>
+	public static void Drag (Vector2 delta, int touchID = 0)
+	{
+		GameObject pressed;
+		if (mPressed.TryGetValue(touchID, out pressed)) Send(pressed, touchID, "OnDrag", delta);
+	}
+
+	/// <summary>
 	/// Press and release on go.
 	/// </summary>
 	public static void Tap (GameObject go, int touchID = 0)

@@ -1,4 +1,4 @@
-// Part of the stand-in for the NGUI plug-in: progress bars and scroll bars.
+// Part of the stand-in for the NGUI plug-in: progress bars, scroll bars and sliders.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -66,3 +66,20 @@ public class UIProgressBarEx : UIProgressBar
 /// The bar beside a scroll view; its value is the scrolled amount.
 /// </summary>
 public class UIScrollBar : UIProgressBar { }
+
+/// <summary>
+/// A bar that the finger sets: where it presses or drags along the foreground (left to right)
+/// becomes the value.
+/// </summary>
+public class UISlider : UIProgressBar
+{
+	void OnPress (bool isPressed) { if (isPressed) OnDrag(Vector2.zero); }
+
+	void OnDrag (Vector2 delta)
+	{
+		Camera cam = UICamera.currentCamera;
+		Vector3[] c = foregroundWidget.worldCorners;
+		Vector2 from = cam.WorldToScreenPoint((c[0] + c[1]) * 0.5f), to = cam.WorldToScreenPoint((c[2] + c[3]) * 0.5f);
+		value = Vector3.Dot(UICamera.currentTouch.pos - from, to - from) / (to - from).sqrMagnitude;
+	}
+}

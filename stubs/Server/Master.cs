@@ -162,7 +162,7 @@ namespace Server
                     session.Reply(request, Error.Ok);
                     break;
                 case NCRequestStats _:
-                    account.Stats.Rank = 1 + s_Accounts.Values.Count(x => x.League.Rating > account.League.Rating);
+                    account.Stats.Rank = account.League.Rating;
                     session.Reply(request, Error.Ok, new NSSendStats { Stats = { account.Stats } });
                     break;
                 case NCRequestLeagues _:

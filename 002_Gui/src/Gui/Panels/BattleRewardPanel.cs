@@ -109,6 +109,7 @@ namespace Gui.Panels
 				// indexed in step with Objectives.
 				if (i < levelObject.Objectives.Length)
 				{
+					objective.Sprite.gameObject.SetActive(true);
 					bool complite = levelStats.FinishedObjectives[i];
 					BaseGuiController.SetCompliteObjective(objective.Sprite, complite);
 				}

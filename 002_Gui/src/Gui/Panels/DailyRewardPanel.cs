@@ -32,13 +32,13 @@ namespace Gui.Panels
             // All day toggles share group 1, so selecting one day deselects the others.
             var groupIndex = 1;
             var rewards = StaticData.Instance.DailyRewardData.Container.Days;
-            var todayDailyReward = Armory.Instance.GetDailyRewardTodayAsPack().PackTemplate;
             for (var rewardIndex = 0; rewardIndex < rewards.Count; ++rewardIndex)
             {
                 var dailyReward = rewards[rewardIndex];
-                // The day whose pack matches today's pack starts active; that may trigger the
-                // callback and the first SelectReward during Initialize.
-                CreateDailyReward(groupIndex, dailyReward.Pack.Equals(todayDailyReward), rewardIndex, value =>
+                // The day whose reward was given starts active (the armory has already moved
+                // DailyRewardDay past it); that may trigger the callback and the first SelectReward
+                // during Initialize.
+                CreateDailyReward(groupIndex, rewardIndex == MainController.GameStates.Player.DailyRewardDay - 1, rewardIndex, value =>
                 {
                     if (value)
                     {

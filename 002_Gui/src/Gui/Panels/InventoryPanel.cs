@@ -216,6 +216,7 @@ namespace Gui.Panels
 
                 PrimaryWeaponSlot.UpdateInfo();
                 SecondaryWeaponSlot.UpdateInfo();
+                UpdateInfo();
             });
 
             PreHideEvent.Subscribe(GameEventFlag.Global, info =>
@@ -354,10 +355,11 @@ namespace Gui.Panels
         }
 
         /// <summary>
-        /// Refreshes gear only; weapon slots are refreshed on show and after equipping.
+        /// Refreshes the stats and gear; weapon slots are refreshed on show and after equipping.
         /// </summary>
         public void UpdateInfo()
         {
+            _statList.ForEach(stat => stat.UpdateInfo());
             _gearObjectList.ForEach(gear => gear.UpdateInfo());
         }
     }

@@ -133,13 +133,14 @@ namespace NetClient.Core
                 }
             };
 
-            // Leagues are requested again on every new authorization, including reconnects made by
-            // RepeatConnect.
+            // Leagues and the leaderboard are requested again on every new authorization, including
+            // reconnects made by RepeatConnect.
             MasterServer.OnStateChanged += (newState) =>
             {
                 if (newState == MasterServer.StateType.Authorized)
                 {
                     MasterServer.SendRequest(new NCRequestLeagues(), HandlePacketByResponse, true, true);
+                    MasterServer.SendRequest(new NCRequestLeaderbord(), HandlePacketByResponse, true, true);
                 }
             };
 
