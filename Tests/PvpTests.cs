@@ -89,11 +89,12 @@ public class PvpTests
 			string health = Regex.Match(Run(b, a, 2), "HealthBar: \\d+%", RegexOptions.RightToLeft).Value;
 			Assert.Contains("PlayerHealthProgressBar: " + health.Substring(11), a.Screen());
 			b.Input("hold FireButton");
-			screen = Run(b, a, 240, "[MultiplayerRewardPanel]");
+			// The result label fades in with the panel: a screen taken as it opens may not show it yet.
+			screen = Run(b, a, 240, "BattleResultLabel");
 			Assert.Contains("YourScoreLabel: 9", screen);
 			Assert.Contains("BattleResultLabel: Victory", screen);
 			Assert.Contains("button Button \"200\"", screen);
-			screen = Run(a, b, 5, "[MultiplayerRewardPanel]");
+			screen = Run(a, b, 5, "BattleResultLabel");
 			Assert.Contains("BattleResultLabel: Defeat", screen);
 			Assert.Contains("button Button \"50\"", screen);
 			b.Input("release FireButton");
