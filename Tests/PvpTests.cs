@@ -55,10 +55,10 @@ public class PvpTests
 			Assert.Contains("ModeLabel: Searching for opponents...", Run(a, b, 5, "Searching"));
 			Assert.DoesNotContain("button PlayButton", a.Screen());
 			b.Input("tap PlayButton");
-			string screen = Run(a, b, 30, "[PvPLoadingScreenPanel]");
+			string screen = Run(a, b, 30, "PlayerNameLabel");
 			Assert.Matches("\\[PvPLoadingScreenPanel\\]\\s+PlayerNameLabel: Player\\s+PlayerNameLabel: Player", screen);
 			Assert.Contains("button Button \"90/100\"", screen);
-			Assert.Contains("TeamLabel: You are Human", Run(a, b, 30, "[CountdownPanel]"));
+			Assert.Contains("TeamLabel: You are Human", Run(a, b, 30, "TeamLabel"));
 			screen = Run(a, b, 30, "button MultiplayerRightArrowButton");
 			Assert.Contains("FragLimitLabel: 10", screen);
 			Assert.Contains("MultiplayerTimerLabel: 04:5", screen);
@@ -76,7 +76,7 @@ public class PvpTests
 			Assert.Contains("DamageLabel: 38", screen);
 			Assert.Contains("TextLabel: First blood!", screen);
 			Assert.Contains("WeaponNameLabel: (Ranger Carbine)", screen);
-			screen = Run(a, b, 15, "[MultiplayerDeathPanel]");
+			screen = Run(a, b, 15, "KillerNameLabel");
 			Assert.Contains("KillerNameLabel: Player", screen);
 			Assert.Contains("WeaponNameLabel: Ranger Carbine", screen);
 			screen = Run(a, b, 15, "[BattleActionPanel]");
