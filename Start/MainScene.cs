@@ -172,6 +172,7 @@ public static class MainScene
 		foreach (Component c in new Component[] { settings.SensvityProgressBar, settings.InvertAxisToggle, settings.EnableSoundToggle, settings.EnableMusicToggle })
 			c.transform.SetParent(settings.MainGroup.transform, false);
 		settings.MissionNameLabel.transform.SetParent(settings.BattleGroup.transform, false);
+		settings.DebugButtonsParent.transform.SetParent(settings.DebugGroup.transform, false);
 		settings.ObjectiveInfoParent.transform.SetParent(settings.BattleGroup.transform, false);
 		P<TutorialLoadScreenPanel>().PanelType = BasePanel.PanelTypeEnum.InstantDisable;
 		MultiplayerPanel multiplayer = P<MultiplayerPanel>();
@@ -273,7 +274,10 @@ public static class MainScene
 		voice.gameObject.AddComponent<UIPanel>();
 		Label("Text", Add<UIWidget>("Container", voice.transform).transform);
 		// A debug build's overlay (its frame rate and log line), kept across loads with the GUI.
-		Wire(Add<DebugOverlay>("DebugOverlay", root.transform));
+		DebugOverlay overlay = Wire(Add<DebugOverlay>("DebugOverlay", root.transform));
+		// The log message is shown on its line; a tap on the line lets a later, milder message show again.
+		overlay.LogMessage.transform.SetParent(overlay.StatusLine.transform, false);
+		((UIEventTrigger)Widget(overlay.StatusLine.gameObject, typeof(UIEventTrigger))).onClick.Add(new EventDelegate(overlay, "ResetAlertLevel"));
 		return Prefab(root);
 	}
 

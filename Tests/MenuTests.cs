@@ -148,8 +148,8 @@ public class MenuTests
 	}
 
 	[Fact]
-	// The debug tab raises the level and opens every mission; its reset ends the game, which then starts anew
-	// with the tutorial.
+	// The debug tab (its buttons only there, not on the main tab) raises the level and opens every mission; its reset
+	// ends the game, which then starts anew with the tutorial.
 	public void DebugTabChangesTheLevelOpensTheMissionsAndResets()
 	{
 		string save = ServerTests.SaveOfAPlayerPastTheTutorial();
@@ -158,7 +158,9 @@ public class MenuTests
 			using (StartedGame game = new StartedGame(save))
 			{
 				Assert.True(ServerTests.Until("[DailyRewardPanel]", game));
-				string screen = Play(game, "tap ClaimButton", "wait 1", "tap DropDownButton", "wait 1", "tap icon_settings", "wait 1", "tap Debug", "tap +1 level", "tap Unlock missions", "wait 1");
+				Assert.DoesNotContain("Reset game", Play(game, "tap ClaimButton", "wait 1", "tap DropDownButton", "wait 1", "tap icon_settings", "wait 1"));
+				string screen = Play(game, "tap Debug", "tap +1 level", "tap Unlock missions", "wait 1");
+				Assert.Contains("Reset game", screen);
 				Assert.Contains("LevelLabel: Lvl 2", screen);
 				screen = Play(game, "tap CloseButton", "wait 1", "tap Campaign", "wait 1", "tap 1 - 5", "wait 1");
 				Assert.Contains("button PlayButton" + Environment.NewLine, screen);

@@ -14,12 +14,13 @@ public sealed class StartedGame : IDisposable
 {
 	readonly Process m_Start;
 
-	public StartedGame(string saveFolder)
+	public StartedGame(string saveFolder, bool debugBuild = false)
 	{
 		ProcessStartInfo info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet");
 		info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Start.dll"));
 		info.ArgumentList.Add(saveFolder);
 		info.RedirectStandardInput = info.RedirectStandardOutput = true;
+		if (debugBuild) info.Environment["START_DEBUG_BUILD"] = "1";
 		m_Start = Process.Start(info);
 	}
 
@@ -91,6 +92,21 @@ public class StartTests
 			Assert.Contains("[HudPanel]", screen);
 			Assert.Contains("[HelperController]" + Environment.NewLine + "  TextLabel: Drag to aim", screen);
 			Assert.DoesNotContain("[SplashPanel]", screen);
+			Assert.True(game.Quit());
+		}
+	}
+
+	[Fact]
+	// A debug build's overlay keeps the start's error over the warnings after it until its line is tapped; then the
+	// next warning (a packet that can't be sent offline as a mission starts) shows on it.
+	public void DebugOverlayShowsALaterWarningOnceTapped()
+	{
+		using (StartedGame game = new StartedGame(StartedGame.NewSaveFolder(), true))
+		{
+			foreach (string line in new[] { "wait 10", "tap ZoneEventTrigger", "wait 120", "tap BattleFailedPanel/Button", "wait 5" }) game.Input(line);
+			Assert.Contains("button StatusLine \"GameEvents rescaled", game.Screen());
+			foreach (string line in new[] { "tap StatusLine", "tap Campaign", "tap 1 - 5", "tap PlayButton", "wait 10" }) game.Input(line);
+			Assert.Contains("button StatusLine \"NetworkMasterListener> Can not send packet", game.Screen());
 			Assert.True(game.Quit());
 		}
 	}

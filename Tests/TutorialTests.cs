@@ -56,6 +56,18 @@ public class TutorialTests
 		}
 	}
 
+	[Fact]
+	// A hint left unanswered when the tutorial battle is lost goes with the battle: the next mission's hint is
+	// followed without a throw, and its drone is launched.
+	public void HintLeftInALostBattleLeavesTheNextOneWhole()
+	{
+		string printed = StartRun.Run(StartedGame.NewSaveFolder(), "wait 10", "tap ZoneEventTrigger", "wait 120",
+			"tap BattleFailedPanel/Button", "wait 5", "tap Campaign", "tap 1 - 5", "tap PlayButton", "wait 10", "screen",
+			"tap HelperEventTrigger", "wait 1");
+		InOrder(printed, "level end, success False", "TextLabel: Launch the drone", "use DRONE x1");
+		Assert.DoesNotContain("Exception", printed);
+	}
+
 	// A player at the stage, from a new save (at level 3 past the first mission, as the missions before would have
 	// made the player), follows the helper until the game prints the text; what it printed holds the parts in order.
 	static void FollowFrom(TutorialStageEnum stage, string until, params string[] parts)

@@ -1,6 +1,10 @@
 // Part of the stand-in for the NGUI plug-in: the callback lists that buttons, toggles, triggers and tweens run.
+using System;
 using System.Collections.Generic;
+using UnityEngine;
 
+// Kept by a scene or prefab (and copied with it) when made of a script and the name of its method.
+[Serializable]
 public class EventDelegate
 {
 	public delegate void Callback ();
@@ -10,12 +14,21 @@ public class EventDelegate
 	/// </summary>
 	public bool oneShot = false;
 
+	[SerializeField] MonoBehaviour mTarget;
+	[SerializeField] string mMethodName;
 	Callback mCallback;
 
 	public EventDelegate (Callback call) { mCallback = call; }
 
+	public EventDelegate (MonoBehaviour target, string methodName)
+	{
+		mTarget = target;
+		mMethodName = methodName;
+	}
+
 	public bool Execute ()
 	{
+		if (mCallback == null && mTarget != null) mCallback = (Callback)Delegate.CreateDelegate(typeof(Callback), mTarget, mMethodName);
 		if (mCallback == null) return false;
 		mCallback();
 		return true;

@@ -58,7 +58,14 @@ namespace Gui.Panels
             }
             _arrowTweeners = HelperZoneWidget.GetComponentsInChildren<UITweener>(true);
 
-            GameEvents.OnLevelComplete.Subscribe(GameEventFlag.Global, info => _messageQueue.Clear());
+            // A step left unanswered at a level's end goes with its trigger handlers, so the next step's
+            // tap runs only its own.
+            GameEvents.OnLevelComplete.Subscribe(GameEventFlag.Global, info =>
+            {
+                _messageQueue.Clear();
+                HelperEventTrigger.onClick.Clear();
+                HelperEventTrigger.onPress.Clear();
+            });
         }
 
         private void Update()

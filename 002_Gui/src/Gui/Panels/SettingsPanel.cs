@@ -188,7 +188,8 @@ namespace Gui.Panels
                 callback();
             }));
 
-            UILabel label = button.GetComponentInChildren<UILabel>();
+            // The buttons are made while the Debug tab's group is hidden.
+            UILabel label = button.GetComponentInChildren<UILabel>(true);
             label.text = Translator.Get(textKey);
         }
 
