@@ -93,7 +93,7 @@ public class AIAimController{
 
         if(m_CanUseIK){
             if(m_WeigthController.IsReversed){
-                m_BlendFrom = m_WeigthController.GetPhase();
+                m_BlendFrom = this.Host.AnimationController.GetLookAtWeight();
                 m_WeigthController.IsReversed = false;
                 m_WeigthController.Reset();
                 // Length is scaled by the distance left, keeping the rate constant; e.g. from 0.4
@@ -103,7 +103,7 @@ public class AIAimController{
             }
         } else {
             if(!m_WeigthController.IsReversed){
-                m_BlendFrom = m_WeigthController.GetPhase();
+                m_BlendFrom = this.Host.AnimationController.GetLookAtWeight();
                 m_WeigthController.IsReversed = true;
                 m_WeigthController.Reset();
                 m_WeigthController.Length = BLEND_SPEED * m_BlendFrom;
@@ -148,7 +148,7 @@ public class AIAimController{
             }
 
             //is valid only on state entering
-            if(this.Host.AnimationController.GetLookAtWeight() >= 0.01f && !ConCheckAngle()){
+            if(this.Host.AnimationController.GetLookAtWeight() < 0.01f && !ConCheckAngle()){
                 return;
             }
 
@@ -180,7 +180,7 @@ public class AIAimController{
 
             // Turns the direction back by the excess so it lies on the bound; e.g. 60° is turned
             // by 15°. A zero magnitude delta keeps its length.
-            Vector3 corrected_target = Vector3.RotateTowards(direction_target,own_forward,Mathf.Deg2Rad * (diff_angle - CON_BOUND_ANGLE),0f);
+            Vector3 corrected_target = this.Host.transform.position + Vector3.RotateTowards(direction_target,own_forward,Mathf.Deg2Rad * (diff_angle - CON_BOUND_ANGLE),0f);
             corrected_target.y = this.DesiredTarget.y;
 
             this.Host.AnimationController.SetLookAtPosition(corrected_target);
