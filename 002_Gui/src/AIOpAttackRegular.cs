@@ -507,7 +507,7 @@ public class AIOpAttackRegular : IAIOperation
 					// Both cover changes after a reload are random rolls, skipped below 1% and
 					// when the cover has no matching link; the operation ends so the controller
 					// can move.
-					if (!this.MovementSystem.IsPathFollowing && m_AIProfile.ChangeCoverOnReload > 0.01f && Random.value < m_AIProfile.ChangeCoverOnReload && Context.Subject.StayPoint.HaveTraverseFor(TraverseLinkType.ChangeCover))
+					if (!this.MovementSystem.IsPathFollowing && m_AIProfile.ChangeCoverOnReload > 0.01f && Random.value < m_AIProfile.ChangeCoverOnReload && Context.Subject.StayPoint != null && Context.Subject.StayPoint.HaveTraverseFor(TraverseLinkType.ChangeCover))
 					{
 						// Move to Idle
 						m_RuntimeStates.ChangePositionType = TraverseLinkType.ChangeCover;
@@ -515,7 +515,7 @@ public class AIOpAttackRegular : IAIOperation
 						return AIOpStatus.Succeded;
 					}
 					
-					if (!this.MovementSystem.IsPathFollowing && m_AIProfile.RunAttackOnReload > 0.01f && Random.value < m_AIProfile.RunAttackOnReload && Context.Subject.StayPoint.HaveTraverseFor(TraverseLinkType.Attack))
+					if (!this.MovementSystem.IsPathFollowing && m_AIProfile.RunAttackOnReload > 0.01f && Random.value < m_AIProfile.RunAttackOnReload && Context.Subject.StayPoint != null && Context.Subject.StayPoint.HaveTraverseFor(TraverseLinkType.Attack))
 					{
 						// Move to Idle
 						m_RuntimeStates.ChangePositionType = TraverseLinkType.Attack;
