@@ -239,7 +239,7 @@ public class AIOpBossInterceptorPhases : IAIOperation
         switch(weapon)
         {
             case WeaponState.Laser:
-                SetWeaponsTargets(true, false, false);
+                SetWeaponsTargets(true, true, true);
                 break;
             case WeaponState.Plasma:
                 SetWeaponsTargets(false, true, true);
