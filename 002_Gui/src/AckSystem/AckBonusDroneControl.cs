@@ -38,7 +38,8 @@ namespace AckSystem
                 return;
             }
             m_WaitRecall = false;
-            m_BC.LaunchBonusHolder(ShowTime, BonusSettings);
+            if (Command == DroneCommand.Call)
+                m_BC.LaunchBonusHolder(ShowTime, BonusSettings);
         }
 
         public override AckActionStatus Invoke()
