@@ -320,7 +320,7 @@ public class Armory
 		foreach (ArmorySlot slot in m_Slots)
 		{
 			int levelRequired = slot.GetLevelRequired();
-			if (levelRequired >= from && levelRequired < to)
+			if (levelRequired > from && levelRequired <= to)
 			{
 				if (slot.SlotType == ArmorySlotType.WEAPON)
 				{
