@@ -97,7 +97,8 @@ public class BaseWeaponSystem : MonoBehaviour
         WeaponController.SetRelationGroup(player.Relations.Group);
         WeaponController.CharacteristicsController = player.CharacteristicsController;
         WeaponController.BulletLayerMask = Layers.PlayerTargetsMask;
-        player.CharacteristicsController.OnPreReceiveDamage.Subscribe(AssumePlayerDamage);
+        if (!m_ManualControlled)
+            player.CharacteristicsController.OnPreReceiveDamage.Subscribe(AssumePlayerDamage);
 
         // First mount stores the camera distance to restore on release; a remount only swaps the
         // subscription so the stored distance is kept.
@@ -133,10 +134,13 @@ public class BaseWeaponSystem : MonoBehaviour
 
         // Player rotation limits are cached here and restored on release, so this must run before
         // they are overwritten below.
-        m_CacheCameraMinBounds.x = CharacterManager.Player.CameraController.MinXRotation;
-        m_CacheCameraMaxBounds.x = CharacterManager.Player.CameraController.MaxXRotation;
-        m_CacheCameraMinBounds.y = CharacterManager.Player.CameraController.MinYRotation;
-        m_CacheCameraMaxBounds.y = CharacterManager.Player.CameraController.MaxYRotation;
+        if (!m_ManualControlled)
+        {
+            m_CacheCameraMinBounds.x = CharacterManager.Player.CameraController.MinXRotation;
+            m_CacheCameraMaxBounds.x = CharacterManager.Player.CameraController.MaxXRotation;
+            m_CacheCameraMinBounds.y = CharacterManager.Player.CameraController.MinYRotation;
+            m_CacheCameraMaxBounds.y = CharacterManager.Player.CameraController.MaxYRotation;
+        }
 
         CharacterManager.Player.CameraController.MinXRotation = CameraMinBounds.x;
         CharacterManager.Player.CameraController.MaxXRotation = CameraMaxBounds.x;
