@@ -273,7 +273,7 @@ public class BonusController : BaseController
             float value = UnityEngine.Random.value;
             if (value <= AutoLaunchProbability)
             {
-                m_AutoLaunchTime = AutoLaunchRandomBase + UnityEngine.Random.value * AutoLaunchRandomTime;
+                m_AutoLaunchTime = Time.time + AutoLaunchRandomBase + UnityEngine.Random.value * AutoLaunchRandomTime;
             }
         }
     }
