@@ -149,7 +149,10 @@ public class CharacterMovementSystemPathFollower
                 return AIOpStatus.InWork;
             }
             else if(m_Next.Links(TraverseLinkType.Link).Length == 0)
+            {
                     m_Current = m_Next;
+                    m_CurrentIndex++;
+            }
             else
             {
                     // If no wait mode applies, the character is stopped so the Idle branch retries
