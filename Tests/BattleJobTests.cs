@@ -415,15 +415,38 @@ public class BattleJobTests
 	}
 
 	[Fact]
+	// A hit that takes more than the armour left gives the rest to health: the grenade of the second mission's first
+	// wave (331 against the player's 80 armour) leaves him no armour and less than full health.
+	public void HitBeyondTheArmourTakesTheRestFromHealth()
+	{
+		using (StartedGame game = new StartedGame(Save(TutorialStageEnum.BATTLE_HAZARD_TUTORIAL, 3)))
+		{
+			Play(game);
+			string screen = "";
+			foreach (string line in BattleTests.ShootRound(0f).TakeWhile(line => !screen.Contains("PlayerArmorProgressBar: 0%")))
+			{
+				game.Input(line);
+				screen = game.Screen();
+			}
+			Assert.Contains("PlayerArmorProgressBar: 0%", screen);
+			Assert.DoesNotContain("PlayerHealthProgressBar: 100%", screen);
+			Assert.True(game.Quit());
+		}
+	}
+
+	[Fact]
 	// The second mission's second wave brings a captain, who raises the attack power of the comrades at the covers
-	// beside his by half for 3 s: the player, who cleared the first wave and now holds his fire (tapping the hints),
-	// sees their hits take 4% of his health on the HUD (23 to 25 of 616), where an unraised hit takes 2 or 3% (15 or 16).
+	// beside his by half for 3 s: the player, who cleared the first wave and now holds his fire in cover (tapping the
+	// hints, so the hazard's moves him to the next cover), sees their hits take 4% of his health on the HUD (23 to 25 of
+	// 616), where an unraised hit takes 2 or 3% (15 or 16).
 	public void CaptainRaisesTheAttackOfTheComradesBesideHim()
 	{
 		using (StartedGame game = new StartedGame(Save(TutorialStageEnum.BATTLE_HAZARD_TUTORIAL, 3)))
 		{
 			Play(game);
 			foreach (string line in BattleTests.ShootRound(0f).Concat(BattleTests.ShootRound(0f))) game.Input(line);
+			// Out of the aim and into cover, whence the hazard hint's move to the next cover can start.
+			game.Input("tap CoverButton");
 			string printed = "";
 			for (int i = 0; i < 150; i++)
 			{

@@ -338,7 +338,7 @@ public class CharacteristicsController : BaseController
             CurrentArmor -= delt;
             // Overflow beyond the remaining armour (a negative CurrentArmor) is added back to the
             // hp damage before the clamp.
-            int hpDamage = (int)((taken + Math.Min(CurrentArmor, 0))*BonusArmorFactor);
+            int hpDamage = (int)((taken - Math.Min(CurrentArmor, 0))*BonusArmorFactor);
             CurrentHp = Mathf.Clamp(CurrentHp - hpDamage, 0, GetMaxHp());
             // The clamp uses BaseArmor, not GetMaxArmor, so with a network player armour is
             // bounded by the local base value.
