@@ -80,7 +80,7 @@ public class DamageDirectionScript : MonoBehaviour
         var point = UICamera.currentCamera.ViewportToScreenPoint(playerCamera.WorldToViewportPoint(_firePoint));
 
         //Do not show indicator if point on screen
-        if (point.x < Screen.width && point.x > 0 &&
+        if (point.z > 0 && point.x < Screen.width && point.x > 0 &&
             point.y < Screen.height && point.y > 0)
         {
             return;
