@@ -185,7 +185,7 @@ public class DestructibleObjScript : MonoBehaviour
 			if (m_DamagedPrefabInstance)
 			{
                 //Отображение разрушенного объекта и применение к его элементам силы взрыва
-				var rigids = m_DamagedPrefabInstance.GetComponentsInChildren<Rigidbody>();
+				var rigids = m_DamagedPrefabInstance.GetComponentsInChildren<Rigidbody>(true);
                 // Poses are reset only after an earlier death has scattered the parts, and only
                 // when the part count still matches the recorded defaults.
                 if (m_PartsInvalidated && rigids.Length == m_PartDefaults.GetLength())
