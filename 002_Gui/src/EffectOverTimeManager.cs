@@ -44,9 +44,9 @@ public class EffectOverTimeManager : MonoBehaviour
         if (!hitBox)
         {
             hitBox = GetComponentInChildren<HitBox>();
-            // Without its own HitBox, a child HitBox is used, but the component is disabled. That
-            // stops Update and FixedUpdate, so effects no longer advance.
-            enabled = false;
+            // Without its own HitBox, a child HitBox is used. The component stays enabled only
+            // when some HitBox is found.
+            enabled = hitBox != null;
         }
         DestructibleObjScript script = GetComponentInChildren<DestructibleObjScript>();
         if (script != null && script)
