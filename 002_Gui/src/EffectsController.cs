@@ -46,6 +46,8 @@ public class EffectsController : BaseController
 		GameEvents.OnLevelCleanUp.Subscribe(GameEventFlag.Global, (e) => 
 		{
 			m_Pool = null;
+			Array.Clear(m_LiveList, 0, m_LiveListCount);
+			m_LiveListCount = 0;
 		});
 	}
 
