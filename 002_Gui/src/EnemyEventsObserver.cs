@@ -63,9 +63,6 @@ public class EnemyEventsObserver
                 {
                     ByDeactivation[i].OnDeactivation.Unsubscribe(m_ByDeactivationSID[i]);
                     m_ByDeactivationSID[i] = 0;
-                    // The source reference is cleared too, so later Initialize calls see a null
-                    // entry for that source.
-                    ByDeactivation[i] = null;
                 }
             }
         }
