@@ -16,6 +16,8 @@ public class FXSoundSample {
 
     public void Play(float fadeTime = 0f) {
         if (fadeTime == 0f) {
+            m_StartFrom = 1;
+            AudioSource.volume = 1f;
             AudioSource.Play();
             Status = SampleStatus.Play;
         }
