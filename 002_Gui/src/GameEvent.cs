@@ -101,17 +101,20 @@ public class GameEvent<T> : IGameEvent where T : GameEvents.EventInfo
 	{
 		// Every payload is stamped with this event's ID, including the shared ZeroInfo.
 		args.EventID = EventID;
-		if (m_Subscribers.Count > 0)
-			for (int i = m_Subscribers.Count - 1; i >= 0; i--)
+		var snapshot = m_Subscribers.ToArray();
+		if (snapshot.Length > 0)
+			for (int i = snapshot.Length - 1; i >= 0; i--)
 			{
-				if ((m_Subscribers[i].Flags & GameEventFlag.OneCall) != 0) {
+				if (!m_Subscribers.Contains(snapshot[i]))
+					continue;
+				if ((snapshot[i].Flags & GameEventFlag.OneCall) != 0) {
 					// The callback runs before removal. If it throws, the OneCall entry stays
 					// subscribed.
-					m_Subscribers[i].Callback(args);
-					m_Subscribers.RemoveAt(i);
+					snapshot[i].Callback(args);
+					m_Subscribers.Remove(snapshot[i]);
 				}
 				else 
-					m_Subscribers[i].Callback(args);
+					snapshot[i].Callback(args);
 			}
 	}
 
