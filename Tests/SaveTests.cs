@@ -82,8 +82,9 @@ public class SaveTests
 	}
 
 	[Fact]
-	// A file that isn't a save, or a save cut short, loads as a new player's states, and the load tells that it
-	// failed (the server is then asked to reset the funds); so does a missing file.
+	// A file that isn't a save, a save cut short or one whose signature doesn't hold loads as a new player's states,
+	// and the load tells that it failed (the server is then asked to reset the funds); so does a missing file. What the
+	// player does next is saved over it.
 	public void DamagedOrForeignFileLoadsAsANewPlayer()
 	{
 		Assert.True(Load().LoadFailed);
@@ -93,7 +94,9 @@ public class SaveTests
 		byte[] save = File.ReadAllBytes(Path.Combine(EngineHost.PersistentDataPath, GameState.DefaultFileName));
 		File.WriteAllBytes(Path.Combine(EngineHost.PersistentDataPath, "cut.dat"), save.AsSpan(0, save.Length - 8).ToArray());
 		File.WriteAllText(Path.Combine(EngineHost.PersistentDataPath, "foreign.dat"), "not a save");
-		foreach (string file in new[] { "cut.dat", "foreign.dat" })
+		save[0] ^= 1;
+		File.WriteAllBytes(Path.Combine(EngineHost.PersistentDataPath, "unsigned.dat"), save);
+		foreach (string file in new[] { "cut.dat", "foreign.dat", "unsigned.dat" })
 		{
 			GameState states = MainController.GameStates = new GameState();
 			states.Player.Funds[ArmoryPriceType.GOLD] = 99;
@@ -101,6 +104,9 @@ public class SaveTests
 			Assert.True(states.LoadFailed, file);
 			Assert.Equal(4000, states.Player.Funds[ArmoryPriceType.GOLD]);
 			Assert.Equal(SystemInfo.deviceUniqueIdentifier, states.Player.NetworkLogin);
+			states.Player.Nick = "Ace";
+			states.SaveStates(file);
+			Assert.Equal("Ace", Load(file).Player.Nick);
 		}
 	}
 

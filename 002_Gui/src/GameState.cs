@@ -64,6 +64,7 @@ public class GameState
 		
 	public void LoadStates(string FileName = DefaultFileName)
 	{
+		FileStream OutputStream = null;
 		try
 		{
 			string path = Application.persistentDataPath + "/" + FileName;
@@ -76,7 +77,7 @@ public class GameState
                 DES.Key = Encoding.ASCII.GetBytes(someVIPTrash);
                 DES.IV = Encoding.ASCII.GetBytes(someTrash);
 
-				FileStream OutputStream = File.Open(path, FileMode.Open);
+				OutputStream = File.Open(path, FileMode.Open);
 				ICryptoTransform tr = DES.CreateDecryptor();
 
 				CryptoStream CSR = new CryptoStream(OutputStream, tr, CryptoStreamMode.Read);
@@ -97,7 +98,7 @@ public class GameState
 					Stream.Close();
 					CSR.Close();
 					OutputStream.Close();
-					return;
+					throw new Exception("Save file signature mismatch");
 				}
 				
 				while (Stream.Position < Stream.Length)
@@ -125,6 +126,7 @@ public class GameState
 		}
 		catch (Exception)
 		{
+			if (OutputStream != null) OutputStream.Close();
 			LoadFailed = true;
 			foreach (KeyValuePair<string, IGameState> kvp in m_GameStates)
 			{
@@ -140,7 +142,7 @@ public class GameState
 
 		try
 		{
-			OutputStream  = File.Create(Application.persistentDataPath + "/" + FileName);
+			OutputStream  = File.Open(Application.persistentDataPath + "/" + FileName, FileMode.OpenOrCreate);
 		}
 		catch (IOException)
 		{
@@ -170,6 +172,7 @@ public class GameState
 
 					Stream.Flush();
                     Stream.Position = 0;
+					OutputStream.SetLength(0);
 
 					DESCryptoServiceProvider DES = new DESCryptoServiceProvider();
                     DES.Key = Encoding.ASCII.GetBytes(someVIPTrash);
@@ -191,8 +194,10 @@ public class GameState
 
 				}
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
+				OutputStream.Close();
+				Debug.LogException(e);
 			}
 		}			
 	}
