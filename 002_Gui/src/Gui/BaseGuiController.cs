@@ -649,10 +649,10 @@ namespace Gui
             // callback leaves the lock on.
             Gui.Panels.GUICommonScreenLock.Lock(false);
             var tweeners = button.GetComponentsInChildren<UITweener>();
-            if (tweeners != null)
+            if (tweeners != null && tweeners.Length > 0)
             {
-                // Max throws on an empty array, so a button without any UITweener child fails
-                // here.
+                // Max throws on an empty array, so a button without any UITweener child skips
+                // the wait.
                 var maxWaitTime = tweeners.Max(tweener => tweener.duration + tweener.delay);
                 var endPlayTime = maxWaitTime + Time.unscaledTime;
 
