@@ -25,7 +25,7 @@ namespace Gui
 
 		public override void SetVisible(bool isVisible, bool overlay = false)
 		{
-			if (isVisible == IsVisible)
+			if (isVisible == IsVisible && !(isVisible && _tweenAlpha.enabled))
 				return;
 
 			GameEvent<GameEvents.EventInfo> preEvent = isVisible ? PreShowEvent : PreHideEvent;
