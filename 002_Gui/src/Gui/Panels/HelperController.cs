@@ -103,6 +103,8 @@ namespace Gui.Panels
             if (_showHelpersCoroutine != null)
             {
                 StopCoroutine(_showHelpersCoroutine);
+                HelperEventTrigger.onClick.Clear();
+                HelperEventTrigger.onPress.Clear();
             }
             _messageQueue.Clear();
 
@@ -203,6 +205,7 @@ namespace Gui.Panels
 
                     _messageQueue.Dequeue();
                     _fingerId = BaseGuiController.GetCurrentTouchId();
+                    _releaseAction = helperMessage.OnReleaseAction;
                     if (helperMessage.Callback != null)
                     {
                         helperMessage.Callback();
@@ -226,7 +229,6 @@ namespace Gui.Panels
                         helperMessage.OnReleaseAction();
                     }
                 }));
-                _releaseAction = helperMessage.OnReleaseAction;
             }
         }
 
