@@ -65,6 +65,7 @@ namespace Gui.Panels
             get { return UnityEngine.Time.unscaledTime; }
         }
         private float _timeStartTicks;
+        private bool _hasLeagueData;
 
         private LeagueInfoStatWidget _weeklyRewardStat;
 
@@ -247,10 +248,9 @@ namespace Gui.Panels
                 _weeklyRewardStat.UpdateInfo();
             
             // When the countdown passes zero it restarts a 604800 s (7-day) cycle, carrying the
-            // overshoot; e.g. diff -2 gives 604798. Before any packet both values are 0, so this
-            // fires on the first frame.
+            // overshoot; e.g. diff -2 gives 604798. Before any packet it does not fire.
             var diff = _ticksLeftToWeeklyReward - (Time - _timeStartTicks);
-            if (diff <= 0)
+            if (_hasLeagueData && diff <= 0)
             {
                 _ticksLeftToWeeklyReward = 604800f + diff;
                 _timeStartTicks = Time;
@@ -274,6 +274,7 @@ namespace Gui.Panels
         {
             _timeStartTicks = Time;
             _ticksLeftToWeeklyReward = data.TicksLeftToWeeklyReward;
+            _hasLeagueData = true;
             NetworkStat = data.League;
             RankLabel.text = NetworkStat.Rating.ToString();
             var league = StaticData.Instance.LeaguesData.GetLeagueByRank(NetworkStat.Rating);
