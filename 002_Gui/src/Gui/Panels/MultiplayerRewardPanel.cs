@@ -127,7 +127,7 @@ namespace Gui.Panels
             _rewardObjectList.ForEach(r => r.gameObject.SetActive(false));
 
             var usedRewardObject = 0;
-            for (int i = 0; i < _priceTypes.Length; i++)
+            for (int i = 0; i < _priceTypes.Length && usedRewardObject < _rewardObjectList.Count; i++)
             {
                 var currentType = _priceTypes[i];
 
