@@ -100,8 +100,13 @@ namespace Gui.Panels
         {
             var retVal = new List<BattlePlayerStats>();
             var players = GetNetPlayersByTeamId(teamId);
-            // A player with no stats entry adds a null to the list.
-            players.ForEach(netPlayer => retVal.Add(GetBattlePlayerStatsById(netPlayer.ClientId)));
+            // A player with no stats entry is left out of the list.
+            players.ForEach(netPlayer =>
+                            {
+                                var stats = GetBattlePlayerStatsById(netPlayer.ClientId);
+                                if (stats != null)
+                                    retVal.Add(stats);
+                            });
             return retVal;
         }
 
