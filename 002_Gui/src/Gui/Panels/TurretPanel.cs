@@ -35,8 +35,8 @@ namespace Gui.Panels
             _overheatProgressSprites = OverheatProgressParent.GetComponentsInChildren<UISprite>(true);
             // With 8 sprites, the left centre is index 3 and the right centre index 4; with 7,
             // both are index 3, so one middle sprite is shared.
-            _leftCenterIndex = Mathf.RoundToInt(_overheatProgressSprites.Length/2f) - 1;
-            _rightCenterIndex = Mathf.RoundToInt(_overheatProgressSprites.Length/2f + 0.5f) - 1;
+            _leftCenterIndex = Mathf.CeilToInt(_overheatProgressSprites.Length/2f) - 1;
+            _rightCenterIndex = Mathf.FloorToInt(_overheatProgressSprites.Length/2f);
             // Each of the (left centre + 1) sprite pairs covers an equal share of heat; with 8
             // sprites the step is 0.25.
             _step = 1f/(_leftCenterIndex + 1);
