@@ -168,8 +168,8 @@ public sealed class JetMovementSystem : ICharacterMovementSystem
 
         RaycastHit raycast_ground;
 
-        // Max distance 0 makes this raycast hit only what touches the origin 0.1 above the body.
-        if ( need && Physics.Raycast( rigbody.position + EPSILON_RUNAWAY * Vector3.up, Vector3.down, out raycast_ground, 0f, Layers.GroundCastMask ) )
+        // The raycast starts 0.1 above the body and has no distance limit downward.
+        if ( need && Physics.Raycast( rigbody.position + EPSILON_RUNAWAY * Vector3.up, Vector3.down, out raycast_ground, Mathf.Infinity, Layers.GroundCastMask ) )
             m_GroundLevel = raycast_ground.point.y;
 
         if ( need || Mathf.Abs( rigbody.position.y - m_PrevPosition.y ) > EPSILON_MOVE )
