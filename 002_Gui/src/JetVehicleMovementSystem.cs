@@ -163,7 +163,7 @@ public sealed class JetVehicleMovementSystem : ICharacterMovementSystem
         RaycastHit raycast_ground;
         
         if (moved &&
-            Physics.Raycast(m_CachedPosition + 0.1f * Vector3.up, Vector3.down, out raycast_ground, 0f, Layers.GroundCastMask) )
+            Physics.Raycast(m_CachedPosition + 0.1f * Vector3.up, Vector3.down, out raycast_ground, Mathf.Infinity, Layers.GroundCastMask) )
             m_GroundLevel = raycast_ground.point.y;
 
         if (moved ||
