@@ -255,7 +255,7 @@ namespace JukeBox
 		{
 			// Only non-looping tracks need a handover near their end; looped ones keep playing
 			// until the signal changes.
-			if(m_ActiveNode == null || m_ActiveNode.Info.Looped)
+			if(m_ActiveNode == null)
 				return;
 			if(m_ActiveNode.Channel == -1)
 				return;
@@ -269,6 +269,10 @@ namespace JukeBox
 			}
 			else
 			{
+				if (m_ActiveNode.Info.Looped)
+				{
+					return;
+				}
 				var channel	= m_Channels[m_ActiveNode.Channel];
 				// Starts the next track about one second before the clip ends, which matches
 				// FADE_TIME.
