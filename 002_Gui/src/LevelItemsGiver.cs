@@ -102,7 +102,7 @@ public class LevelItemGiver : MonoBehaviour
 			m_SelectedNode = Items.SelectRandomIndex(node => node.Allowed);
 		}
 		else
-			m_SelectedNode = Random.Range(0, Items.Length);
+			m_SelectedNode = Items.SelectRandomIndex(node => !node.Resurrect);
 
 		if (m_SelectedNode != -1)
 		{
