@@ -680,9 +680,12 @@ public class MainController : MonoBehaviour
         else
         {
             m_ScaleCurrent = targetScale;
-            Time.timeScale = m_ScaleCurrent;
-            Time.fixedDeltaTime = m_BaseFixedTimeScale * Time.timeScale;
-            if (Time.timeScale > 0.8f)
+            if (Paused == false)
+            {
+                Time.timeScale = m_ScaleCurrent;
+            }
+            Time.fixedDeltaTime = m_BaseFixedTimeScale * m_ScaleCurrent;
+            if (m_ScaleCurrent > 0.8f)
             {
                 global::SoundController.StopFX(FXSample.SlowMotion);
             }
