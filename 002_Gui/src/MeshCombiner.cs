@@ -40,8 +40,12 @@ public class MeshCombiner : MonoBehaviour
                 }	            
 	        }
 
-	        // The whole source object is deactivated, including any other components on it.
-	        filter.gameObject.SetActive(false);
+	        // The whole source object is deactivated, including any other components on it,
+	        // except for the combiner's own object, where only the renderer is disabled.
+	        if (filter.gameObject == gameObject)
+	            render.enabled = false;
+	        else
+	            filter.gameObject.SetActive(false);
 	    }
 
         // Combine mesh by material instance
