@@ -267,6 +267,10 @@ public class WeaponPlayerMonitor : NetworkPlayerMonitor
 		{
 			m_NextState = weaponState;
 		}
+		else
+		{
+			m_NextState = m_CurrentState;
+		}
     }
 
     private void Fire(BaseWeapon weapon) {
