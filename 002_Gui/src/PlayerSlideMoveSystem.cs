@@ -250,7 +250,7 @@ public class PlayerSlideMoveSystem
         if (m_IsActiveCircular)
         {
             if (index < 0)
-                index = m_IndexBound - index;
+                index = index % (m_IndexBound + 2) + m_IndexBound + 2;
 
             // A circular path wraps modulo m_IndexBound + 2, for example 8 with 4 points. An open
             // path is clamped to 0..m_IndexBound.
