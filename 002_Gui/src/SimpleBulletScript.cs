@@ -28,11 +28,9 @@ public class SimpleBulletScript : BaseBulletScript
 	protected BulletTrail m_Trail;
 
     /// <summary>
-    /// Shared across all bullets; each bullet gives back the slots it took through
-    /// m_ImpactLocksAquired.
+    /// Shared across all bullets; a slot is given back when its impact sound has finished.
     /// </summary>
     private static int m_GlobalImpactCount = 0;
-    private int m_ImpactLocksAquired;
 
 	public override void SetParams(int layerMask, WeaponHitInfo hitInfo, GameObject customImpact = null)
 	{
@@ -52,6 +50,7 @@ public class SimpleBulletScript : BaseBulletScript
             }
         }
 
+        m_ImpactPrefab = null;
         if (OverridedImpactEffect != null)
         {
             m_ImpactPrefab = OverridedImpactEffect;
@@ -153,13 +152,6 @@ public class SimpleBulletScript : BaseBulletScript
 	protected override void OnDespawn()
 	{
 		base.OnDespawn();
-		// Hands the shared sound slots back before a new impact sound can take one.
-		if (m_ImpactLocksAquired > 0)
-		{
-			m_GlobalImpactCount-=m_ImpactLocksAquired;
-			m_ImpactLocksAquired=0;
-		}
-
 
 
         if (m_Trail != null)
@@ -184,7 +176,7 @@ public class SimpleBulletScript : BaseBulletScript
 						audioSource.Play();
 
 						++m_GlobalImpactCount;
-						++m_ImpactLocksAquired;
+						GameScheduler.RegisterEvent(GameSchedulerType.Unscaled, audioSource.clip != null ? audioSource.clip.length / audioSource.pitch : 0f, () => --m_GlobalImpactCount);
 					}
 				}
 			}
