@@ -401,7 +401,7 @@ public class SoundController : BaseController {
 
 	/// <summary>
 	/// Creates a short-lived object that plays the clip once and is destroyed after its length
-	/// multiplied by its pitch.
+	/// divided by its pitch.
 	/// </summary>
 	private static AudioSource SpawnSource ( AudioClip clip, Vector3 position , float volume = 1f, float pitchRandom = 0.2f) {
 		GameObject go = new GameObject("One shot");
@@ -414,7 +414,7 @@ public class SoundController : BaseController {
 		_as.clip = clip;
 		_as.pitch = UnityEngine.Random.Range(1f - pitchRandom, 1f + pitchRandom);
 		_as.Play ();
-		Destroy(go, clip.length * _as.pitch);
+		Destroy(go, clip.length / _as.pitch);
 		return _as;
 	}
 	/// <summary>
@@ -429,7 +429,7 @@ public class SoundController : BaseController {
 		_as.clip = clip;
 		_as.pitch = UnityEngine.Random.Range(1f - pitchRandom, 1f + pitchRandom);
 		_as.Play ();
-		Destroy(_as, clip.length * _as.pitch);
+		Destroy(_as, clip.length / _as.pitch);
 		return _as;
 	}
 }
