@@ -245,7 +245,7 @@ public class SpawnSequenceController
 
     public void UnregisterDynamicSequences(int GroupID)
     {
-        if (AUTO_ID == 0) return;
+        if (GroupID == 0) return;
         m_Sequences = m_Sequences.Filter(s => s.GroupID != GroupID);
     }
 
@@ -354,6 +354,12 @@ public class SpawnSequenceController
 
     void SequenceUpdate(SpawnSequence Sequence)
     {
+        if (!Sequence.Rule)
+        {
+            Sequence.Status = ActionStatus.Finished;
+            Sequence.OnDeactivation.Invoke(GameEvents.ZeroInfo);
+            return;
+        }
         switch (Sequence.Rule.Status)
         {
             case ActionStatus.AwaitingStart:
@@ -602,8 +608,11 @@ public class SpawnSequenceController
         {
             alienWeaponInfoContainer = networkPlayer.Race == NetPlayerRace.Alien ? body.WeaponController.WeaponSlots[0].WeaponInfoContainer : null;
             armorySlotWeapon = armory.NetGenerateWeaponSlot(networkPlayer.SecondaryWeaponId, alienWeaponInfoContainer);
-            WeaponSlot secondaryWeaponSlot = new WeaponSlot() {WeaponInfoContainer = armorySlotWeapon.WeaponTemplate.Weapon, WeaponShopSlot = armorySlotWeapon};
-            listWeaponSlots.Add(secondaryWeaponSlot);
+            if (armorySlotWeapon != null)
+            {
+                WeaponSlot secondaryWeaponSlot = new WeaponSlot() {WeaponInfoContainer = armorySlotWeapon.WeaponTemplate.Weapon, WeaponShopSlot = armorySlotWeapon};
+                listWeaponSlots.Add(secondaryWeaponSlot);
+            }
         }
 
         // The prefab's weapon slots are replaced by the player's primary weapon, plus the
