@@ -116,6 +116,8 @@ public static class Translator
             if (m_LanguageType != value)
             {
                 m_LanguageType = value;
+                if (!m_Localizations.TryGetValue(value, out m_Language))
+                    m_Language = m_DefaultLanguage;
                 OnChangeLanguage.Invoke(GameEvents.ZeroInfo);         
                 MainController.GameStates.GlobalVars.SetString("language", Convert.ToString((int)m_LanguageType));
                 MainController.GameStates.SaveStates("cache.dat");
