@@ -383,9 +383,9 @@ public class UndockVehicleSystem : MonoBehaviour
                 WayPointPossibilitiesHolder holder = holders[i];
 
                 // A holder's Name can list several labels, separated by commas or spaces. For
-                // example, "A, B" splits into "A", "", "B", so an empty label also becomes a key,
-                // and a repeated label throws.
-                string[] labels = holder.Name.Split(new char[] { ',', ' ' });
+                // example, "A, B" splits into "A" and "B"; an empty Name stays one empty label,
+                // for unnamed passengers, and a repeated label throws.
+                string[] labels = holder.Name.Split(new string[] { ", ", ",", " " }, StringSplitOptions.None);
 
                 if (labels.IsNonEmpty())
                 {
