@@ -78,8 +78,8 @@ public class VehicleMovementSystem : ICharacterMovementSystem
 
 		// Ratio of squared per-step displacement to squared commanded step, clamped to 0..1, so
 		// wheels and sound scale with how far the body actually moved. If Speed is zero the
-		// division gives infinity or NaN before the clamp.
-		m_DiffSpeeds = m_SpeedReal / Speed.sqrMagnitude;
+		// ratio is taken as 1 when the body moved and 0 when it did not.
+		m_DiffSpeeds = (Speed.sqrMagnitude > 0.0F) ? m_SpeedReal / Speed.sqrMagnitude : (m_SpeedReal > 0.0F ? 1.0F : 0.0F);
 		m_DiffSpeeds = Mathf.Clamp01 (m_DiffSpeeds);
 
 		m_DeltaAngleY = m_TransformEulerAngles.y - m_LastAngleY;
