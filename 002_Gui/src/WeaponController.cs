@@ -389,8 +389,10 @@ public class WeaponController : BaseController
         var bulletsPerShot = CurrentWeapon.WeaponInfoContainer.BulletsPerShot;
         // All pellets of one trigger pull share one attack group; the byte wraps to 0 after 255.
         m_AttackGroup++;
+        var aimDirection = ray.direction;
         for (var j = 0; j < bulletsPerShot; j++)
         {
+            ray.direction = aimDirection;
             m_FirePointTransform.position = ray.origin + ray.direction;
             m_FirePointTransform.LookAt(ray.origin + ray.direction * 2f);
             var onUnitSphere = UnityEngine.Random.insideUnitCircle;
@@ -398,8 +400,8 @@ public class WeaponController : BaseController
             // multiplier 1 gives about 0.087 units at the point 1 unit ahead.
             var localTarget = (Vector3)(onUnitSphere * ray.direction.magnitude * Mathf.Tan(CurrentWeapon.CurrentErrorAngle * GetAccuracyMultiplier() * Mathf.Deg2Rad));
             var worldTarget = m_FirePointTransform.TransformPoint(localTarget);
-            // The spread ray is written back to ray, so each later pellet starts from the previous
-            // pellet's direction and the spread can build up.
+            // The spread ray is written back to ray for this pellet; each pellet starts again from
+            // the original aim direction.
             ray.direction = (worldTarget - ray.origin).normalized;
             var bullet = PoolManager.Pools[PoolName.POOLS[PoolTypes.ObjectsPool]].Spawn(CurrentWeapon.WeaponInfoContainer.BulletPrefab.transform, CurrentWeapon.WeaponScript.MuzzleFlashTransform.position, Quaternion.LookRotation(ray.direction));
 
