@@ -232,12 +232,13 @@ public class WeaponScript : MonoBehaviour
             // In this case shooting may be disabled for limited number of enemy characters,
             // because of bad performance.
             bool isLocalEnemyWeapon = false;
+            bool isLeftChannel = false;
 
             if ((this.m_Host != null) && (m_Host.Relations.Group == CharacterGroup.Enemy))
             {
                 isLocalEnemyWeapon = true;
-                m_LastLockIsLeft = this.IsLeftChannelPos();
-                if (m_LastLockIsLeft)
+                isLeftChannel = this.IsLeftChannelPos();
+                if (isLeftChannel)
                 {
                     // A shooter that already holds locks keeps firing sounds, even if the channel
                     // is full.
@@ -273,6 +274,7 @@ public class WeaponScript : MonoBehaviour
                     if (isLocalEnemyWeapon)
                     {
                         m_ShootLocksAquired++;
+                        m_LastLockIsLeft = isLeftChannel;
                         if (m_LastLockIsLeft)
                         {
                             m_GlobalLeftShooterCount++;
