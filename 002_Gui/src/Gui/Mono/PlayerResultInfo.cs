@@ -59,6 +59,8 @@ namespace Gui.Mono
                 white = Color.yellow;
             this.PlayerNameLabel.text = player.Name;
             BattlePlayerStats battlePlayerStatsById = this._tablePanel.GetBattlePlayerStatsById(player.ClientId);
+            if (battlePlayerStatsById == null)
+                return;
             this.KillCountLabel.text = battlePlayerStatsById.Frags.ToString();
             this.DeathCountLabel.text = battlePlayerStatsById.Deaths.ToString();
             this.ScoreLabel.text = battlePlayerStatsById.Frags.ToString();
