@@ -48,9 +48,9 @@ namespace VoiceSystem
                 {
                     var clip = SoundController.GetRandom(clips);
                     Play(clip);
-                    // Duration is scaled by the pitch, so a 2 second clip at pitch 1.2 counts as
-                    // 2.4 seconds.
-                    float length = clip.length * m_Source.pitch;
+                    // Duration is the clip length divided by the pitch, so a 2 second clip at
+                    // pitch 1.25 lasts 1.6 seconds.
+                    float length = clip.length / m_Source.pitch;
                     // Music is suppressed for one second less than the line lasts.
                     JukeBox.Controller.Supress(length - 1, 0.5f);
                     // Only phrases with a relax time count toward the global voice limit.
