@@ -13,8 +13,8 @@ public class GameState
 	private const string SERVICE_KEY = "Service";
 	private readonly Dictionary<string, IGameState> m_GameStates;
 
-	private string someVIPTrash = "KEY_HERE";
-	private string someTrash = "IV_HERE_";
+	private string m_DesKey = "KEY_HERE";
+	private string m_DesIV = "IV_HERE_";
 
 	public GameState()
 	{
@@ -74,8 +74,8 @@ public class GameState
 				LoadFailed = false;
 
 				DESCryptoServiceProvider DES = new DESCryptoServiceProvider();
-                DES.Key = Encoding.ASCII.GetBytes(someVIPTrash);
-                DES.IV = Encoding.ASCII.GetBytes(someTrash);
+                DES.Key = Encoding.ASCII.GetBytes(m_DesKey);
+                DES.IV = Encoding.ASCII.GetBytes(m_DesIV);
 
 				OutputStream = File.Open(path, FileMode.Open);
 				ICryptoTransform tr = DES.CreateDecryptor();
@@ -175,8 +175,8 @@ public class GameState
 					OutputStream.SetLength(0);
 
 					DESCryptoServiceProvider DES = new DESCryptoServiceProvider();
-                    DES.Key = Encoding.ASCII.GetBytes(someVIPTrash);
-                    DES.IV = Encoding.ASCII.GetBytes(someTrash);
+                    DES.Key = Encoding.ASCII.GetBytes(m_DesKey);
+                    DES.IV = Encoding.ASCII.GetBytes(m_DesIV);
 
 					ICryptoTransform tr = DES.CreateEncryptor();
 					using (CryptoStream CSW = new CryptoStream(OutputStream, tr, CryptoStreamMode.Write))
