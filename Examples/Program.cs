@@ -23,7 +23,7 @@ public static class Program
 		GeoExport();
 	}
 
-	// 001_Assets: packets written by the Serializator and read back; the server address of each host type.
+	// AlienServer.Common: packets written by the Serializator and read back; the server address of each host type.
 	static void Packets()
 	{
 		Console.WriteLine("== AlienServer.Common: packets and server hosts");
@@ -44,7 +44,7 @@ public static class Program
 		return new Vector3(v.X, v.Y, v.Z).ToString();
 	}
 
-	// 003_part: a TouchManager with a button, a stick and a slide under it, fed three fingers through the engine's input.
+	// Touch controls: a TouchManager with a button, a stick and a slide under it, fed three fingers through the engine's input.
 	static void TouchControls()
 	{
 		Console.WriteLine("== Touch controls (screen 1000x500; the controls count from the top left)");
@@ -97,7 +97,7 @@ public static class Program
 		Console.WriteLine("  stick: finger " + stick.LockedFinger + ", direction " + stick.Delta);
 	}
 
-	// 003_part: TestArrayExtension run as an ICodeTest (each public parameterless bool method is a check, and a failing
+	// ArrayExtension: TestArrayExtension run as an ICodeTest (each public parameterless bool method is a check, and a failing
 	// one says why in ErrorCode), then a few calls of ArrayExtension.
 	static void CodeTest()
 	{
@@ -127,7 +127,7 @@ public static class Program
 		Console.WriteLine("ReplaceFirst(15, 25): " + replaced + " at " + index + ", scores now " + string.Join(" ", scores));
 	}
 
-	// 002_Gui: GeoExporter, an editor tool, called as the editor would (its working directory is the project's folder)
+	// GeoExporter, an editor tool, called as the editor would (its working directory is the project's folder)
 	// among box colliders of its own; prints the XML file it wrote, at the path it gives (made for the editor's host).
 	static void GeoExport()
 	{

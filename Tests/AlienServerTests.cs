@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 001_Assets: packets through Serializator (protobuf-net), and the server host table.
+    /// AlienServer.Common: packets through Serializator (protobuf-net), and the server host table.
     /// </summary>
     public class AlienServerTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 003_part: TestArrayExtension's own checks, run on the ArrayExtension library (they draw from
+    /// TestArrayExtension's own checks, run on the ArrayExtension library (they draw from
     /// the engine's Random, hence the engine's collection).
     /// </summary>
     [Collection("Engine")]

@@ -4,7 +4,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 003_part: BezierCurve gives the points of its cubic curve.
+    /// BezierCurve gives the points of its cubic curve.
     /// </summary>
     [Collection("Engine")]
     public class BezierCurveTests

@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 002_Gui NetClient: every packet, registered by the master listener as the game registers
+    /// NetClient: every packet, registered by the master listener as the game registers
     /// them, goes through a Photon frame and comes back with the same fields.
     /// </summary>
     public class NetPacketsTests

@@ -5,7 +5,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 003_part: TouchManager takes the touches from the engine's Input each frame and hands them to
+    /// TouchManager takes the touches from the engine's Input each frame and hands them to
     /// the controls under it. Positions are given in the engine's screen pixels (origin bottom left);
     /// the controls see them from the top left.
     /// </summary>

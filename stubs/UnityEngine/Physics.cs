@@ -15,7 +15,7 @@ namespace UnityEngine
 
 	public struct LayerMask
 	{
-		// Unity's built-in layers, then the game's own (003_part/src/Layers.cs); EngineHost.SetLayerName changes them.
+		// Unity's built-in layers, then the game's own (src/Layers.cs); EngineHost.SetLayerName changes them.
 		internal static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
 			"Player", "Character", "Environment", "HitBox", "PlayerHitBox", "Transport", "AimHelper", "Ragdoll",
 			null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null };
