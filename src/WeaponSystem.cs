@@ -392,11 +392,11 @@ public class WeaponSystem : BaseWeaponSystem
 		m_NextCheckTime = Time.time + 0.5f;
 		m_LastCheckPos = LOSSource;
 		m_LastCheckTargetTop = Target.TopPos;
-		// The y of -0.2 actually shifts both the ray start and its end down by 0.2.
-		Vector3 alittlehigher = new Vector3(0, -0.2f, 0);
-		Vector3 FromAimToTargetDir = m_LastCheckTargetTop - LOSSource + alittlehigher;
+		// The y of -0.2 shifts both the ray start and its end down by 0.2.
+		Vector3 aLittleLower = new Vector3(0, -0.2f, 0);
+		Vector3 FromAimToTargetDir = m_LastCheckTargetTop - LOSSource + aLittleLower;
 		float TargetDistance = FromAimToTargetDir.magnitude;
-		Ray LOSRay = new Ray(LOSSource + alittlehigher, FromAimToTargetDir);
+		Ray LOSRay = new Ray(LOSSource + aLittleLower, FromAimToTargetDir);
 		RaycastHit hitAim;
 		// Hit boxes are left out so characters don't count as cover.
 		int PhysicLayers = WeaponController.BulletLayerMask & ~Layers.HitBoxLayerMask;

@@ -781,17 +781,17 @@ namespace Gui
 		}
 
         /// <summary>
-        /// Despite the name, the input is treated as seconds. Example: 90061 gives "1D 1H 1M 1S". A
+        /// The input is in seconds. Example: 90061 gives "1D 1H 1M 1S". A
         /// zero part still adds its separating space, so 3600 gives "1H  " and 0 gives "   ".
         /// </summary>
-        public static string ParseTime(int ticks)
+        public static string ParseTime(int seconds)
         {
             StringBuilder stringBuilder = _stringBuilder;
             stringBuilder.Length = 0;
-            GetTimePart(stringBuilder, () => ticks / 86400, "D");
-            GetTimePart(stringBuilder, () => ticks % 86400 / 3600, "H");
-            GetTimePart(stringBuilder, () => ticks % 3600 / 60, "M");
-            GetTimePart(stringBuilder, () => ticks % 60, "S");
+            GetTimePart(stringBuilder, () => seconds / 86400, "D");
+            GetTimePart(stringBuilder, () => seconds % 86400 / 3600, "H");
+            GetTimePart(stringBuilder, () => seconds % 3600 / 60, "M");
+            GetTimePart(stringBuilder, () => seconds % 60, "S");
             return stringBuilder.ToString();
         }
 

@@ -31,8 +31,8 @@ namespace Gui.Panels
                 var state = MainController.GameStates.Player;
                 // Subtracting this reward's experience gives the total before it was granted, so
                 // the level it maps to is the level the player had before this reward.
-                var earneNxp = state.Funds[ArmoryPriceType.EXPERIENCE] - rewardInfo.DeltaReward[ArmoryPriceType.EXPERIENCE];
-                var lastLevel = StaticData.Instance.ExpTableData.GetLevel(earneNxp);
+                var expBeforeReward = state.Funds[ArmoryPriceType.EXPERIENCE] - rewardInfo.DeltaReward[ArmoryPriceType.EXPERIENCE];
+                var lastLevel = StaticData.Instance.ExpTableData.GetLevel(expBeforeReward);
                 // Only applies before the tutorial is complete and when this reward pushed the
                 // player past at least one level; otherwise nothing is granted or shown here.
                 if (MainController.IsTutorialComplete() == false && lastLevel < state.Funds.Level)
