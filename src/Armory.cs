@@ -764,15 +764,15 @@ public class Armory
 		{
 			return 0;
 		}
-		int num = 0;
+		int armor = 0;
 		foreach (ArmorySlotArmor armorSlot in m_ArmorSlots)
 		{
 			if (armorSlot.ArmorTemplate.ArmorOwner == owner)
 			{
-				num += armorSlot.GetArmor();
+				armor += armorSlot.GetArmor();
 			}
 		}
-		return num;
+		return armor;
 	}
 
 	public int GetBaseHealth(StatsOwnerType owner, ushort level)
@@ -796,15 +796,15 @@ public class Armory
 		{
 			return 0;
 		}
-		int num = GetBaseHealth(owner, (ushort)MainController.Instance.GetCharacterLevel());
+		int health = GetBaseHealth(owner, (ushort)MainController.Instance.GetCharacterLevel());
 		foreach (ArmorySlotArmor armorSlot in m_ArmorSlots)
 		{
 			if (armorSlot.ArmorTemplate.ArmorOwner == owner)
 			{
-				num += armorSlot.GetHealth();
+				health += armorSlot.GetHealth();
 			}
 		}
-		return num;
+		return health;
 	}
 
 	public void ClearItemsOverride(ItemsOverrideStage stage)

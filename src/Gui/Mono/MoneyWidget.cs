@@ -47,12 +47,12 @@ namespace Gui.Mono
             {
                 base.InitParams.UpdateAction(this.ValueLabel);
             }
-            bool flag = false;
+            bool showPlus = false;
             if (base.InitParams.GetShowPlusFunc != null)
             {
-                flag = base.InitParams.GetShowPlusFunc();
+                showPlus = base.InitParams.GetShowPlusFunc();
             }
-            this.PlusObject.gameObject.SetActive(flag);
+            this.PlusObject.gameObject.SetActive(showPlus);
         }
 
         // Nested Types

@@ -35,10 +35,10 @@ namespace Gui.Panels
             {
                 // Whole seconds left, rounded up, so 2.3 s shows 3; the label changes only when
                 // this value drops.
-                int num = Mathf.CeilToInt(this._endTime - this.Time);
-                if (num < this._lastTime)
+                int secondsLeft = Mathf.CeilToInt(this._endTime - this.Time);
+                if (secondsLeft < this._lastTime)
                 {
-                    this._lastTime = num;
+                    this._lastTime = secondsLeft;
                     // At zero or below the label shows the translated fight text instead of a
                     // number, and the timer then stops.
                     string text = (this._lastTime > 0) ? this._lastTime.ToString() : Translator.Get("battle\\countdown\\fight");

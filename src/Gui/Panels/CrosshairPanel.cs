@@ -48,8 +48,8 @@ namespace Gui.Panels
         private void ChageCrosshairSize(int newSize)
         {
             // Size is clamped to the min and max, then sprites re-anchor to the new widget size.
-            int num = Mathf.Clamp(newSize, this.MinCrosshairSize, this.MaxCrosshairSize);
-            this.CrosshairWidget.width = this.CrosshairWidget.height = num;
+            int clampedSize = Mathf.Clamp(newSize, this.MinCrosshairSize, this.MaxCrosshairSize);
+            this.CrosshairWidget.width = this.CrosshairWidget.height = clampedSize;
             this.CrosshairSprites.ForEach<UISprite>(delegate (UISprite sprite) {
                 sprite.UpdateAnchors();
             });

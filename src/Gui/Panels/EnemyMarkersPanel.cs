@@ -21,8 +21,8 @@ namespace Gui.Panels
 
         private MarkerScript CreateNewMarker()
         {
-            GameObject obj3 = NGUITools.AddChild(this.MarkersParent, this.MarkersPrefab);
-            MarkerScript item = obj3.GetComponent<MarkerScript>();
+            GameObject markerObject = NGUITools.AddChild(this.MarkersParent, this.MarkersPrefab);
+            MarkerScript item = markerObject.GetComponent<MarkerScript>();
             item.SetPlayerCamera(this._playerCamera);
             this._markerScriptList.Add(item);
             return item;
@@ -34,9 +34,9 @@ namespace Gui.Panels
         /// </summary>
         private MarkerScript GetMarkerFromPool()
         {
-            int num = 0;
+            int checkedCount = 0;
             int count = this._markerScriptList.Count;
-            while (num < count)
+            while (checkedCount < count)
             {
                 if (this._currentIndex == count)
                 {
@@ -49,7 +49,7 @@ namespace Gui.Panels
                     return this._markerScriptList[this._currentIndex - 1];
                 }
                 this._currentIndex++;
-                num++;
+                checkedCount++;
             }
             // The index is set past the end so the next search wraps to the start.
             this._currentIndex = count + 1;

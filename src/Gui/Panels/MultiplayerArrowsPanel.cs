@@ -27,13 +27,13 @@ namespace Gui.Panels
                     this.m_InputState |= InputFlags.LEFT_PRESSED | InputFlags.LEFT_STATE;
                 }
             }));
-            EventDelegate item = new EventDelegate(delegate {
+            EventDelegate leftRelease = new EventDelegate(delegate {
                 this.m_InputState |= InputFlags.LEFT_RELEASED;
                 this.m_InputState &= ~(InputFlags.LEFT_PRESSED | InputFlags.LEFT_STATE);
             });
-            this.MultiplayerLeftArrowButton.onRelease.Add(item);
+            this.MultiplayerLeftArrowButton.onRelease.Add(leftRelease);
             // Disabling the button counts as a release so a hidden arrow cannot stay held.
-            this.MultiplayerLeftArrowButton.onDisable.Add(item);
+            this.MultiplayerLeftArrowButton.onDisable.Add(leftRelease);
             this.MultiplayerRightArrowButton.onPress.Add(new EventDelegate(delegate {
                 if ((CharacterManager.Player != null) && CharacterManager.Player.PlayerSlideMoveSystem.IsRightAllowed())
                 {
@@ -41,12 +41,12 @@ namespace Gui.Panels
                     this.m_InputState |= InputFlags.RIGHT_PRESSED | InputFlags.RIGHT_STATE;
                 }
             }));
-            EventDelegate delegate3 = new EventDelegate(delegate {
+            EventDelegate rightRelease = new EventDelegate(delegate {
                 this.m_InputState |= InputFlags.RIGHT_RELEASED;
                 this.m_InputState &= ~(InputFlags.RIGHT_PRESSED | InputFlags.RIGHT_STATE);
             });
-            this.MultiplayerRightArrowButton.onRelease.Add(delegate3);
-            this.MultiplayerRightArrowButton.onDisable.Add(delegate3);
+            this.MultiplayerRightArrowButton.onRelease.Add(rightRelease);
+            this.MultiplayerRightArrowButton.onDisable.Add(rightRelease);
             GameEvents.OnLevelLoadComplete.Subscribe(GameEventFlag.Global, delegate (GameEvents.LevelSettingsInfo e) {
                 // Input is cleared per level, and the arrows attach to the HUD only in death
                 // match.
@@ -66,28 +66,28 @@ namespace Gui.Panels
         private void Update()
         {
             MainCharacterController player = CharacterManager.Player;
-            int num = 0;
+            int heldCount = 0;
             if (player && player.PlayerSlideMoveSystem)
             {
                 PlayerSlideMoveSystem playerSlideMoveSystem = player.PlayerSlideMoveSystem;
                 if (this.CheckInputFlags(InputFlags.LEFT_STATE) && playerSlideMoveSystem.IsLeftAllowed())
                 {
                     playerSlideMoveSystem.InputSlideState = PlayerSlideMoveSystem.SlideStateEnum.MovingLeft;
-                    num++;
+                    heldCount++;
                 }
                 if (this.CheckInputFlags(InputFlags.RIGHT_STATE) && playerSlideMoveSystem.IsRightAllowed())
                 {
                     playerSlideMoveSystem.InputSlideState = PlayerSlideMoveSystem.SlideStateEnum.MovingRight;
-                    num++;
+                    heldCount++;
                 }
                 // Both directions held cancel out to idle.
-                if (num > 1)
+                if (heldCount > 1)
                 {
                     playerSlideMoveSystem.InputSlideState = PlayerSlideMoveSystem.SlideStateEnum.Idle;
                 }
                 // Idle is set on a fresh release only, so no input with no release leaves the
                 // slide state alone.
-                if ((num == 0) && this.CheckInputFlags(InputFlags.RELEASED_STATES))
+                if ((heldCount == 0) && this.CheckInputFlags(InputFlags.RELEASED_STATES))
                 {
                     playerSlideMoveSystem.InputSlideState = PlayerSlideMoveSystem.SlideStateEnum.Idle;
                 }
