@@ -49,18 +49,15 @@ namespace AckSystem
                 case AckBonusDroneControl.DroneCommand.Recall:
                     {
                         // Recall finishes once the holder is gone.
-                        bool flag = this.m_BC.BonusHolder == null;
-                        return flag ? AckActionStatus.Succeded : AckActionStatus.InWork;
+                        return this.m_BC.BonusHolder == null ? AckActionStatus.Succeded : AckActionStatus.InWork;
                     }
                 case AckBonusDroneControl.DroneCommand.Call:
                     {
-                        bool waitRecall = this.m_WaitRecall;
-                        if (waitRecall)
+                        if (this.m_WaitRecall)
                         {
                             // The deferred launch happens on the first Invoke after the old drone
                             // is gone, then Call waits for the new holder.
-                            bool flag2 = this.m_BC.BonusHolder == null;
-                            if (flag2)
+                            if (this.m_BC.BonusHolder == null)
                             {
                                 this.m_BC.LaunchBonusHolder(this.ShowTime, this.BonusSettings);
                                 this.m_WaitRecall = false;
@@ -68,10 +65,9 @@ namespace AckSystem
                         }
                         else
                         {
-                            bool flag3 = this.m_BC.BonusHolder == null;
                             // Call succeeds while a holder exists and stays in work until one
                             // appears.
-                            return flag3 ? AckActionStatus.InWork : AckActionStatus.Succeded;
+                            return this.m_BC.BonusHolder == null ? AckActionStatus.InWork : AckActionStatus.Succeded;
                         }
                         break;
                     }

@@ -30,12 +30,10 @@ namespace AckSystem
 		{
 			// Waiting is only possible with a finite positive BeamsCount. The default of -1, or 0,
 			// succeeds at once, since such firing never ends.
-			bool flag = this.BeamsCount > 0;
 			AckActionStatus result;
-			if (flag)
+			if (this.BeamsCount > 0)
 			{
-				bool waitForTheEnd = this.WaitForTheEnd;
-				if (waitForTheEnd)
+				if (this.WaitForTheEnd)
 				{
 					result = (this.Laser.InProcessing ? AckActionStatus.InWork : AckActionStatus.Succeded);
 				}
