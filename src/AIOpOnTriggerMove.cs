@@ -73,7 +73,7 @@ public class AIOpOnTriggerMove : IAIOperation
 
     public override AIOpStatus Invoke()
     {
-        AIOpStatus stat = (AIOpStatus) (Context.Subject.MovementSystem.IsPathFollowing ? AIOpStatus.InWork : AIOpStatus.Succeded);
+        AIOpStatus stat = Context.Subject.MovementSystem.IsPathFollowing ? AIOpStatus.InWork : AIOpStatus.Succeded;
         if (stat != AIOpStatus.InWork)
         {
             EndAction();

@@ -143,12 +143,12 @@ public class AnimationController : BaseController
             // last frame's; m_TransitionDetected keeps this and the transition check below from
             // firing ClipChange twice for one change.
             var clip = Animator.GetCurrentAnimatorStateInfo(0).fullPathHash;
-            if (((int) clip != m_LastClipHash) && !m_TransitionDetected)
+            if ((clip != m_LastClipHash) && !m_TransitionDetected)
             {
                 m_TransitionDetected = true;
                 ClipChange();
             }
-            m_LastClipHash = (int)clip;
+            m_LastClipHash = clip;
             // A transition counts as a clip change only once; the flag clears when the layer stops
             // transitioning, so the next transition fires again.
             if (Animator.IsInTransition(0))

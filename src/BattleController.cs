@@ -647,7 +647,7 @@ public class BattleController : BaseController {
 
 	public void CreatePlayer( GameObject playerPrefab )
 	{
-		GameObject playerSpawnObj = UnityEngine.Object.Instantiate( playerPrefab, m_LevelSettings.PlayerSpawn.position, m_LevelSettings.PlayerSpawn.rotation ) as GameObject;
+		GameObject playerSpawnObj = UnityEngine.Object.Instantiate( playerPrefab, m_LevelSettings.PlayerSpawn.position, m_LevelSettings.PlayerSpawn.rotation );
 		MainCharacterController = playerSpawnObj.GetComponent< MainCharacterController >();
 		MainCharacterController.UpdateInventoryObjectsAction = ( InventoryObject[] inventoryObjects ) =>
 		{
@@ -906,7 +906,7 @@ public class BattleController : BaseController {
 	}
 
 	public MainCharacterController NetworkCreatePlayer(GameObject characterPrefab, NetPlayer networkPlayer) {
-		GameObject playerSpawnObj = Object.Instantiate(characterPrefab, m_LevelSettings.PlayerSpawn.position, m_LevelSettings.PlayerSpawn.rotation) as GameObject;
+		GameObject playerSpawnObj = Object.Instantiate(characterPrefab, m_LevelSettings.PlayerSpawn.position, m_LevelSettings.PlayerSpawn.rotation);
 		if (playerSpawnObj != null) {
 			MainCharacterController = playerSpawnObj.GetComponent<MainCharacterController>();
 

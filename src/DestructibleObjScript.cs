@@ -90,7 +90,7 @@ public class DestructibleObjScript : MonoBehaviour
             // parented to the host so it moves with it.
             if (ObjectSettings.DamagedPrefab && !m_DamagedPrefabInstance)
             {
-                m_DamagedPrefabInstance = Instantiate(ObjectSettings.DamagedPrefab, m_Transform.position, m_Transform.rotation) as GameObject;
+                m_DamagedPrefabInstance = Instantiate(ObjectSettings.DamagedPrefab, m_Transform.position, m_Transform.rotation);
                 m_DamagedPrefabInstance.SetActive(false);
                 
                 if (m_Host != null)

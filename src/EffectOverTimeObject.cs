@@ -38,7 +38,7 @@ public class EffectOverTimeObject
         ParticlesTransform.localPosition = Vector3.zero;
         if (effectType.Visible && effectType.Particles != null)
         {
-            m_Particles = (GameObject)UnityEngine.Object.Instantiate(effectType.Particles, parent.position, parent.rotation);
+            m_Particles = UnityEngine.Object.Instantiate(effectType.Particles, parent.position, parent.rotation);
             m_Particles.transform.parent = ParticlesTransform;
         }
 

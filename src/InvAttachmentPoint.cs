@@ -29,7 +29,7 @@ public class InvAttachmentPoint : MonoBehaviour
 			if (mPrefab != null)
 			{
 				Transform t = transform;
-				mChild = Instantiate (mPrefab, t.position, t.rotation) as GameObject;
+				mChild = Instantiate (mPrefab, t.position, t.rotation);
 				Transform ct = mChild.transform;
 				ct.parent = t;
 				// Local reset seats the copy on this point at unit scale.

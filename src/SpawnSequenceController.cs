@@ -167,7 +167,7 @@ public class SpawnSequenceController
             for (int i = 0; i < w.TraverseLinks.Length; i++)
                 if (w.TraverseType[i] == TraverseLinkType.Link)
                 {
-                    var v = (WayPoint)w.TraverseLinks[i];
+                    var v = w.TraverseLinks[i];
                     // Puts the source into the first free back-link entry, so each incoming link
                     // uses up exactly one of the entries added above.
                     v.TraverseLinks.ReplaceFirst(null, w);

@@ -73,7 +73,7 @@ namespace Gui
             }
             else
             {
-				var obj = Instantiate(RootAddPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+				var obj = Instantiate(RootAddPrefab, Vector3.zero, Quaternion.identity);
 				DontDestroyOnLoad(obj);
 				_rootAdd = obj.GetComponent<UIRoot>();
 			}

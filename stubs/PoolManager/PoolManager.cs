@@ -153,7 +153,7 @@ namespace PathologicalGames
 
         private Transform NewInstance(PrefabPool prefabPool)
         {
-            Transform instance = (Transform)Instantiate(prefabPool.prefab);
+            Transform instance = Instantiate(prefabPool.prefab);
             if (!dontReparent)
                 instance.SetParent(transform, false);
             return instance;

@@ -53,7 +53,7 @@ namespace Gui.Panels
             if (_achievementQueue.Count > 0 && _currentInfo == null)
             {
                 _currentInfo = _achievementQueue.Dequeue();
-                Achievement.BaseAchievementInfo achievement = AchievementManager.Instance.GetAchievementInfo((int)_currentInfo.AchievementUpdate.Achievement.AchievementId);
+                Achievement.BaseAchievementInfo achievement = AchievementManager.Instance.GetAchievementInfo(_currentInfo.AchievementUpdate.Achievement.AchievementId);
                 NameLabel.text = achievement.Name;
                 DescriptionLabel.text = achievement.Description;
                 MarkVisible(true, true);

@@ -35,7 +35,7 @@ namespace Gui.Panels
         
             // The model is created once per Initialize and reused; SetWeapon only swaps the weapon
             // on this instance.
-            _playerObject = Instantiate(TownPlayerPrefab) as GameObject;
+            _playerObject = Instantiate(TownPlayerPrefab);
         
             Transform tr = _playerObject.transform;
             tr.parent = ModelHolder;
