@@ -142,8 +142,8 @@ public sealed class StatePlayer: IGameState
 		Funds[ArmoryPriceType.DIAMONDS] = 0;
 		Funds[ArmoryPriceType.EXPERIENCE] = 0;
 		Funds[ArmoryPriceType.VALOR] = 0;
-		Funds[ArmoryPriceType.ENERGY_PVE] = 100;
-		Funds[ArmoryPriceType.ENERGY_PVP] = 100;
+		Funds[ArmoryPriceType.ENERGY_PVE] = PlayerFund.ENERGY_MAX;
+		Funds[ArmoryPriceType.ENERGY_PVP] = PlayerFund.ENERGY_MAX;
 
         Equip.PrimarySlotKey = string.Empty;
         Equip.SecondarySlotKey = string.Empty;
