@@ -83,8 +83,8 @@ public static class GameScheduler
 				{
 					node.Value.Processed = true;
 					// The callback runs while its node is still linked. The next node is read only
-					// after it returns, so a callback that disarms the following event can break
-					// the walk.
+					// after it returns, so a callback may disarm later events; Processed is set
+					// first, so callers skip disarming this one (AIStratAllyDrone).
 					node.Value.Callback();
 					LinkedListNode<ScheduledEvent>	tmp = node;
 					node = node.Next;

@@ -52,7 +52,7 @@ namespace Gui
 				}));
 				// A zero-length fade ends on the next tween update.
 				_tweenAlpha.duration = BasePanel.AnimationType == UIPanelAnimationType.INSTANT ? 0f : _tweenDuration;
-				// Plays in reverse, from 'to' back toward 'from'.
+				// Plays forward, from 'from' toward 'to' (0).
 				_tweenAlpha.Play(true);
 			}
 			if (overlay)
