@@ -58,14 +58,16 @@ namespace Gui.Panels
             }
             _arrowTweeners = HelperZoneWidget.GetComponentsInChildren<UITweener>(true);
 
-            // A step left unanswered at a level's end goes with its trigger handlers, so the next step's
-            // tap runs only its own.
-            GameEvents.OnLevelComplete.Subscribe(GameEventFlag.Global, info =>
-            {
-                _messageQueue.Clear();
-                HelperEventTrigger.onClick.Clear();
-                HelperEventTrigger.onPress.Clear();
-            });
+            GameEvents.OnLevelComplete.Subscribe(GameEventFlag.Global, info => DropSteps());
+        }
+
+        // The queued steps go with the trigger handlers of a step still showing, so the next step's tap runs
+        // only its own.
+        private void DropSteps()
+        {
+            _messageQueue.Clear();
+            HelperEventTrigger.onClick.Clear();
+            HelperEventTrigger.onPress.Clear();
         }
 
         private void Update()
@@ -103,10 +105,8 @@ namespace Gui.Panels
             if (_showHelpersCoroutine != null)
             {
                 StopCoroutine(_showHelpersCoroutine);
-                HelperEventTrigger.onClick.Clear();
-                HelperEventTrigger.onPress.Clear();
             }
-            _messageQueue.Clear();
+            DropSteps();
 
             fillAction();
 
