@@ -121,6 +121,10 @@ namespace Gui.Mono
 				return;
 			}
 			
+			// AnchorFactor 0 starts with the anchor group, 1 starts when it ends plus OffsetTime;
+			// e.g. anchor Delay 1, max play 3, offset 0.5, factor 0.5 gives 2.25.
+			Delay = Mathf.Lerp(StartAnchorAnimationGroup.AnchorAnimationGroup.Delay,  StartAnchorAnimationGroup.AnchorAnimationGroup.GetMaxPlayTime() + StartAnchorAnimationGroup.OffsetTime, StartAnchorAnimationGroup.AnchorFactor); 
+			
 			List<TweenAnimationGroup> list;
 			if (AnchorAnimationGroupDictionary.TryGetValue(this, out list))
 			{
@@ -131,14 +135,10 @@ namespace Gui.Mono
 				}
 				else
 				{
-					// Dependents recompute first, before this group's own Delay changes below.
+					// Dependents recompute from this group's new Delay and end time.
 					list.ForEach(g => g.UpdateAnchor());
 				}
 			}
-			
-			// AnchorFactor 0 starts with the anchor group, 1 starts when it ends plus OffsetTime;
-			// e.g. anchor Delay 1, max play 3, offset 0.5, factor 0.5 gives 2.25.
-			Delay = Mathf.Lerp(StartAnchorAnimationGroup.AnchorAnimationGroup.Delay,  StartAnchorAnimationGroup.AnchorAnimationGroup.GetMaxPlayTime() + StartAnchorAnimationGroup.OffsetTime, StartAnchorAnimationGroup.AnchorFactor); 
 		}
 
 		public void Play()
