@@ -1,7 +1,10 @@
 // The save file (cache.dat) as the game's own state classes write and read it, in the test process: every state
-// comes back, a damaged or foreign file loads as a new player's, and a section of a newer version ends the reading.
+// comes back, a damaged or foreign file loads as a new player's, an older save with fewer level databases is read,
+// and a section of a newer version ends the reading.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -108,6 +111,28 @@ public class SaveTests
 			states.SaveStates(file);
 			Assert.Equal("Ace", Load(file).Player.Nick);
 		}
+	}
+
+	[Fact]
+	// A save of a version with fewer level databases reads those it has, and the rest of the levels' section and the
+	// states after it come back.
+	public void SaveWithFewerLevelDatabasesComesBack()
+	{
+		GameState saved = Load();
+		typeof(StateLevels).GetField("m_Levels", BindingFlags.NonPublic | BindingFlags.Instance)
+			.SetValue(saved.Levels, new[] { new Dictionary<string, LevelStateInfo>(), new Dictionary<string, LevelStateInfo>() });
+		saved.Levels.Info("Mission01").Completed = true;
+		saved.Levels.CollectedCrystals.Add("Crystal");
+		saved.Levels.ChallengeHighscore = 12;
+		saved.Settings.InvertAxis = true;
+		saved.SaveStates();
+
+		GameState loaded = Load();
+		Assert.False(loaded.LoadFailed);
+		Assert.True(loaded.Levels.Info("Mission01").Completed);
+		Assert.Equal(new[] { "Crystal" }, loaded.Levels.CollectedCrystals);
+		Assert.Equal(12, loaded.Levels.ChallengeHighscore);
+		Assert.True(loaded.Settings.InvertAxis);
 	}
 
 	[Fact]

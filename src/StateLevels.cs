@@ -342,7 +342,7 @@ public sealed class StateLevels: IGameState
 
 
 		int count = 0;
-		foreach (Dictionary<string, LevelStateInfo> db in m_Levels)
+		foreach (Dictionary<string, LevelStateInfo> db in m_Levels.Take(Dsize))
 		{
 	        count = Methods.ReadUInt16(Stream);
 			// Levels are read in the same database order Writer_V13 writes them, so database order
@@ -437,7 +437,7 @@ public sealed class StateLevels: IGameState
 
 
 		int count = 0;
-		foreach (Dictionary<string, LevelStateInfo> db in m_Levels)
+		foreach (Dictionary<string, LevelStateInfo> db in m_Levels.Take(Dsize))
 		{
 	        count = Methods.ReadUInt16(Stream);
 			if (count > 0)
