@@ -71,7 +71,8 @@ public class RulesTests
 
 	[Fact]
 	// A path takes the fewest links and goes against them only by back links, when asked to; the isolated path takes
-	// any link either way. A point unlinked (before its object is destroyed) is no longer in the others' links.
+	// any link either way. A point unlinked (before its object is destroyed) is no longer in the others' links, and
+	// their other links keep their types; a list attached to a leaf (an undock's ways) follows its links.
 	public void WaypointPathsFollowTheLinks()
 	{
 		WaypointsController.Initialize();
@@ -95,6 +96,11 @@ public class RulesTests
 		Assert.Equal(new[] { e, a }, WaypointsController.FindIsolatedPath(e, a));
 		e.UnlinkAll();
 		Assert.Equal(new[] { b }, a.TraverseLinks);
+		d.FindLeavesAndAttach(new[] { a }, TraverseLinkType.PossibleUndock);
+		Assert.Equal(new[] { c, a }, d.TraverseLinks);
+		c.UnlinkAll();
+		Assert.Equal(new[] { TraverseLinkType.BackLink }, b.TraverseType);
+		Assert.Equal(new[] { TraverseLinkType.PossibleUndock }, d.TraverseType);
 	}
 
 	[Fact]

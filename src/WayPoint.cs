@@ -161,6 +161,7 @@ public class WayPoint : MonoBehaviour
 	{
 		int count = this.TraverseLinks.GetLength();
 
+		this.TraverseType = this.TraverseType.SyncLength(this.TraverseLinks);
 		this.TraverseAnims = this.TraverseAnims.SyncLength(this.TraverseLinks);
 		this.TraverseEnvironmentAnims = this.TraverseEnvironmentAnims.SyncLength(this.TraverseLinks);
 
@@ -286,6 +287,11 @@ public class WayPoint : MonoBehaviour
 				continue;
 			}
 
+			// The type, animation and environment entries of the removed links go with them.
+			WayPoint[] links = waypoint.TraverseLinks;
+			waypoint.TraverseType = waypoint.TraverseType.Filter((x, i) => links[i] != this);
+			waypoint.TraverseAnims = waypoint.TraverseAnims.Filter((x, i) => links[i] != this);
+			waypoint.TraverseEnvironmentAnims = waypoint.TraverseEnvironmentAnims.Filter((x, i) => links[i] != this);
 			waypoint.TraverseLinks = waypoint.TraverseLinks.RemoveAllS(this);
 		}
 	}
@@ -307,9 +313,7 @@ public class WayPoint : MonoBehaviour
 			int oldCount = this.TraverseLinks.GetLength();
 			int numAdd = list.Length;
 			int newSize = oldCount + numAdd;
-			// Resizes to oldCount + newSize, which is 2*oldCount + numAdd; the trailing slots
-			// beyond the appended entries stay null.
-			this.TraverseLinks = this.TraverseLinks.Resize(oldCount + newSize);
+			this.TraverseLinks = this.TraverseLinks.Resize(newSize);
 			this.TraverseAnims = this.TraverseAnims.SyncLength(this.TraverseLinks);
 			this.TraverseType = this.TraverseType.SyncLength(this.TraverseLinks);
 			this.TraverseEnvironmentAnims = this.TraverseEnvironmentAnims.SyncLength(this.TraverseLinks);
