@@ -192,7 +192,8 @@ public class MenuTests
 
 	[Fact]
 	// The first mission won shows each of its objectives with its state and takes the player to level 2: back in the
-	// menu, the server's level reward is shown and claimed.
+	// menu, the server's level reward is shown and claimed. The profile counts the win's credits, and a mission left
+	// unfinished adds none.
 	public void LevelUpRewardIsClaimedAfterAWonMission()
 	{
 		using (new ServerTests.RunningServer())
@@ -207,6 +208,10 @@ public class MenuTests
 			screen = Play(game, "tap ClaimButton", "wait 1");
 			Assert.DoesNotContain("[LevelUpRewardClaimPanel]", screen);
 			Assert.Contains("LevelLabel: Lvl 2", screen);
+			string earned = Regex.Match(Play(game, "tap DropDownButton", "wait 1", "tap icon_statistic", "wait 1"), "ProfileStatLabel: Credits earned: [1-9]\\d*").Value;
+			Assert.NotEmpty(earned);
+			Play(game, "tap BackButton", "wait 1", "tap Campaign", "wait 2", "tap 1 - 2", "tap PlayButton", "wait 15", "tap PauseButton", "wait 1", "tap MainMenuButton", "wait 5");
+			Assert.Contains(earned + "\n", Play(game, "tap DropDownButton", "wait 1", "tap icon_statistic", "wait 1"));
 		}
 	}
 

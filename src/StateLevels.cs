@@ -59,6 +59,7 @@ public class LevelStatistics
 		ShootsDone = 0;
 		ShootsInTarget = 0;
 		WeaponReloaded = 0;
+		CoinsRecived = 0;
 		FinishedTime = float.PositiveInfinity;
 		// Replaces the array rather than clearing it, so the objective count can change between
 		// levels.
